@@ -1,0 +1,10 @@
+using UnityLib;
+using UnityEngine;
+
+public enum AudioPools
+{
+    SFX,
+    Music,
+    UI,
+    Robot
+}

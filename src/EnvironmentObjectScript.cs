@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class EnvironmentObjectScript : MonoBehaviour {
+	void Start () {
+	
+	}
+
+	void Update () {
+	
+	}
+} 

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class LoadNextLevelAction : BaseActionHolder 
+{
+    public override void ExecuteAction()
+    {
+        base.ExecuteAction();
+        Managers.LevelManager.LoadNextLevel();
+    }
+}

@@ -1,0 +1,174 @@
+using UnityEngine;
+using System.IO;
+using System.Collections.Generic;
+
+public class PhotoFileManager : MonoBehaviour {
+	
+	public List<string> photoFilesList;
+	private int currentFileLineNum;
+	
+	
+	public const int MaxNumFiles = 15;
+	public const string PhotoExtension = ".png";
+
+	// Use this for initialization
+	void Start () {
+
+		string folderPath = string.Format(FileIOConstants.GetRobotIconsFolderPath());
+		if (!Directory.Exists(folderPath)) {
+			Directory.CreateDirectory(folderPath);
+		}
+
+		LoadPhotoList();
+	}
+
+	public void LoadPhotoList()
+	{
+		photoFilesList.Clear();
+
+		DirectoryInfo dir = new DirectoryInfo(FileIOConstants.GetRobotIconsFolderPath());
+		FileInfo[] info = dir.GetFiles("*.*");
+	
+		for (int i=0; i<info.Length; i++)
+		{
+			if (info[i].Extension == PhotoExtension)
+			{
+				photoFilesList.Add(info[i].Name);
+			}
+		}
+	}
+
+	public void AddPhotoToList(string fileName)
+	{
+		photoFilesList.Add(fileName);
+	}
+
+	public string GoToFirstPhotoName()
+	{
+		if (!HasPhotos())
+		{
+			return null;
+		}
+
+		currentFileLineNum = 0;
+		string fileName = photoFilesList[0];
+		return fileName;
+	}
+
+	public string GoToNextPhotoName()
+	{
+		if (!HasPhotos())
+		{
+			return null;
+		}
+		currentFileLineNum ++;
+		ConvertCurrentLineNum();
+
+		return photoFilesList[currentFileLineNum];
+	}
+
+	public string GoToPrevPhotoName()
+	{
+		if (!HasPhotos())
+		{
+			return null;
+		}
+		currentFileLineNum --;
+		ConvertCurrentLineNum();
+
+		return photoFilesList[currentFileLineNum];
+	}
+
+	public string GetCurrentPhotoName()
+	{		
+		if (!HasPhotos())
+		{
+			Debug.LogWarning("No photos are available");
+			return null;
+		}
+		ConvertCurrentLineNum();
+		return photoFilesList[currentFileLineNum];
+	}
+
+	public Texture2D LoadPhoto(string fileName)
+	{
+		string photoPath = FileIOConstants.GetRobotIconsFolderPath() + "/" + fileName;
+		Texture2D texture = null;
+
+		if (File.Exists(photoPath))
+		{
+			byte[] bytes = File.ReadAllBytes(photoPath);
+			// Need these numbers to match aspect ratio 4 : 3. Set to default PAL Size
+			texture = new Texture2D(256,192, TextureFormat.RGBA32, false);
+			texture.LoadImage(bytes);
+		}
+		else
+		{
+			Debug.LogWarning("File does not exist");
+		}
+
+		return texture;
+	}
+
+	public void DeleteCurrentPhoto()
+	{
+		if (!HasPhotos())
+		{
+			return;
+		}
+		DeletePhoto(photoFilesList[currentFileLineNum]);
+	}
+
+	private void DeletePhoto(string fileName)
+	{
+		string photoPath = FileIOConstants.GetRobotIconsFolderPath() + "/" + fileName;
+		if (File.Exists(photoPath))
+		{
+			Debug.Log("Deleting File: " + photoPath);
+			File.Delete(photoPath);
+			if (photoFilesList.Contains(fileName))
+			{
+				photoFilesList.Remove(fileName);
+				ConvertCurrentLineNum();
+			}
+			else
+			{
+				Debug.LogWarning("PhotoFileList does not contain file: " + fileName);
+			}
+		}
+		else
+		{
+			Debug.LogWarning("Cannot delete file as it does not exist: " + photoPath);
+		}
+	}
+
+	public bool HasPhotos()
+	{
+		if (photoFilesList.Count == 0)
+		{
+			return false;
+		}
+		return true;
+	}
+
+	public bool IsOverFileLimit()
+	{
+		if (photoFilesList.Count > MaxNumFiles)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	private void ConvertCurrentLineNum()
+	{
+		if (currentFileLineNum < 0)
+		{
+			currentFileLineNum = photoFilesList.Count -1;
+		}
+		else if (currentFileLineNum > photoFilesList.Count -1)
+		{
+			currentFileLineNum = 0;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ReturnToCampaignSectionAction : BaseActionHolder 
+{
+    public override void ExecuteAction()
+    {
+        base.ExecuteAction();
+        Managers.LevelManager.LoadCurrentCampaignSection();
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class SplashScreenScene : UnityLib.SceneViewController {
+
+	void Start () 
+	{
+	
+	}
+	
+	void Update()
+	{
+	
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class UnlockEverythingAction : BaseActionHolder 
+{
+    public override void ExecuteAction()
+    {
+        base.ExecuteAction();
+        Managers.LevelManager.UnlockEverything();
+    }
+}
