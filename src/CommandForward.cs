@@ -37,7 +37,7 @@ public class CommandForward : RobotCommand
             Vector3 originalPosition = targetPlayer.transform.localPosition;
             Vector3 targetPosition = targetPlayer.transform.forward * distanceForward + targetPlayer.transform.localPosition;
             bool jumpingDown = false;
-            if (!gameMaster.CanMoveCharacterForward(targetPlayer.transform.forward, targetPlayer.mCurrentPosition) ||
+            if (!gameMaster.CanMoveCharacterForward(targetPlayer.transform.forward, targetPlayer.mCurrentPosition, true) ||
                 (mTargetBlock != null && mTargetBlock.CheckRequests() == false))
             {
                 Debug.Log("Cannot proceed: " + targetPosition);
@@ -46,8 +46,8 @@ public class CommandForward : RobotCommand
             }
             else
             {
-                Vector3 realWorldVector = gameMaster.FindWalkableDirection(targetPlayer.mCurrentPosition + (targetPlayer.transform.forward * distanceForward));
-                targetPlayer.mCurrentPosition = gameMaster.FindCharacterMoveForwardPositionVector(targetPlayer.transform.forward, targetPlayer.mCurrentPosition);
+                Vector3 realWorldVector = gameMaster.FindWalkableDirection(targetPlayer.mCurrentPosition + (targetPlayer.transform.forward * distanceForward), true);
+                targetPlayer.mCurrentPosition = gameMaster.FindCharacterMoveForwardPositionVector(targetPlayer.transform.forward, targetPlayer.mCurrentPosition, true);
 
                 realWorldVector = new Vector3(realWorldVector.x * tileWidth, realWorldVector.y * tileHeight, realWorldVector.z * tileDepth);
                 targetPosition += realWorldVector;

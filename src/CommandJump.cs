@@ -45,7 +45,7 @@ public class CommandJump : RobotCommand
             targetPosition = targetPosition + targetPlayer.transform.localPosition;
 
             bool canChangeBlock = false;
-            if (!CompubotGameMaster.instance.CanMoveCharacterForward(targetPlayer.transform.forward + targetPlayer.transform.up, targetPlayer.mCurrentPosition) ||
+            if (!CompubotGameMaster.instance.CanMoveCharacterForward(targetPlayer.transform.forward + targetPlayer.transform.up, targetPlayer.mCurrentPosition, false) ||
                 (mTargetBlock != null && !mTargetBlock.CheckRequests()))
             {
                 Debug.Log("Cannot do jump: " + targetPosition);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Managers;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -379,9 +378,9 @@ public class CompubotGameMaster : MonoBehaviour
         {
            cq.CommandsHalted = true;
         }
-        yield return new WaitForSeconds(2.0f / TimeManager.GetTimeRatio());
+        yield return new WaitForSeconds(2.0f / Managers.TimeManager.GetTimeRatio());
 
-        yield return TimeManager.WaitForTime(timeToWait);
+        yield return Managers.TimeManager.WaitForTime(timeToWait);
         mIsRestarting = false;
         StopCommands();
 
@@ -408,21 +407,21 @@ public class CompubotGameMaster : MonoBehaviour
         if (mVictory)
             return;
 
-        if(LevelManager.CurrentLevel < LevelManager.UnlockedLevel(LevelManager.CurrentSection) )
+        if(Managers.LevelManager.CurrentLevel < Managers.LevelManager.UnlockedLevel(Managers.LevelManager.CurrentSection) )
         {
-            Debug.Log("Sending EventInfo: ReCompleted_On_World_" + LevelManager.CurrentSection + "_Level_" + LevelManager.CurrentLevel);
-            SA.Analytics.Google.Manager.Client.SendEventHit("CompubotPlus", "ReCompleted_On_World_" + LevelManager.CurrentSection + "_Level_" + LevelManager.CurrentLevel, string.Empty, -1, false);
+            Debug.Log("Sending EventInfo: ReCompleted_On_World_" + Managers.LevelManager.CurrentSection + "_Level_" + Managers.LevelManager.CurrentLevel);
+            SA.Analytics.Google.Manager.Client.SendEventHit("CompubotPlus", "ReCompleted_On_World_" + Managers.LevelManager.CurrentSection + "_Level_" + Managers.LevelManager.CurrentLevel, string.Empty, -1, false);
 
         }
         else
         {
-            Debug.Log("Sending Event Info: FirstComplete_On_World_" + LevelManager.CurrentSection + "_Level_" + LevelManager.CurrentLevel);
-            SA.Analytics.Google.Manager.Client.SendEventHit("CompubotPlus", "FirstComplete_On_World_" + LevelManager.CurrentSection + "_Level_" + LevelManager.CurrentLevel, string.Empty, -1, false);
+            Debug.Log("Sending Event Info: FirstComplete_On_World_" + Managers.LevelManager.CurrentSection + "_Level_" + Managers.LevelManager.CurrentLevel);
+            SA.Analytics.Google.Manager.Client.SendEventHit("CompubotPlus", "FirstComplete_On_World_" + Managers.LevelManager.CurrentSection + "_Level_" + Managers.LevelManager.CurrentLevel, string.Empty, -1, false);
 
         }
 
-        Debug.Log("Time_Ratio_At_EndLevel_" + TimeManager.GetTimeRatio().ToString());
-        SA.Analytics.Google.Manager.Client.SendEventHit("CompubotPlus", "Time_Ratio_At_EndLevel_" + TimeManager.GetTimeRatio().ToString(), string.Empty, -1, false);
+        Debug.Log("Time_Ratio_At_EndLevel_" + Managers.TimeManager.GetTimeRatio().ToString());
+        SA.Analytics.Google.Manager.Client.SendEventHit("CompubotPlus", "Time_Ratio_At_EndLevel_" + Managers.TimeManager.GetTimeRatio().ToString(), string.Empty, -1, false);
 
 
         CameraController cameraController = FindObjectOfType<CameraController>();
@@ -452,9 +451,9 @@ public class CompubotGameMaster : MonoBehaviour
         }
         DispatchWinCondition();
 
-        LevelManager.UnlockNextLevel();
+        Managers.LevelManager.UnlockNextLevel();
 
-        GameObject endBurstPrefab = LevelManager.GetCurrentEnvironmentSettings().EndBurstPrefab;
+        GameObject endBurstPrefab = Managers.LevelManager.GetCurrentEnvironmentSettings().EndBurstPrefab;
 
         foreach (CommandQueue commandQueue in mCommandQueueList)
         {
@@ -495,7 +494,7 @@ public class CompubotGameMaster : MonoBehaviour
             player.PalAnimator.PlayIdleAnimation(false);
             player.gameObject.SetActive(false);
 
-            GameObject endBeam = SceneUtil.InstantiatePrefabAtTransform(LevelManager.GetStartBeamInCurrentLevel(), transform, false);
+            GameObject endBeam = SceneUtil.InstantiatePrefabAtTransform(Managers.LevelManager.GetStartBeamInCurrentLevel(), transform, false);
             endBeam.transform.position = player.transform.position - new Vector3(0, 1.0f, 0);
         }
         yield return new WaitForSeconds(0.1f);
@@ -553,8 +552,8 @@ public class CompubotGameMaster : MonoBehaviour
         }
         if (comandExecuted)
         {
-            Debug.Log("Sending Event: PlayButton_On_World" + LevelManager.CurrentSection + "_Level_" + LevelManager.CurrentLevel);
-            SA.Analytics.Google.Manager.Client.SendEventHit("CompubotPlus", "PlayButton_On_World" + LevelManager.CurrentSection + "_Level_" + LevelManager.CurrentLevel, string.Empty, -1, false);
+            Debug.Log("Sending Event: PlayButton_On_World" + Managers.LevelManager.CurrentSection + "_Level_" + Managers.LevelManager.CurrentLevel);
+            SA.Analytics.Google.Manager.Client.SendEventHit("CompubotPlus", "PlayButton_On_World" + Managers.LevelManager.CurrentSection + "_Level_" + Managers.LevelManager.CurrentLevel, string.Empty, -1, false);
         }
         mControlCommands.ShowStopSprite();
 
@@ -596,7 +595,7 @@ public class CompubotGameMaster : MonoBehaviour
     {
         if (mCommandQueueList.Count > 0)
         {
-            SA.Analytics.Google.Manager.Client.SendEventHit("CompubotPlus", "Reset_Commands_On_World_" + LevelManager.CurrentSection + "_Level_" + LevelManager.CurrentLevel, string.Empty, -1, false);
+            SA.Analytics.Google.Manager.Client.SendEventHit("CompubotPlus", "Reset_Commands_On_World_" + Managers.LevelManager.CurrentSection + "_Level_" + Managers.LevelManager.CurrentLevel, string.Empty, -1, false);
         }
         StopCommands();
         foreach (CommandQueue commandQueue in mCommandQueueList)
@@ -648,7 +647,7 @@ public class CompubotGameMaster : MonoBehaviour
                 mGameDelayed = false;
                 yield break;
             }
-            mGameDelayedTimer -= TimeManager.GetTimeRatio() * Time.deltaTime;
+            mGameDelayedTimer -= Managers.TimeManager.GetTimeRatio() * Time.deltaTime;
 
             yield return new WaitForEndOfFrame();
         }
@@ -745,8 +744,8 @@ public class CompubotGameMaster : MonoBehaviour
             return;
         }
 
-        Debug.Log("Sending Event: Start_On_World" + LevelManager.CurrentSection + "_Level_" + LevelManager.CurrentLevel);
-        SA.Analytics.Google.Manager.Client.SendEventHit("CompubotPlus", "Start_On_World" + LevelManager.CurrentSection + "_Level_" + LevelManager.CurrentLevel, string.Empty, -1, false);
+        Debug.Log("Sending Event: Start_On_World" + Managers.LevelManager.CurrentSection + "_Level_" + Managers.LevelManager.CurrentLevel);
+        SA.Analytics.Google.Manager.Client.SendEventHit("CompubotPlus", "Start_On_World" + Managers.LevelManager.CurrentSection + "_Level_" + Managers.LevelManager.CurrentLevel, string.Empty, -1, false);
 
         mCommandAddedForFirstTime = true;
     }
@@ -860,7 +859,7 @@ public class CompubotGameMaster : MonoBehaviour
             commandQueue.TargetPlayer.PalAnimator.PlayIdleAnimation(false);
         }
 
-        yield return TimeManager.WaitForTime(1);
+        yield return Managers.TimeManager.WaitForTime(1);
 
         mNumFinishedCommandQueues++;
         if (mNumFinishedCommandQueues >= mCommandQueueList.Count)

@@ -19,7 +19,7 @@ public class EnemyRobotController : MonoBehaviour
         foreach(Commands.Names commandName in mCommandList)
         {
             RobotCommand newCommand = null;
-            if(commandName == Commands.Names.MOVE_FWD)
+            if(commandName == Commands.Names.MOVE_FORWARD)
             {
                 newCommand = gameObject.AddComponent<CommandForward>();
             }

@@ -438,7 +438,7 @@ public class LevelManager : MonoBehaviour {
             Debug.Log("There is no valid level block");
             return;
         }
-        if (lb.MyBlockType == LevelBlock.BlockType.WALKABLE)
+        if (lb.MyBlockType == LevelBlock.BlockType.NORMALBLOCK)
         {
             lb.ReplaceBlockMesh(environmentSettings.BlockPrefabs.walkableBlock);
         }

@@ -3,6 +3,7 @@ using System.Collections;
 using UnityLib;
 using System.Collections.Generic;
 using UnityEngine.UI;
+using System.Linq;
 
 public class LevelSelectScene : SceneViewController
 {

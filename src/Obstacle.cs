@@ -1,4 +1,5 @@
 using UnityEngine;
+using ExtensionMethods;
 using System.Collections.Generic;
 
 [RequireComponent(typeof(SnapToGrid))]

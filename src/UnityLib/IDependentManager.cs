@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace UnityLib
+{
+	public interface IDependentManager
+	{
+		void SetDependencies(GameObject[] dependencyObjects);
+	}
+}

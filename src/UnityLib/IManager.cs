@@ -1,0 +1,9 @@
+namespace UnityLib
+{
+	public interface IManager
+	{
+		bool IsInitialized { get; }
+
+		void Initialize();
+	}
+}

@@ -1,0 +1,36 @@
+// Stand-in for UnityEngine (Unity 5.4): NavMeshAgent walking straight to its destination, no nav mesh. Not Unity's code.
+namespace UnityEngine
+{
+	public sealed class NavMeshAgent : Behaviour
+	{
+		[SerializeField] float mSpeed = 3.5f;
+		[SerializeField] float mStoppingDistance;
+		[System.NonSerialized] bool mHasPath, mStopped;
+		[System.NonSerialized] Vector3 mDestination;
+
+		public float speed { get { return mSpeed; } set { mSpeed = value; } }
+		public float stoppingDistance { get { return mStoppingDistance; } set { mStoppingDistance = value; } }
+		public Vector3 destination { get { return mDestination; } set { SetDestination(value); } }
+		public bool hasPath { get { return mHasPath; } }
+		public bool pathPending { get { return false; } }
+		public bool isPathStale { get { return false; } }
+		public float remainingDistance { get { return mHasPath ? Vector3.Distance(transform.position, mDestination) : 0f; } }
+		public Vector3 velocity { get; private set; }
+
+		public bool SetDestination(Vector3 target) { mDestination = target; mHasPath = true; return true; }
+		public void Stop() { mStopped = true; velocity = Vector3.zero; }
+		public void Resume() { mStopped = false; }
+		public bool Warp(Vector3 newPosition) { transform.position = newPosition; mHasPath = false; velocity = Vector3.zero; return true; }
+
+		void Update()
+		{
+			if (!mHasPath || mStopped) return;
+			Vector3 to = mDestination - transform.position;
+			float d = to.magnitude, step = mSpeed * Time.deltaTime;
+			if (d <= mStoppingDistance) { mHasPath = false; velocity = Vector3.zero; return; }
+			Vector3 dir = to * (1f / d);
+			transform.position += dir * System.Math.Min(step, d - mStoppingDistance);
+			velocity = dir * mSpeed;
+		}
+	}
+}
