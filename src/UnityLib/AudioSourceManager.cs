@@ -1065,7 +1065,7 @@ namespace UnityLib
                 }
             }
 
-            if (source == null)
+            if (!ContainsAudioClip(clipName))
             {
                 Debug.LogWarning(string.Format("Could not pause non-existent clip {0}.", clipName));
             }

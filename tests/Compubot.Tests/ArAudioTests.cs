@@ -1,0 +1,216 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityLib;
+using Xunit;
+using static Startup.Boot;
+using Hits = SA.Analytics.Google.Manager;
+
+namespace Compubot.Tests
+{
+	public class ArAudioTests
+	{
+		#region Sound
+
+		// A sound action holder as a scene holds it: its clip, pool, delay and play configuration.
+		static PlayAudioClipActionHolder Holder(GameObject parent, string clip, float length, AudioPools pool, float delay = 0f,
+			AudioSourceManager.PlaybackType playback = AudioSourceManager.PlaybackType.IgnoreReplay)
+		{
+			PlayAudioClipActionHolder holder = new GameObject(clip + "Action").AddComponent<PlayAudioClipActionHolder>();
+			holder.transform.SetParent(parent.transform);
+			holder.ClipToPlay = AudioClip.CreatePlaceholder(clip, length);
+			holder.PoolId = pool;
+			Set(holder, "mDelay", delay);
+			Set(holder, "mConfiguration", new AudioSourceManager.Configuration { PlaybackType = playback });
+			return holder;
+		}
+
+		static AudioSource[] Sources(string clip)
+		{
+			return Managers.AudioSource.GetComponents<AudioSource>().Where(s => s.clip != null && s.clip.name == clip).ToArray();
+		}
+
+		static GameObject Image(GameObject parent, string name)
+		{
+			GameObject image = new GameObject(name);
+			image.transform.SetParent(parent.transform);
+			image.AddComponent<Image>();
+			return image;
+		}
+
+		// Loads a scene whose objects the build puts in, and steps into it.
+		static void LoadScene(string name, System.Action build)
+		{
+			TestGame.OnSceneLoaded(name, build);
+			UnityEngine.SceneManagement.SceneManager.LoadScene(name);
+			Engine.Step(2);
+		}
+
+		[Fact]
+		public void OptionsMenuMutesAndRestoresThePoolsThatActionHoldersPlayThrough()
+		{
+			TestGame.Boot();
+			Hits.Hits.Clear();
+			OptionsMenu menu = null;
+			PlayAudioClipActionHolder music = null;
+			GameObject soundOn = null, soundOff = null, musicOn = null, musicOff = null;
+			LoadScene("MainMenu", () =>
+			{
+				GameObject options = new GameObject("OptionsMenu");
+				options.SetActive(false);
+				music = Holder(options, "Theme", 60f, AudioPools.Music);
+				menu = options.AddComponent<OptionsMenu>();
+				Set(menu, "mSoundButtonOn", (soundOn = Image(options, "SoundOn")).GetComponent<Image>());
+				Set(menu, "mSoundButtonOff", (soundOff = Image(options, "SoundOff")).GetComponent<Image>());
+				Set(menu, "mMusicButtonOn", (musicOn = Image(options, "MusicOn")).GetComponent<Image>());
+				Set(menu, "mMusicButtonOff", (musicOff = Image(options, "MusicOff")).GetComponent<Image>());
+				Set(menu, "mAudioAction", Holder(options, "Click", 0.2f, AudioPools.UI, 0.5f));
+				options.SetActive(true);
+			});
+			Assert.True(soundOn.activeSelf && !soundOff.activeSelf && musicOn.activeSelf && !musicOff.activeSelf);
+			music.ExecuteAction();
+			AudioSource theme = Assert.Single(Sources("Theme"));
+			Assert.True(theme.isPlaying);
+
+			menu.ToggleMusic();
+			Assert.True(!musicOn.activeSelf && musicOff.activeSelf && !Managers.Options.MusicEnabled);
+			Assert.Equal(0f, theme.volume);
+			Assert.True(theme.isPlaying);
+			Assert.Empty(Sources("Click"));
+			Engine.RunSeconds(0.55f);
+			Assert.True(Assert.Single(Sources("Click")).isPlaying);
+			Assert.Equal(1f, Sources("Click")[0].volume);
+
+			Engine.RunSeconds(1f);
+			menu.ToggleSoundFX();
+			Assert.True(!soundOn.activeSelf && soundOff.activeSelf && !Managers.Options.SoundFXEnabled);
+			Engine.RunSeconds(0.55f);
+			Assert.True(Sources("Click")[0].isPlaying);
+			Assert.Equal(0f, Sources("Click")[0].volume);
+
+			Engine.RunSeconds(1f);
+			menu.ToggleMusic();
+			menu.ToggleSoundFX();
+			Assert.Equal(1f, theme.volume);
+			Assert.Equal(1f, Sources("Click")[0].volume);
+			Assert.True(soundOn.activeSelf && musicOn.activeSelf);
+			Assert.Equal(new[] { "Music_Disabled", "SFX_Disabled", "Music_Enabled", "SFX_Enabled" },
+				Hits.Hits.Select(h => h.Action));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void AudioSourceManagerReplaysStopsPausesAndRefusesByItsRules()
+		{
+			TestGame.Boot();
+			GameObject scene = null;
+			PlayAudioClipActionHolder ignore = null, force = null, mix = null, voice = null;
+			LoadScene("Level", () =>
+			{
+				scene = new GameObject("Sounds");
+				ignore = Holder(scene, "Crush", 2f, AudioPools.SFX);
+				force = Holder(scene, "Push", 2f, AudioPools.SFX, 0f, AudioSourceManager.PlaybackType.ForceReplay);
+				mix = Holder(scene, "Zap", 2f, AudioPools.Robot, 0f, AudioSourceManager.PlaybackType.Mix);
+				voice = Holder(scene, "Voice", 5f, AudioPools.SFX);
+			});
+
+			// A clip already playing: ignored, restarted or mixed in a second source.
+			foreach (PlayAudioClipActionHolder holder in new[] { ignore, force, mix }) holder.ExecuteAction();
+			Engine.RunSeconds(1f);
+			foreach (PlayAudioClipActionHolder holder in new[] { ignore, force, mix }) holder.ExecuteAction();
+			Assert.True(Assert.Single(Sources("Crush")).time > 0.9f);
+			Assert.True(Assert.Single(Sources("Push")).time < 0.1f);
+			Assert.Equal(2, Sources("Zap").Count(s => s.isPlaying));
+
+			// Stop stops every source of the clip; stopping a silent clip warns.
+			Managers.AudioSource.Stop(mix.ClipToPlay);
+			Assert.DoesNotContain(Sources("Zap"), s => s.isPlaying);
+			Managers.AudioSource.Stop("Zap");
+			Assert.Contains("Warning: Could not find clip Zap to stop in any pool.", Engine.Logs);
+
+			// Pausing a clip toggles it, keeping its place; a clip never played warns.
+			voice.ExecuteAction();
+			Engine.RunSeconds(1f);
+			Engine.Logs.Clear();
+			Managers.AudioSource.PauseClip("Voice", true);
+			Engine.RunSeconds(1f);
+			AudioSource voiceSource = Assert.Single(Sources("Voice"));
+			Assert.False(voiceSource.isPlaying);
+			Managers.AudioSource.PauseClip("Voice", true);
+			Assert.True(voiceSource.isPlaying);
+			Assert.InRange(voiceSource.time, 0.9f, 1.1f);
+			Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("Warning"));
+			Managers.AudioSource.PauseClip("Nothing", true);
+			Assert.Contains("Warning: Could not pause non-existent clip Nothing.", Engine.Logs);
+
+			// A pool that does not exist cannot be set; a disabled manager plays nothing.
+			Managers.AudioSource.SetPoolVolume("Ambience", 0f);
+			Assert.Contains("Error: Cannot set volume for non-existent pool Ambience.", Engine.Logs);
+			Managers.AudioSource.IsEnabled = false;
+			Holder(scene, "Beep", 1f, AudioPools.UI).ExecuteAction();
+			Assert.Empty(Sources("Beep"));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void AudioClipManagerFindsClipsByNameInItsLists()
+		{
+			TestGame.Boot();
+			AudioClipManager clips = Managers.AudioClip;
+			Assert.Equal("Creature", clips.GetClip("Creature").name);
+			Assert.Equal("ButtonPress", clips.GetClip("ButtonPress").name);
+			Assert.Null(clips.GetClip("Missing"));
+			Assert.Null(clips.GetUIClip("SFX"));
+			Assert.Equal("SFX", clips.GetSFXClip("SFX").name);
+			Assert.Equal("ButtonPress", clips.GetButtonPressClip().name);
+		}
+
+		[Fact]
+		public void AudioManagerSingletonPlaysAndStopsClipsOnObjectsThroughAudioSourceScripts()
+		{
+			TestGame.Boot();
+			AudioSourceScript sourcePrefab;
+			using (Engine.BuildingPrefabs())
+			{
+				GameObject prefab = new GameObject("AudioSource");
+				prefab.AddComponent<TimedDestruction>();
+				sourcePrefab = prefab.AddComponent<AudioSourceScript>();
+			}
+			AudioManager first = null;
+			GameObject speaker = null;
+			System.Action build = () =>
+			{
+				GameObject manager = new GameObject("AudioManager");
+				manager.SetActive(false);
+				AudioManager audio = manager.AddComponent<AudioManager>();
+				Set(audio, "audioSourcePrefab", sourcePrefab);
+				Set(audio, "soundEffects", new List<AudioClip> { AudioClip.CreatePlaceholder("Beep", 1f), AudioClip.CreatePlaceholder("Hum", 10f) });
+				manager.SetActive(true);
+				first = first ?? audio;
+				speaker = new GameObject("Speaker");
+			};
+			LoadScene("Level", build);
+			LoadScene("Other", build);
+			Assert.Same(first, AudioManager.Instance);
+			Assert.Single(Object.FindObjectsOfType<AudioManager>());
+
+			AudioManager.Instance.PlayAudio("Beep", AudioManager.AudioType.SOUND, speaker.transform);
+			AudioManager.Instance.PlayAudio("Hum", AudioManager.AudioType.SOUND, speaker.transform);
+			Assert.True(AudioManager.Instance.IsPlayingAudio("Beep", speaker.transform));
+			AudioSource hum = speaker.transform.Find("Hum").GetComponent<AudioSource>();
+			Assert.True(hum.isPlaying && hum.clip.name == "Hum");
+
+			AudioManager.Instance.StopSounds("Hum");
+			Engine.Step();
+			Assert.False(hum.isPlaying);
+			Assert.False(AudioManager.Instance.IsPlayingAudio("Hum", speaker.transform));
+			Assert.True(AudioManager.Instance.IsPlayingAudio("Beep", speaker.transform));
+			Engine.RunSeconds(1.1f);
+			Assert.Equal(0, speaker.transform.childCount);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		#endregion
+	}
+}
