@@ -119,6 +119,7 @@ namespace Startup
 				blocks.lowerActivateBlock = Model("LowerActivateBlock");
 				blocks.batteryActivateBlock = Model("BatteryActivateBlock");
 				Set(environment, "blockPrefabs", blocks);
+				Set(environment, "levelBlockSpawnParticle", Model("BlockSpawnParticle").AddComponent<ParticleSystem>());
 
 				GameLevelsScriptableObject.Section section = new GameLevelsScriptableObject.Section();
 				Set(section, "name", "World " + s);
