@@ -212,5 +212,136 @@ namespace Compubot.Tests
 		}
 
 		#endregion
+
+		#region AR
+
+		class ArLevel
+		{
+			public TestLevel Level;
+			public GameObject Stage, Camera, TargetChild, Canvas;
+			public ARInstructionsAction Instructions, ForcedInstructions;
+			public ARActivateAction Activate;
+			public TutorialManager Tutorial;
+			public Transform Grid { get { return Level.Grid.transform; } }
+		}
+
+		// A level scene with its AR objects: the stage, the AR camera, the stage image target, the tagged UI canvas with
+		// the AR buttons' actions, and a level tutorial of one long step.
+		static ArLevel LoadArLevel(string[] map = null)
+		{
+			ArLevel ar = new ArLevel();
+			ar.Level = TestLevel.Load(map, level =>
+			{
+				Transform root = level.Root.transform;
+				ar.Stage = Child(root, "Stage");
+				ar.Stage.tag = "Stage";
+				ar.Camera = Child(root, "ARCamera");
+				ar.Camera.AddComponent<Vuforia.VuforiaBehaviour>();
+				Vuforia.StageTrackableEventHandler target = Child(root, "StageTarget").AddComponent<Vuforia.StageTrackableEventHandler>();
+				ar.TargetChild = Child(target.transform, "StageContent");
+				Set(target, "mChildObject", ar.TargetChild);
+				ar.Canvas = root.Find("Canvas").gameObject;
+				ar.Canvas.tag = "CompubotUI";
+				ar.Instructions = Child(ar.Canvas.transform, "ARButton").AddComponent<ARInstructionsAction>();
+				ar.ForcedInstructions = Child(ar.Canvas.transform, "ARHelpButton").AddComponent<ARInstructionsAction>();
+				Set(ar.ForcedInstructions, "mForceInformationScreen", true);
+				ar.Activate = Child(ar.Canvas.transform, "ARStartButton").AddComponent<ARActivateAction>();
+				ar.Tutorial = TestLevel.Add<TutorialManager>(Child(ar.Canvas.transform, "Tutorial"));
+				TutorialTriggerTime step = TestLevel.Add<TutorialTriggerTime>(Child(ar.Tutorial.transform, "Step"));
+				Set(step, "mTime", 1000f);
+				Set(ar.Tutorial, "mTutorialList", new List<TutorialType> { step });
+				Set(ar.Tutorial, "mArrow", Image(ar.Tutorial.gameObject, "Arrow").GetComponent<Image>());
+				Set(ar.Tutorial, "mTextBG", Image(ar.Tutorial.gameObject, "TextBG").GetComponent<Image>());
+				Set(ar.Tutorial, "mTextField", Child(ar.Tutorial.transform, "Text").AddComponent<Text>());
+			});
+			Hits.Hits.Clear();
+			return ar;
+		}
+
+		static GameObject Child(Transform parent, string name)
+		{
+			GameObject child = new GameObject(name);
+			child.transform.SetParent(parent, false);
+			return child;
+		}
+
+		[Fact]
+		public void ARModeShowsItsInformationThenCarriesTheGridOnTheStageTargetAndBack()
+		{
+			ArLevel ar = LoadArLevel();
+			GameObject info = Managers.ARManager.ARInformation;
+			Assert.Same(ar.Canvas.transform, info.transform.parent);
+			Assert.False(info.activeSelf || ar.Camera.activeSelf || ar.TargetChild.activeSelf || Managers.ARManager.ARActivated);
+			Assert.True(ar.Stage.activeSelf);
+			Assert.False(ar.Tutorial.IsCurrentTutorialPaused());
+
+			ar.Instructions.ExecuteAction();
+			Assert.True(info.activeSelf);
+			Assert.True(ar.Tutorial.IsCurrentTutorialPaused());
+
+			ar.Activate.ExecuteAction();
+			Engine.Step();
+			Assert.False(info.activeSelf);
+			Assert.True(Managers.ARManager.ARActivated && ar.Camera.activeSelf && ar.TargetChild.activeSelf);
+			Assert.Same(ar.TargetChild.transform, ar.Grid.parent);
+			Assert.False(ar.Stage.activeSelf);
+			Assert.True(ar.Tutorial.IsCurrentTutorialPaused());
+
+			ar.Instructions.ExecuteAction();
+			Engine.Step();
+			Assert.False(Managers.ARManager.ARActivated || ar.Camera.activeSelf || ar.TargetChild.activeSelf || info.activeSelf);
+			Assert.Null(ar.Grid.parent);
+			Assert.Equal(Vector3.zero, ar.Grid.position);
+			Assert.True(ar.Grid.gameObject.activeInHierarchy && ar.Stage.activeSelf);
+			Assert.False(ar.Tutorial.IsCurrentTutorialPaused());
+			Assert.Equal(new[] { "AR_Mode_Enabled", "AR_Mode_Disabled" }, Hits.Hits.Select(h => h.Action));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void ARButtonsToggleOnceUsedShowForcedHelpAndStopAfterAVictory()
+		{
+			ArLevel ar = LoadArLevel(new[] { "S", "W" });
+			GameObject info = Managers.ARManager.ARInformation;
+			ar.Instructions.ExecuteAction();
+			ar.Activate.ExecuteAction();
+			ar.Instructions.ExecuteAction();
+			Assert.False(Managers.ARManager.ARActivated || ar.Tutorial.IsCurrentTutorialPaused());
+
+			// Used once: the AR button turns AR straight on, pausing the tutorial itself.
+			ar.Instructions.ExecuteAction();
+			Assert.True(Managers.ARManager.ARActivated && ar.TargetChild.activeSelf && ar.Tutorial.IsCurrentTutorialPaused());
+			Assert.False(info.activeSelf);
+
+			// The help button shows the information again; the start button then only hides it.
+			ar.ForcedInstructions.ExecuteAction();
+			Assert.True(info.activeSelf && Managers.ARManager.ARActivated);
+			ar.Activate.ExecuteAction();
+			Assert.False(info.activeSelf);
+			Assert.True(Managers.ARManager.ARActivated);
+			Assert.Same(ar.TargetChild.transform, ar.Grid.parent);
+
+			// After a victory neither button does anything.
+			ar.Level.Tap(Commands.Names.MOVE_FORWARD);
+			ar.Level.PlayToEnd();
+			Assert.True(ar.Level.GameMaster.Victory);
+			ar.Instructions.ExecuteAction();
+			ar.ForcedInstructions.ExecuteAction();
+			ar.Activate.ExecuteAction();
+			Assert.True(Managers.ARManager.ARActivated && !info.activeSelf && !ar.Stage.activeSelf);
+			Assert.Equal(new[] { "AR_Mode_Enabled", "AR_Mode_Disabled", "AR_Mode_Enabled", "Show_AR_Tutorial" }, Hits.Hits.Select(h => h.Action).Where(a => a.Contains("AR_")));
+
+			// The next level has no AR objects: AR starts off and each missing one is reported.
+			Assert.True(Engine.StepUntil(() => Managers.Scene.CurrentSceneName == LevelName(1, 2), 900));
+			Engine.Step(2);
+			Assert.False(Managers.ARManager.ARActivated);
+			Assert.Contains("Warning: Could not find a stage object in this scene", Engine.Logs);
+			Assert.Contains("Warning: Could not find VuforiaBehavior", Engine.Logs);
+			Assert.Contains("Warning: Image Target Behaviour could not be found", Engine.Logs);
+			Assert.Contains("Error: Could not find object with tag: CompubotUI", Engine.Logs);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		#endregion
 	}
 }
