@@ -1,22 +1,193 @@
+using System.Collections.Generic;
 using Commands;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Compubot.Tests
 {
 	public class GameplayTests
 	{
+		static Vector3 Ground(Component c) { return new Vector3(c.transform.position.x, 0, c.transform.position.z); }
+		static void Near(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 1e-3f, "Expected " + expected + ", actual " + actual); }
+		static string SpriteName(Component c) { return c.GetComponent<Image>().sprite.name; }
+
 		[Fact]
-		public void ATappedForwardMovesTheRobotOneCellOnPlay()
+		public void LevelSetUpRegistersAndDropsInTheBlocksSpawnsTheSelectedRobotAndRestrictsThePalette()
+		{
+			TestLevel level = TestLevel.Load(null, l =>
+			{
+				l.Managers.GetComponentInChildren<SelectedRobotManager>().SetIsUsingRoboMouse(false);
+				l.Settings.GetRestrictedCommands.mJumpCommand = true;
+			});
+
+			Assert.Equal(9, level.Grid.WalkableGridPositionList.Count);
+			Assert.Equal(new List<StartBlock> { level.StartBlock }, level.Grid.StartBlocksList);
+			foreach (LevelGrid.GridPosition cell in level.Grid.WalkableGridPositionList)
+			{
+				Assert.Equal(cell.originalRealWorldPosition, cell.gridSnapper.transform.position);
+				Assert.Equal(new Vector3(cell.curPosition.x + 0.5f, 0.5f, cell.curPosition.z + 0.5f), cell.originalRealWorldPosition);
+			}
+			Assert.NotEmpty(level.Grid.GetComponentsInChildren<ParticleSystem>());
+			Near(TestLevel.Cell(0, 0), level.Robot.mCurrentPosition);
+			Near(Ground(level.StartBlock), Ground(level.Robot));
+			Assert.IsType<PalRobotAnimatorController>(level.Robot.PalAnimator);
+			Assert.Same(level.Robot, level.GameMaster.PlayerList[0]);
+			Assert.Same(level.Robot, level.Queue.TargetPlayer);
+			Assert.True(level.Palette[Names.JUMP] == null);
+			Assert.DoesNotContain(Names.JUMP, level.Queue.RegisteredCommandsList.ConvertAll(c => c.CommandType));
+			Assert.Equal(5, level.Queue.RegisteredCommandsList.Count);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void ProgrammingTapsAddDragsMoveInsertAndDeleteAndResetClears()
 		{
 			TestLevel level = TestLevel.Load();
-			Assert.Equal(TestLevel.Cell(0, 0), level.Robot.mCurrentPosition);
-			Vector3 start = level.Robot.transform.position;
 			level.Tap(Names.MOVE_FORWARD);
-			Assert.Equal(new[] { Names.MOVE_FORWARD }, level.Program);
+			level.Tap(Names.TURN_LEFT);
+			level.Tap(Names.TURN_RIGHT);
+			Assert.Equal(new[] { Names.MOVE_FORWARD, Names.TURN_LEFT, Names.TURN_RIGHT }, level.Program);
+			Assert.Equal(level.Queue.CommandsToRunList.GetRange(0, 3), level.Slots.GetRange(0, 3).ConvertAll(s => s.mRobotCommand));
+
+			level.Drag(TestLevel.Center(level.Slots[2]), TestLevel.Center(level.BetweenSlots[0]));
+			Assert.Equal(new[] { Names.TURN_RIGHT, Names.MOVE_FORWARD, Names.TURN_LEFT }, level.Program);
+			level.Drag(TestLevel.Center(level.Slots[0]), TestLevel.Center(level.Slots[6]));
+			Assert.Equal(new[] { Names.MOVE_FORWARD, Names.TURN_LEFT, Names.TURN_RIGHT }, level.Program);
+			level.Drag(TestLevel.Center(level.Palette[Names.ACTIVATE]), TestLevel.Center(level.BetweenSlots[1]));
+			Assert.Equal(new[] { Names.MOVE_FORWARD, Names.ACTIVATE, Names.TURN_LEFT, Names.TURN_RIGHT }, level.Program);
+			level.Drag(TestLevel.Center(level.Slots[2]), level.OffPanels);
+			Assert.Equal(new[] { Names.MOVE_FORWARD, Names.ACTIVATE, Names.TURN_RIGHT }, level.Program);
+			Assert.Equal(level.Queue.CommandsToRunList, level.Slots.GetRange(0, 3).ConvertAll(s => s.mRobotCommand));
+			Assert.Null(level.Slots[3].mRobotCommand);
+
+			level.PressReset();
+			Assert.Empty(level.Program);
+			Assert.All(level.Slots, s => Assert.Null(s.mRobotCommand));
+			Assert.Empty(Engine.Exceptions);
+		}
+	
+		[Fact]
+		public void PlayRunsForwardTurnsJumpAndActivateRefusesABlockedMoveAndStopPutsTheRobotBack()
+		{
+			ActivateBlock lever = null;
+			TestLevel level = TestLevel.Load(new[] { "S.", "..", "" }, l => lever = l.AddBlock<ActivateBlock>(1, 1, 2));
+			foreach (Names name in new[] { Names.MOVE_FORWARD, Names.TURN_RIGHT, Names.MOVE_FORWARD, Names.TURN_LEFT, Names.JUMP, Names.MOVE_FORWARD, Names.ACTIVATE })
+			{
+				level.Tap(name);
+			}
+			Vector3 start = Ground(level.Robot);
+			Image memoryBlocker = level.Root.transform.Find("Canvas/MemoryPanelBlocker").GetComponent<Image>();
+
+			level.Play();
+			Assert.Equal("Stop", SpriteName(level.PlayButton));
+			Assert.True(memoryBlocker.gameObject.activeSelf);
+			Assert.True(Engine.StepUntil(() => level.Robot.mCurrentPosition == TestLevel.Cell(0, 1)));
+			level.Play();
+			Engine.RunSeconds(2);
+			Near(TestLevel.Cell(0, 0), level.Robot.mCurrentPosition);
+			Near(start, Ground(level.Robot));
+			Near(Vector3.forward, level.Robot.transform.forward);
+			Assert.Equal("Play", SpriteName(level.PlayButton));
+			Assert.False(memoryBlocker.gameObject.activeSelf);
+
 			level.PlayToEnd();
-			Assert.Equal(TestLevel.Cell(0, 1), level.Robot.mCurrentPosition);
-			Assert.Equal(new Vector2(start.x, start.z + 1), new Vector2(level.Robot.transform.position.x, level.Robot.transform.position.z));
+			Near(TestLevel.Cell(1, 2, 1), level.Robot.mCurrentPosition);
+			Near(start + new Vector3(1, 0, 2), Ground(level.Robot));
+			Near(Vector3.forward, level.Robot.transform.forward);
+			Assert.True(lever.IsActivated);
+			Assert.Empty(Engine.Exceptions);
+		}
+	
+		[Fact]
+		public void AFunctionRunsItsOwnQueueLoopsWhenItCallsItselfAndHighlightsTheRunningCommand()
+		{
+			TestLevel level = TestLevel.Load(new[] { "S", ".", ".", ".", "." });
+			level.Drag(TestLevel.Center(level.Palette[Names.MOVE_FORWARD]), TestLevel.Center(level.FunctionSlots[0]));
+			level.Tap(Names.FUNCTION);
+			level.Drag(TestLevel.Center(level.Palette[Names.FUNCTION]), TestLevel.Center(level.Slots[0]));
+			Assert.Equal(new[] { Names.MOVE_FORWARD, Names.FUNCTION }, level.FunctionProgram);
+			Assert.Equal(new[] { Names.FUNCTION }, level.Program);
+			RobotCommand forwardInFunction = level.FunctionSlots[0].mRobotCommand;
+			Assert.Equal("MOVE_FORWARD", SpriteName(forwardInFunction));
+
+			level.Play();
+			Assert.True(Engine.StepUntil(() => SpriteName(forwardInFunction) == "MOVE_FORWARDHighlight", 60));
+			Assert.Equal("FUNCTIONHighlight", SpriteName(level.Queue.CommandsToRunList[0]));
+			Assert.True(Engine.StepUntil(() => level.Robot.mCurrentPosition == TestLevel.Cell(0, 4), 600));
+			Engine.RunSeconds(5);
+			Assert.True(level.GameMaster.IsPlayingCommands);
+			Assert.False(level.Queue.IsComplete());
+			Near(TestLevel.Cell(0, 4), level.Robot.mCurrentPosition);
+
+			level.Play();
+			Engine.Step(2);
+			Assert.Equal("MOVE_FORWARD", SpriteName(forwardInFunction));
+			Assert.Empty(Engine.Exceptions);
+		}
+	
+		[Fact]
+		public void ReachingTheWinBlockUnlocksTheNextLevelPlaysTheVictoryAndRunsTheEndAction()
+		{
+			TestLevel level = TestLevel.Load(new[] { "S", ".", "W" });
+			Assert.Equal(1, PlayerPrefs.GetInt("World1"));
+			level.Tap(Names.MOVE_FORWARD);
+			level.Tap(Names.MOVE_FORWARD);
+			level.PlayToEnd();
+
+			Assert.True(level.GameMaster.Victory);
+			Assert.Equal(2, PlayerPrefs.GetInt("World1"));
+			Assert.False(level.ResetButton.enabled);
+			Animator animator = level.Robot.PalAnimator.GetComponent<Animator>();
+			Assert.True(Engine.StepUntil(() => animator.GetCurrentAnimatorStateInfo(0).IsName("Victory") || animator.GetCurrentAnimatorStateInfo(0).IsName("Victory2"), 30));
+			Assert.True(level.Robot.gameObject.activeSelf);
+			Assert.True(Engine.StepUntil(() => !level.Robot.gameObject.activeSelf, 60));
+			Assert.True(Engine.StepUntil(() => Managers.Scene.CurrentSceneName == "Level_1_2", 60));
+			Assert.Equal(2, Managers.LevelManager.CurrentLevel);
+			Assert.Empty(Engine.Exceptions);
+		}
+	
+		[Fact]
+		public void ARobotDestroyedStopsTheCommandsAndAProgramEndingWithoutAWinRunsTheFailureAction()
+		{
+			AudioClip tryAgain = null;
+			TestLevel level = TestLevel.Load(new[] { "S", ".", ".", "." }, l =>
+			{
+				GameObject hazard = l.AddObject("Hazard", 0, 1, 2);
+				hazard.AddComponent<BoxCollider>().isTrigger = true;
+				Startup.Boot.Set(hazard.AddComponent<PlayerDestroyerCollider>(), "mHitPlayerParticle", l.AddObject("HitParticle", 0, 1, 2).AddComponent<ParticleSystem>());
+				PlayAudioClipActionHolder failure = TestLevel.Add<PlayAudioClipActionHolder>(hazard);
+				failure.ClipToPlay = tryAgain = AudioClip.CreatePlaceholder("TryAgain", 1f);
+				Startup.Boot.Set(l.GameMaster, "mFailureAction", failure);
+			});
+			int loses = 0;
+			level.GameMaster.RegisterLoseConditionListener(() => loses++);
+			for (int i = 0; i < 3; i++)
+			{
+				level.Tap(Names.MOVE_FORWARD);
+			}
+
+			level.Play();
+			Assert.True(Engine.StepUntil(() => !level.Robot.gameObject.activeSelf, 300));
+			Assert.True(level.GameMaster.IsRestarting);
+			Engine.RunSeconds(1.5f);
+			Near(TestLevel.Cell(0, 2), level.Robot.mCurrentPosition);
+			Assert.Equal(0, loses);
+			Assert.True(Engine.StepUntil(() => loses == 1, 60));
+			Assert.Null(Managers.AudioSource.GetAudioSource(tryAgain, true));
+			Engine.RunSeconds(2);
+			Assert.Equal(1, loses);
+			Assert.False(level.GameMaster.IsPlayingCommands);
+			Assert.True(level.Robot.gameObject.activeSelf);
+			Near(TestLevel.Cell(0, 0), level.Robot.mCurrentPosition);
+
+			level.PressReset();
+			level.Tap(Names.MOVE_FORWARD);
+			level.PlayToEnd();
+			Assert.Equal(1, loses);
+			Assert.True(Engine.StepUntil(() => loses == 2, 60));
+			Assert.NotNull(Managers.AudioSource.GetAudioSource(tryAgain, true));
+			Assert.False(level.GameMaster.IsPlayingCommands);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

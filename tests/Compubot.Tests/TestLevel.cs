@@ -42,6 +42,7 @@ namespace Compubot.Tests
 		public List<Names> FunctionProgram { get { return Function.MyCommandQueue.CommandsToRunList.ConvertAll(c => c.CommandType); } }
 		public static Vector3 Cell(int x, int z, int y = 0) { return new Vector3(x, y, z); }
 
+		// Builds the level each time the game loads its scene (a reload builds it afresh).
 		// addObjects runs while the level is still being built (before any Awake): add blocks and objects, set fields.
 		public static TestLevel Load(string[] map = null, Action<TestLevel> addObjects = null, int section = 1, int number = 1)
 		{
@@ -57,9 +58,15 @@ namespace Compubot.Tests
 		#region Building
 		void Build(string[] map, Action<TestLevel> addObjects)
 		{
+			Palette.Clear();
+			Slots.Clear();
+			BetweenSlots.Clear();
+			FunctionSlots.Clear();
 			using (Engine.BuildingPrefabs())
 			{
-				mPlayerPrefab = new GameObject("Player");
+				mPlayerPrefab = new GameObject("Player") { tag = "Player" };
+				mPlayerPrefab.AddComponent<BoxCollider>();
+				mPlayerPrefab.AddComponent<Rigidbody>().useGravity = false;
 				CompubotPlayer player = Add<CompubotPlayer>(mPlayerPrefab);
 				Boot.Set(player, "mDestroyedParticlePrefab", new GameObject("RobotExplosion").AddComponent<ParticleSystem>());
 			}
@@ -98,6 +105,14 @@ namespace Compubot.Tests
 				Boot.Set(levelBlock, "mPlayerPrefab", mPlayerPrefab);
 			}
 			return levelBlock;
+		}
+
+		// An object at the centre of a grid cell (y = 1 is the cell a robot stands in on a ground block), under the grid.
+		public GameObject AddObject(string name, int x, int y, int z)
+		{
+			GameObject go = Child(Grid.transform, name);
+			go.transform.position = new Vector3(x + 0.5f, y + 0.5f, z + 0.5f);
+			return go;
 		}
 
 		void BuildUi()
