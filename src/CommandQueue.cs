@@ -186,6 +186,7 @@ public class CommandQueue : MonoBehaviour {
         // Handling for if this is to call a function command but there is no commands
         if(mCommandsToRunList.Count == 0) {
             OnCommandFinished();
+            yield break;
         }
         if (mCurCommandNum >= mCommandsToRunList.Count) {
             DispatchLastCommandFinished();

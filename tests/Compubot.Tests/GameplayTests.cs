@@ -10,6 +10,7 @@ namespace Compubot.Tests
 	{
 		static Vector3 Ground(Component c) { return new Vector3(c.transform.position.x, 0, c.transform.position.z); }
 		static void Near(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 1e-3f, "Expected " + expected + ", actual " + actual); }
+		static void TapAll(TestLevel level, params Names[] names) { foreach (Names name in names) { level.Tap(name); } }
 		static string SpriteName(Component c) { return c.GetComponent<Image>().sprite.name; }
 
 		[Fact]
@@ -17,7 +18,7 @@ namespace Compubot.Tests
 		{
 			TestLevel level = TestLevel.Load(null, l =>
 			{
-				l.Managers.GetComponentInChildren<SelectedRobotManager>().SetIsUsingRoboMouse(false);
+				Managers.SelectedRobot.SetIsUsingRoboMouse(false);
 				l.Settings.GetRestrictedCommands.mJumpCommand = true;
 			});
 
@@ -188,6 +189,143 @@ namespace Compubot.Tests
 			Assert.True(Engine.StepUntil(() => loses == 2, 60));
 			Assert.NotNull(Managers.AudioSource.GetAudioSource(tryAgain, true));
 			Assert.False(level.GameMaster.IsPlayingCommands);
+			Assert.Empty(Engine.Exceptions);
+		}
+	
+		[Fact]
+		public void AFunctionReturnsToTheMainProgramWhetherItIsEmptyOrNot()
+		{
+			TestLevel level = TestLevel.Load(new[] { "S", ".", "." });
+			level.Tap(Names.FUNCTION);
+			level.Tap(Names.MOVE_FORWARD);
+			level.Tap(Names.TURN_LEFT);
+			level.PlayToEnd();
+			Near(TestLevel.Cell(0, 1), level.Robot.mCurrentPosition);
+			Near(Vector3.left, level.Robot.transform.forward);
+
+			Engine.RunSeconds(2);
+			level.Drag(TestLevel.Center(level.Palette[Names.MOVE_FORWARD]), TestLevel.Center(level.FunctionSlots[0]));
+			level.PlayToEnd();
+			Near(TestLevel.Cell(0, 2), level.Robot.mCurrentPosition);
+			Near(Vector3.left, level.Robot.transform.forward);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void MovesStepDownOneLevelButNeverUpAndJumpsOnlyLandOneLevelUp()
+		{
+			TestLevel level = TestLevel.Load(new[] { "S", "^", ".", "" });
+			foreach (Names name in new[] { Names.MOVE_FORWARD, Names.JUMP, Names.JUMP, Names.MOVE_FORWARD, Names.MOVE_FORWARD })
+			{
+				level.Tap(name);
+			}
+			level.Play();
+			Assert.True(Engine.StepUntil(() => level.Robot.mCurrentPosition == TestLevel.Cell(0, 1, 1), 120));
+			Assert.True(Engine.StepUntil(() => level.Robot.mCurrentPosition == TestLevel.Cell(0, 2), 300));
+			Assert.True(Engine.StepUntil(() => level.Queue.IsComplete(), 300));
+			Near(TestLevel.Cell(0, 2), level.Robot.mCurrentPosition);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void TheProgramHoldsAtMostItsSlotsAndTheBlockersStopEditingWhilePlaying()
+		{
+			TestLevel level = TestLevel.Load();
+			level.Play();
+			Assert.True(Engine.StepUntil(() => SpriteName(level.PlayButton) == "Play", 120));
+			for (int i = 0; i <= TestLevel.MainSlotCount; i++)
+			{
+				level.Tap(i % 2 == 0 ? Names.TURN_LEFT : Names.TURN_RIGHT);
+			}
+			Assert.Equal(TestLevel.MainSlotCount, level.Program.Count);
+			level.Drag(TestLevel.Center(level.Palette[Names.JUMP]), TestLevel.Center(level.BetweenSlots[0]));
+			Assert.Equal(Names.TURN_LEFT, level.Program[0]);
+			Assert.Equal(TestLevel.MainSlotCount, level.Program.Count);
+
+			level.Drag(TestLevel.Center(level.Slots[0]), TestLevel.Center(level.Palette[Names.MOVE_FORWARD]));
+			Assert.Equal(Names.TURN_RIGHT, level.Program[0]);
+			Assert.Equal(Names.TURN_LEFT, level.Program[TestLevel.MainSlotCount - 1]);
+
+			level.Play();
+			level.Tap(Names.MOVE_FORWARD);
+			level.Drag(TestLevel.Center(level.Slots[0]), level.OffPanels);
+			Assert.Equal(TestLevel.MainSlotCount, level.Program.Count);
+			Assert.DoesNotContain(Names.MOVE_FORWARD, level.Program);
+			Assert.Empty(Engine.Exceptions);
+		}
+	
+		[Fact]
+		public void AWinNeedsTheRequiredActivateBlocksAndLevelSettingsCanWinWithoutTheWinBlock()
+		{
+			ActivateBlock lever = null;
+			TestLevel level = TestLevel.Load(new[] { "S", "", "W" }, l =>
+			{
+				lever = l.AddBlock<ActivateBlock>(0, 0, 1);
+				Startup.Boot.Set(l.WinBlock, "mBlocksRequired", new List<ActivateBlock> { lever });
+			});
+			TapAll(level, Names.MOVE_FORWARD, Names.MOVE_FORWARD);
+			level.PlayToEnd();
+			Assert.False(level.GameMaster.Victory);
+			Assert.True(Engine.StepUntil(() => SpriteName(level.PlayButton) == "Play", 60));
+			Assert.False(lever.IsActivated);
+
+			level.Drag(TestLevel.Center(level.Palette[Names.ACTIVATE]), TestLevel.Center(level.BetweenSlots[1]));
+			level.PlayToEnd();
+			Assert.True(level.GameMaster.Victory);
+			Near(TestLevel.Cell(0, 2), level.Robot.mCurrentPosition);
+			Assert.Equal(2, PlayerPrefs.GetInt("World1"));
+
+			level = TestLevel.Load(null, l =>
+			{
+				lever = l.AddBlock<ActivateBlock>(0, 0, 3);
+				Startup.Boot.Set(l.Settings, "mExtraWinConditionEnabled", true);
+				Startup.Boot.Set(l.Settings, "mBlocksRequired", new List<ActivateBlock> { lever });
+			});
+			TapAll(level, Names.ACTIVATE);
+			level.PlayToEnd();
+			Assert.False(level.GameMaster.Victory);
+			Engine.RunSeconds(2);
+			level.PressReset();
+			TapAll(level, Names.MOVE_FORWARD, Names.MOVE_FORWARD, Names.MOVE_FORWARD, Names.ACTIVATE);
+			level.PlayToEnd();
+			Assert.True(level.GameMaster.Victory);
+			Near(TestLevel.Cell(0, 3), level.Robot.mCurrentPosition);
+			Assert.Empty(Engine.Exceptions);
+		}
+	
+		[Fact]
+		public void HidingTheGridStopsTheRobotAndThePlayButtonWaitsForItToShowAgain()
+		{
+			TestLevel level = TestLevel.Load();
+			TapAll(level, Names.MOVE_FORWARD, Names.MOVE_FORWARD);
+			level.Play();
+			Assert.True(Engine.StepUntil(() => level.Robot.mCurrentPosition == TestLevel.Cell(0, 1), 120));
+			level.Grid.gameObject.SetActive(false);
+			Engine.Step(2);
+			Assert.False(level.GameMaster.IsPlayingCommands);
+			Assert.Equal("Play", SpriteName(level.PlayButton));
+			level.Play();
+			Assert.False(level.GameMaster.IsPlayingCommands);
+
+			level.Grid.gameObject.SetActive(true);
+			level.PlayToEnd();
+			Near(TestLevel.Cell(0, 2), level.Robot.mCurrentPosition);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void AReloadedLevelPlaysWithItsNewGameMaster()
+		{
+			TestLevel level = TestLevel.Load();
+			CompubotGameMaster first = level.GameMaster;
+			Managers.LevelManager.ReloadLevel();
+			Assert.True(Engine.StepUntil(() => level.GameMaster != first && level.GameMaster.PlayerList.Count > 0 && level.Robot.gameObject.activeSelf, 300));
+			Engine.RunSeconds(2);
+			Assert.True(first == null);
+			Assert.Same(level.GameMaster, CompubotGameMaster.instance);
+			level.Tap(Names.MOVE_FORWARD);
+			level.PlayToEnd();
+			Near(TestLevel.Cell(0, 1), level.Robot.mCurrentPosition);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

@@ -21,7 +21,6 @@ namespace Compubot.Tests
 		public static readonly string[] DefaultMap = { "S..", "...", "..W" };
 		static readonly Names[] PaletteOrder = { Names.MOVE_FORWARD, Names.TURN_LEFT, Names.TURN_RIGHT, Names.JUMP, Names.ACTIVATE, Names.FUNCTION };
 
-		public Managers Managers;
 		public GameObject Root;
 		public LevelGrid Grid;
 		public CompubotGameMaster GameMaster;
@@ -31,7 +30,6 @@ namespace Compubot.Tests
 		public Button ResetButton;
 		public StartBlock StartBlock;
 		public WinBlock WinBlock;
-		public Sprite StartSprite, StopSprite;
 		public readonly Dictionary<Names, RobotCommand> Palette = new Dictionary<Names, RobotCommand>();
 		public readonly List<MemorySlot> Slots = new List<MemorySlot>(), BetweenSlots = new List<MemorySlot>(), FunctionSlots = new List<MemorySlot>();
 		GameObject mPlayerPrefab;
@@ -47,7 +45,7 @@ namespace Compubot.Tests
 		public static TestLevel Load(string[] map = null, Action<TestLevel> addObjects = null, int section = 1, int number = 1)
 		{
 			TestLevel level = new TestLevel();
-			level.Managers = TestGame.Boot();
+			TestGame.Boot();
 			TestGame.OnSceneLoaded(Boot.LevelName(section, number), () => level.Build(map ?? DefaultMap, addObjects));
 			Managers.LevelManager.LoadLevel(section, number);
 			Assert.True(Engine.StepUntil(() => level.GameMaster != null && level.GameMaster.PlayerList.Count > 0 && level.Robot.gameObject.activeSelf, 300));
@@ -153,16 +151,14 @@ namespace Compubot.Tests
 			CommandListButtonGenerator mainGenerator = Generator(Queue.gameObject, Queue, mainPanel, Slots, BetweenSlots, MainSlotCount);
 			Boot.Set(GameMaster, "mCommandQueueList", new List<CommandQueue> { Queue });
 
-			StartSprite = NewSprite("Play");
-			StopSprite = NewSprite("Stop");
 			GameObject play = Ui(canvas, "PlayButton", 960, 300, 80, 80);
 			PlayButton = Add<ControlCommand>(play);
 			play.AddComponent<Button>().onClick.AddListener(GameMaster.PressCommandButton);
 			ResetButton = Ui(canvas, "ResetButton", 960, 200, 80, 80).AddComponent<Button>();
 			ResetButton.onClick.AddListener(GameMaster.RestartCommands);
 			Boot.Set(GameMaster, "mControlCommands", PlayButton);
-			Boot.Set(PlayButton, "mStartSprite", StartSprite);
-			Boot.Set(PlayButton, "mStopSprite", StopSprite);
+			Boot.Set(PlayButton, "mStartSprite", NewSprite("Play"));
+			Boot.Set(PlayButton, "mStopSprite", NewSprite("Stop"));
 
 			Transform priority = Child(canvas, "CommandPriority").AddComponent<RectTransform>();
 			Boot.Set(PlayButton, "mMemoryPanelBlocker", Ui(canvas, "MemoryPanelBlocker", 512, 640, 1024, 240).GetComponent<Image>());
