@@ -21,7 +21,6 @@ namespace Compubot.Tests
 		public static readonly string[] DefaultMap = { "S..", "...", "..W" };
 		static readonly Names[] PaletteOrder = { Names.MOVE_FORWARD, Names.TURN_LEFT, Names.TURN_RIGHT, Names.JUMP, Names.ACTIVATE, Names.FUNCTION };
 
-		public Managers Managers;
 		public GameObject Root;
 		public LevelGrid Grid;
 		public CompubotGameMaster GameMaster;
@@ -31,7 +30,6 @@ namespace Compubot.Tests
 		public Button ResetButton;
 		public StartBlock StartBlock;
 		public WinBlock WinBlock;
-		public Sprite StartSprite, StopSprite;
 		public readonly Dictionary<Names, RobotCommand> Palette = new Dictionary<Names, RobotCommand>();
 		public readonly List<MemorySlot> Slots = new List<MemorySlot>(), BetweenSlots = new List<MemorySlot>(), FunctionSlots = new List<MemorySlot>();
 		GameObject mPlayerPrefab;
@@ -42,11 +40,12 @@ namespace Compubot.Tests
 		public List<Names> FunctionProgram { get { return Function.MyCommandQueue.CommandsToRunList.ConvertAll(c => c.CommandType); } }
 		public static Vector3 Cell(int x, int z, int y = 0) { return new Vector3(x, y, z); }
 
+		// Builds the level each time the game loads its scene (a reload builds it afresh).
 		// addObjects runs while the level is still being built (before any Awake): add blocks and objects, set fields.
 		public static TestLevel Load(string[] map = null, Action<TestLevel> addObjects = null, int section = 1, int number = 1)
 		{
 			TestLevel level = new TestLevel();
-			level.Managers = TestGame.Boot();
+			TestGame.Boot();
 			TestGame.OnSceneLoaded(Boot.LevelName(section, number), () => level.Build(map ?? DefaultMap, addObjects));
 			Managers.LevelManager.LoadLevel(section, number);
 			Assert.True(Engine.StepUntil(() => level.GameMaster != null && level.GameMaster.PlayerList.Count > 0 && level.Robot.gameObject.activeSelf, 300));
@@ -57,9 +56,15 @@ namespace Compubot.Tests
 		#region Building
 		void Build(string[] map, Action<TestLevel> addObjects)
 		{
+			Palette.Clear();
+			Slots.Clear();
+			BetweenSlots.Clear();
+			FunctionSlots.Clear();
 			using (Engine.BuildingPrefabs())
 			{
-				mPlayerPrefab = new GameObject("Player");
+				mPlayerPrefab = new GameObject("Player") { tag = "Player" };
+				mPlayerPrefab.AddComponent<BoxCollider>();
+				mPlayerPrefab.AddComponent<Rigidbody>().useGravity = false;
 				CompubotPlayer player = Add<CompubotPlayer>(mPlayerPrefab);
 				Boot.Set(player, "mDestroyedParticlePrefab", new GameObject("RobotExplosion").AddComponent<ParticleSystem>());
 			}
@@ -100,6 +105,14 @@ namespace Compubot.Tests
 			return levelBlock;
 		}
 
+		// An object at the centre of a grid cell (y = 1 is the cell a robot stands in on a ground block), under the grid.
+		public GameObject AddObject(string name, int x, int y, int z)
+		{
+			GameObject go = Child(Grid.transform, name);
+			go.transform.position = new Vector3(x + 0.5f, y + 0.5f, z + 0.5f);
+			return go;
+		}
+
 		void BuildUi()
 		{
 			Transform canvas = Child(Root.transform, "Canvas").AddComponent<RectTransform>();
@@ -138,16 +151,14 @@ namespace Compubot.Tests
 			CommandListButtonGenerator mainGenerator = Generator(Queue.gameObject, Queue, mainPanel, Slots, BetweenSlots, MainSlotCount);
 			Boot.Set(GameMaster, "mCommandQueueList", new List<CommandQueue> { Queue });
 
-			StartSprite = NewSprite("Play");
-			StopSprite = NewSprite("Stop");
 			GameObject play = Ui(canvas, "PlayButton", 960, 300, 80, 80);
 			PlayButton = Add<ControlCommand>(play);
 			play.AddComponent<Button>().onClick.AddListener(GameMaster.PressCommandButton);
 			ResetButton = Ui(canvas, "ResetButton", 960, 200, 80, 80).AddComponent<Button>();
 			ResetButton.onClick.AddListener(GameMaster.RestartCommands);
 			Boot.Set(GameMaster, "mControlCommands", PlayButton);
-			Boot.Set(PlayButton, "mStartSprite", StartSprite);
-			Boot.Set(PlayButton, "mStopSprite", StopSprite);
+			Boot.Set(PlayButton, "mStartSprite", NewSprite("Play"));
+			Boot.Set(PlayButton, "mStopSprite", NewSprite("Stop"));
 
 			Transform priority = Child(canvas, "CommandPriority").AddComponent<RectTransform>();
 			Boot.Set(PlayButton, "mMemoryPanelBlocker", Ui(canvas, "MemoryPanelBlocker", 512, 640, 1024, 240).GetComponent<Image>());
