@@ -230,7 +230,8 @@ public class RobotQRCodeScanner : MonoBehaviour
         }
         else
         {
-            Managers.RobotFileLoader.SaveRobotFile(curSaveFileData, false, false);
+            Managers.RobotFileLoader.SaveRobotFile(curSaveFileData, false, true);
+            SaveRobotIcon();
         }
     }
 
