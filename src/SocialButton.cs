@@ -9,7 +9,6 @@ public class SocialButton : SimpleButton
 	{
 		
 		
-		base.HandleTouchUp (tData);
 		if (tData.TouchId == mActiveTouchId)
 		{
 			
@@ -27,5 +26,6 @@ public class SocialButton : SimpleButton
 				}
 			}
 		}
+		base.HandleTouchUp (tData);
 	}
 }

@@ -1,0 +1,180 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityLib;
+using Xunit;
+using static Startup.Boot;
+
+namespace Compubot.Tests
+{
+	public class InputUiTests
+	{
+		#region Scene building
+		static Camera sCam;
+
+		// Boots the game, then lets the engine load a scene holding an orthographic main camera (1 unit = 76.8 px) and what build adds.
+		static void Scene(Action build)
+		{
+			TestGame.Boot();
+			TestGame.OnSceneLoaded("InputUi", () =>
+			{
+				sCam = Obj<Camera>("Main Camera", new Vector3(0, 0, -10));
+				sCam.tag = "MainCamera";
+				sCam.orthographic = true;
+				build();
+			});
+			SceneManager.LoadScene("InputUi");
+			Engine.Step();
+		}
+
+		static T Obj<T>(string name, Vector3 pos, Transform parent = null) where T : Component
+		{
+			var go = new GameObject(name);
+			go.transform.position = pos;
+			if (parent != null) go.transform.SetParent(parent, true);
+			return go.AddComponent<T>();
+		}
+
+		// A touch manager reading touches from the given provider through the given camera.
+		static ObjectTouchManager TouchManager(InputManagerProvider provider, Camera cam = null)
+		{
+			var manager = provider.gameObject.AddComponent<ObjectTouchManager>();
+			manager.InputProvider = provider;
+			manager.ConsumeTouches = true;
+			if (cam != null) Set(manager, "touchViewCamera", cam);
+			return manager;
+		}
+
+		static T Touchable<T>(string name, Vector3 pos, Transform parent = null) where T : Component
+		{
+			var t = Obj<T>(name, pos, parent);
+			t.gameObject.AddComponent<BoxCollider>();
+			return t;
+		}
+
+		static Vector2 Px(Vector3 world) { return sCam.WorldToScreenPoint(world); }
+		static Touch T(int id, TouchPhase phase, Vector3 world) { return new Touch { fingerId = id, phase = phase, position = Px(world) }; }
+
+		// The device's touches for one frame.
+		static void Frame(params Touch[] touches) { Input.SetTouches(touches); Engine.Step(); Input.SetTouches(); }
+
+		static void Tap(Vector3 world) { Frame(T(0, TouchPhase.Began, world)); Frame(T(0, TouchPhase.Ended, world)); }
+		#endregion
+
+		[Fact]
+		public void TouchesReachTheTouchableUnderTheFingerHighestPriorityFirst()
+		{
+			SimpleButton world = null, hud = null, flat = null;
+			ScreenTouchManager screen = null;
+			Scene(() =>
+			{
+				var provider = Obj<InputManagerProvider>("Input", Vector3.zero);
+				TouchManager(provider);
+				var hudCam = Obj<Camera>("HUD Camera", new Vector3(0, 0, -10));
+				hudCam.orthographic = true;
+				hudCam.depth = 1;
+				hudCam.cullingMask = 1 << 5;
+				TouchManager(provider, hudCam).ConsiderOnlyCameraObjects = true;
+				world = Touchable<SimpleButton>("World", new Vector3(0, 0, 0));
+				hud = Touchable<SimpleButton>("Hud", new Vector3(0, 0, -2));
+				hud.gameObject.layer = 5;
+				hud.transform.localScale = new Vector3(0.5f, 0.5f, 1);
+				flat = Obj<SimpleButton>("Flat", new Vector3(3, 0, 0));
+				flat.gameObject.AddComponent<BoxCollider2D>();
+				screen = Obj<ScreenTouchManager>("Screen", Vector3.zero);
+				screen.TouchableArea = new Rect(0, 0, 0.5f, 1);
+			});
+			int worldTaps = 0, hudTaps = 0, flatTaps = 0, screenDowns = 0;
+			world.AddTapHandler(b => worldTaps++);
+			hud.AddTapHandler(b => hudTaps++);
+			flat.AddTapHandler(b => flatTaps++);
+			screen.RegisterTouchDownListener(t => screenDowns++);
+
+			Frame(T(0, TouchPhase.Began, new Vector3(0.4f, 0, 0)));
+			Assert.Equal(ButtonState.ButtonDown, world.CurrentState);
+			Frame(T(0, TouchPhase.Moved, new Vector3(0.3f, 0.2f, 0)));
+			Frame(T(0, TouchPhase.Ended, new Vector3(0.3f, 0.2f, 0)));
+			Assert.Equal(ButtonState.ButtonUp, world.CurrentState);
+			Assert.Equal(1, worldTaps);
+
+			Tap(Vector3.zero);
+			Assert.Equal((1, 1), (worldTaps, hudTaps));
+
+			Tap(new Vector3(3.2f, 0.3f, 0));
+			Assert.Equal((1, 0), (flatTaps, screenDowns));
+
+			Frame(T(0, TouchPhase.Began, new Vector3(-0.4f, 0, 0)));
+			Frame(T(0, TouchPhase.Moved, new Vector3(-2, 0, 0)));
+			Assert.Equal(ButtonState.ButtonUp, world.CurrentState);
+			Frame(T(0, TouchPhase.Ended, new Vector3(-2, 0, 0)));
+			Assert.Equal((1, 1), (worldTaps, screenDowns));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void ButtonsAndTouchablesActOnTheirTouches()
+		{
+			SocialManager.LastShown = null;
+			Mesh up = new Mesh(), down = new Mesh();
+			Sprite pressed = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero), left = Sprite.Create(null, new Rect(0, 0, 2, 2), Vector2.zero);
+			SimpleMeshButton mesh = null;
+			TouchableActionComponent action = null;
+			SimpleButton master = null;
+			Scene(() =>
+			{
+				TouchManager(Obj<InputManagerProvider>("Input", Vector3.zero));
+				mesh = Touchable<SimpleMeshButton>("Mesh", new Vector3(-3, 0, 0));
+				mesh.gameObject.AddComponent<MeshFilter>().mesh = up;
+				(mesh.UpStateMesh, mesh.DownStateMesh) = (up, down);
+				mesh.gameObject.AddComponent<ShrinkObjectOnTouch>();
+				mesh.gameObject.AddComponent<DoubleTapDetector>();
+				Touchable<SocialButton>("Social", new Vector3(-1, 0, 0)).ButtonType = SocialType.Leaderboard;
+				action = Touchable<TouchableActionComponent>("Action", new Vector3(1, 0, 0));
+				var image = action.gameObject.AddComponent<SpriteRenderer>();
+				action.downAction = ImageAction(action, pressed);
+				action.touchOutAction = ImageAction(action, left);
+				master = Obj<SimpleButton>("Master", new Vector3(3, 0, 0));
+				Touchable<TouchableSlave>("Slave", new Vector3(3, 0, 0), master.transform);
+				Touchable<SceneButton>("Scene", new Vector3(0, 2, 0)).TargetSceneName = "Target";
+			});
+			int doubleTaps = 0, masterTaps = 0;
+			mesh.GetComponent<DoubleTapDetector>().AddDoubleTapHandler(b => doubleTaps++);
+			master.AddTapHandler(b => masterTaps++);
+			Engine.RunSeconds(0.5f);
+
+			Frame(T(0, TouchPhase.Began, new Vector3(-3, 0, 0)));
+			Assert.Same(down, mesh.GetComponent<MeshFilter>().mesh);
+			Assert.Equal(0.9f, mesh.transform.localScale.x, 4);
+			Frame(T(0, TouchPhase.Ended, new Vector3(-3, 0, 0)));
+			Assert.Same(up, mesh.GetComponent<MeshFilter>().mesh);
+			Assert.Equal(1f, mesh.transform.localScale.x, 4);
+			Tap(new Vector3(-3, 0, 0));
+			Assert.Equal(1, doubleTaps);
+
+			Tap(new Vector3(-1, 0, 0));
+			Assert.Equal("Leaderboard", SocialManager.LastShown);
+
+			Frame(T(0, TouchPhase.Began, new Vector3(1, 0, 0)));
+			Assert.Same(pressed, action.GetComponent<SpriteRenderer>().sprite);
+			Frame(T(0, TouchPhase.Moved, new Vector3(1, 2, 0)));
+			Frame(T(0, TouchPhase.Ended, new Vector3(1, 2, 0)));
+			Assert.Same(left, action.GetComponent<SpriteRenderer>().sprite);
+
+			Tap(new Vector3(3, 0, 0));
+			Assert.Equal(1, masterTaps);
+
+			Tap(new Vector3(0, 2, 0));
+			Engine.Step();
+			Assert.Equal("Target", SceneManager.GetActiveScene().name);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		static ChangeSpriteImageAction ImageAction(Component on, Sprite sprite)
+		{
+			var a = Obj<ChangeSpriteImageAction>("Action", Vector3.zero, on.transform);
+			a.rendererToChange = on.GetComponent<SpriteRenderer>();
+			a.newSprite = sprite;
+			return a;
+		}
+	}
+}
