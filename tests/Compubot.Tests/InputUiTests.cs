@@ -58,6 +58,8 @@ namespace Compubot.Tests
 		// The device's touches for one frame.
 		static void Frame(params Touch[] touches) { Input.SetTouches(touches); Engine.Step(); Input.SetTouches(); }
 
+		static void Near(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 1e-3f, expected + " != " + actual); }
+
 		static void Tap(Vector3 world) { Frame(T(0, TouchPhase.Began, world)); Frame(T(0, TouchPhase.Ended, world)); }
 		#endregion
 
@@ -175,6 +177,47 @@ namespace Compubot.Tests
 			a.rendererToChange = on.GetComponent<SpriteRenderer>();
 			a.newSprite = sprite;
 			return a;
+		}
+
+		[Fact]
+		public void DraggablesFollowTheFingerAndManipulatablesScaleAndRotate()
+		{
+			Draggable flat = null;
+			SimpleDraggable body = null;
+			Manipulatable photo = null;
+			Scene(() =>
+			{
+				TouchManager(Obj<InputManagerProvider>("Input", Vector3.zero));
+				flat = Obj<Draggable>("Flat", new Vector3(-3, 1, 0));
+				flat.gameObject.AddComponent<BoxCollider2D>();
+				body = Touchable<SimpleDraggable>("Body", new Vector3(3, 0, 0));
+				body.UsePhysics = false;
+				photo = Touchable<Manipulatable>("Photo", Vector3.zero);
+				photo.transform.localScale = new Vector3(2, 2, 2);
+				photo.maximumScale = 3;
+			});
+			Frame(T(0, TouchPhase.Began, new Vector3(-2.8f, 1.1f, 0)));
+			Frame(T(0, TouchPhase.Moved, new Vector3(-0.8f, -0.9f, 0)));
+			Near(new Vector3(-1, -1, 0), flat.transform.position);
+			Frame(T(0, TouchPhase.Ended, new Vector3(-0.8f, -0.9f, 0)));
+
+			Frame(T(0, TouchPhase.Began, new Vector3(3, 0.2f, 0)));
+			Assert.False(body.GetComponent<Rigidbody>().useGravity);
+			Frame(T(0, TouchPhase.Moved, new Vector3(4, 2.2f, 0)));
+			Near(new Vector3(4, 2, 0), body.transform.position);
+			Frame(T(0, TouchPhase.Ended, new Vector3(4, 2.2f, 0)));
+			Assert.True(body.GetComponent<Rigidbody>().useGravity);
+
+			Frame(T(0, TouchPhase.Began, new Vector3(-0.5f, 0, 0)));
+			Frame(T(0, TouchPhase.Moved, new Vector3(0.5f, 1, 0)));
+			Near(new Vector3(1, 1, 0), photo.transform.position);
+			Frame(T(0, TouchPhase.Stationary, new Vector3(0.5f, 1, 0)), T(1, TouchPhase.Began, new Vector3(1.5f, 1, 0)));
+			Frame(T(0, TouchPhase.Stationary, new Vector3(0.5f, 1, 0)), T(1, TouchPhase.Moved, new Vector3(0.5f, 2, 0)));
+			Assert.Equal(90f, photo.transform.eulerAngles.z, 2);
+			Near(new Vector3(0.5f, 1.5f, 0), photo.transform.position);
+			Frame(T(0, TouchPhase.Stationary, new Vector3(0.5f, 1, 0)), T(1, TouchPhase.Moved, new Vector3(0.5f, 3, 0)));
+			Assert.Equal(3f, photo.transform.localScale.x, 4);
+			Assert.Empty(Engine.Exceptions);
 		}
 	}
 }
