@@ -26,6 +26,7 @@ namespace Startup
 		public static Managers Start(string persistentDataPath = null, string firstScene = FirstScene)
 		{
 			Engine.Reset(firstScene, persistentDataPath);
+			Engine.Layers[8] = "ScrollMenu"; // the project's user layer for ScrollableMenu's items and camera
 			GameObject managersPrefab;
 			using (Engine.BuildingPrefabs())
 			{

@@ -63,15 +63,15 @@ public class ScrollableMenu : TouchableComponent
 			{
 				if( ScrollOrientation == Orientation.Horizontal )
 				{
-					return MenuCamera.transform.position.x >= mCameraBounds.xMax;
+					return MenuCamera.transform.localPosition.x >= mCameraBounds.xMax;
 				}
 				else if( ScrollOrientation == Orientation.Vertical )
 				{
-					return MenuCamera.transform.position.y <= mCameraBounds.yMin;
+					return MenuCamera.transform.localPosition.y <= mCameraBounds.yMin;
 				}
 				else if( ScrollOrientation == Orientation.HorizontalSlant )
 				{
-					return MenuCamera.transform.position.x >= mCameraBounds.xMax;
+					return MenuCamera.transform.localPosition.x >= mCameraBounds.xMax;
 				}
 			}
 			return true; 
@@ -86,15 +86,15 @@ public class ScrollableMenu : TouchableComponent
 			{
 				if( ScrollOrientation == Orientation.Horizontal )
 				{
-					return MenuCamera.transform.position.x <= mCameraBounds.xMin;
+					return MenuCamera.transform.localPosition.x <= mCameraBounds.xMin;
 				}
 				else if( ScrollOrientation == Orientation.Vertical )
 				{
-					return MenuCamera.transform.position.y >= mCameraBounds.yMax;
+					return MenuCamera.transform.localPosition.y >= mCameraBounds.yMax;
 				}
 				else if( ScrollOrientation == Orientation.HorizontalSlant )
 				{
-					return MenuCamera.transform.position.x <= mCameraBounds.xMin;
+					return MenuCamera.transform.localPosition.x <= mCameraBounds.xMin;
 				}
 			}
 			return true; 
@@ -109,7 +109,7 @@ public class ScrollableMenu : TouchableComponent
 		mCameraBounds = new Rect(0,0,0,0);
 		mMenuWorldBounds = new Rect(0,0,0,0);
 		mIsShowing = true;
-		if (ScrollMenuLayerName == null)
+		if (string.IsNullOrEmpty(ScrollMenuLayerName))
 		{
 			ScrollMenuLayerName = SCROLL_MENU_LAYER_NAME;
 		}
@@ -495,7 +495,7 @@ public class ScrollableMenu : TouchableComponent
 
 	public virtual void AddMenuItemAtIndex(GameObject newItem, int index)
 	{
-		if (index >= (mMenuItems.Count - 1) || index < 0)
+		if (index >= mMenuItems.Count || index < 0)
 		{
 			mMenuItems.Add(newItem);
 		}

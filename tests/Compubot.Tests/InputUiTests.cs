@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityLib;
@@ -59,6 +61,26 @@ namespace Compubot.Tests
 		static void Frame(params Touch[] touches) { Input.SetTouches(touches); Engine.Step(); Input.SetTouches(); }
 
 		static void Near(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 1e-3f, expected + " != " + actual); }
+
+		// A menu 6 x 2 units below the screen's centre, showing 3 items 2 units wide in a row, with its scene-set fields.
+		static T Menu<T>(int items) where T : ScrollableMenu
+		{
+			var go = new GameObject("Menu");
+			go.SetActive(false);
+			go.transform.position = new Vector3(0, -2, 0);
+			go.transform.localScale = new Vector3(6, 2, 1);
+			go.AddComponent<MeshRenderer>();
+			go.AddComponent<BoxCollider>();
+			var menu = go.AddComponent<T>();
+			(menu.ScrollMenuLayerName, menu.DefaultMenuItems) = ("", new List<GameObject>());
+			(menu.NumHorizontalItems, menu.NumVerticalItems, menu.ItemWidth, menu.ItemHeight) = (3, 1, 2, 2);
+			using (Engine.BuildingPrefabs())
+			{
+				for (int i = 0; i < items; i++) menu.DefaultMenuItems.Add(new GameObject("Item" + i));
+			}
+			go.SetActive(true);
+			return menu;
+		}
 
 		static void Tap(Vector3 world) { Frame(T(0, TouchPhase.Began, world)); Frame(T(0, TouchPhase.Ended, world)); }
 		#endregion
@@ -217,6 +239,42 @@ namespace Compubot.Tests
 			Near(new Vector3(0.5f, 1.5f, 0), photo.transform.position);
 			Frame(T(0, TouchPhase.Stationary, new Vector3(0.5f, 1, 0)), T(1, TouchPhase.Moved, new Vector3(0.5f, 3, 0)));
 			Assert.Equal(3f, photo.transform.localScale.x, 4);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void ScrollableMenuBuildsAddsInsertsRemovesAndScrollsItems()
+		{
+			ScrollableMenu menu = null;
+			Scene(() => menu = Menu<ScrollableMenu>(3).gameObject.AddComponent<ScrollableMenuPreview>().GetComponent<ScrollableMenu>());
+			Engine.RunSeconds(0.6f);
+			List<GameObject> items = menu.GetMenuItems();
+			Assert.Equal(new[] { "Item0(Clone)", "Item1(Clone)", "Item2(Clone)" }, items.Select(i => i.name));
+			Assert.Equal(new[] { 0f, 2f, 4f }, items.Select(i => i.transform.localPosition.x));
+			Assert.All(items, i => Assert.Same(menu.ItemContainer.transform, i.transform.parent));
+			Assert.All(items, i => Assert.Equal(LayerMask.NameToLayer("ScrollMenu"), i.layer));
+			Near(new Vector3(500, 0, 0), menu.ScrollableMenuContainer.transform.position);
+			Assert.Equal(("ScrollMenuCamera", true), (menu.MenuCamera.name, menu.MenuCamera.orthographic));
+			Rect view = menu.MenuCamera.rect;
+			Assert.Equal(new[] { 0.275f, 0.2f, 0.45f, 0.2f }, new[] { view.x, view.y, view.width, view.height }.Select(v => (float)Math.Round(v, 4)));
+
+			GameObject removed = items[1];
+			menu.AddMenuItem(new GameObject("Added"));
+			menu.AddMenuItemAtIndex(new GameObject("Inserted"), 3);
+			menu.RemoveMenuItem(removed);
+			Engine.RunSeconds(0.6f);
+			Assert.True(removed == null);
+			Assert.Equal(new[] { "Item0(Clone)", "Item2(Clone)", "Inserted", "Added" }, items.Select(i => i.name));
+			Assert.Equal(new[] { 0f, 2f, 4f, 6f }, items.Select(i => i.transform.localPosition.x));
+			Assert.Contains("Log: Preview: ", Engine.Logs);
+
+			menu.ScrollMenuByAmount(-10);
+			Assert.Equal((4.75f, -2.75f, true, false), (menu.MenuCamera.transform.localPosition.x, menu.CurrentScroll.x, menu.IsScrolledToEnd, menu.IsScrolledToStart));
+			menu.ScrollMenuByAmount(10);
+			Assert.Equal((2f, 0f, false, true), (menu.MenuCamera.transform.localPosition.x, menu.CurrentScroll.x, menu.IsScrolledToEnd, menu.IsScrolledToStart));
+			menu.ScrollToMenuItem(1);
+			Engine.RunSeconds(1.1f);
+			Assert.Equal(4f, menu.MenuCamera.transform.localPosition.x, 4);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
