@@ -410,6 +410,9 @@ public class ScrollableMenu : TouchableComponent
 		{
 			tempVector.y = ItemStepOffsetVert / ItemWidth * tempVector.x;
 		}
+		MenuCamera.transform.localPosition = tempVector;
+		mCurrentScroll.x = (mCameraLocalOrigin.x - tempVector.x);
+		mCurrentScroll.y = (mCameraLocalOrigin.y - tempVector.y);
 	}
 
 	public void ScrollToMenuItem(int index)

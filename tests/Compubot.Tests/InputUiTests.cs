@@ -277,5 +277,27 @@ namespace Compubot.Tests
 			Assert.Equal(4f, menu.MenuCamera.transform.localPosition.x, 4);
 			Assert.Empty(Engine.Exceptions);
 		}
+
+		[Fact]
+		public void DragScrollableMenuScrollsWithTheFingerAndFlings()
+		{
+			DragScrollableMenu menu = null;
+			Scene(() =>
+			{
+				TouchManager(Obj<InputManagerProvider>("Input", Vector3.zero));
+				menu = Menu<DragScrollableMenu>(6);
+				(menu.MenuDragTolerance, menu.DragItemTolerance, menu.DragFling) = (0.2f, 0.5f, true);
+			});
+			Frame(T(0, TouchPhase.Began, new Vector3(1, -2, 0)));
+			Frame(T(0, TouchPhase.Moved, new Vector3(0, -2, 0)));
+			Frame(T(0, TouchPhase.Moved, new Vector3(-0.2f, -2, 0)));
+			Assert.Equal(3.2f, menu.MenuCamera.transform.localPosition.x, 3);
+			Frame(T(0, TouchPhase.Moved, new Vector3(-0.7f, -2, 0)));
+			Assert.Equal(3.7f, menu.MenuCamera.transform.localPosition.x, 3);
+			Frame(T(0, TouchPhase.Ended, new Vector3(-0.7f, -2, 0)));
+			Assert.Equal(8.7f, menu.MenuCamera.transform.localPosition.x, 3);
+			Assert.Equal(-6.7f, menu.CurrentScroll.x, 3);
+			Assert.Empty(Engine.Exceptions);
+		}
 	}
 }
