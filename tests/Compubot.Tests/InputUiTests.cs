@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityLib;
 using Xunit;
@@ -81,6 +82,23 @@ namespace Compubot.Tests
 			go.SetActive(true);
 			return menu;
 		}
+
+		// A level camera under its pivot, and the controller set up as the level scene holds them (fields set before Awake).
+		static CameraController Controller(out Camera cam, bool assignCamera = true)
+		{
+			var pivot = new GameObject("Pivot");
+			cam = Obj<Camera>("Level Camera", new Vector3(0, 2, -10), pivot.transform);
+			var go = new GameObject("CameraController");
+			go.SetActive(false);
+			var controller = go.AddComponent<CameraController>();
+			Set(controller, "mPivot", pivot.transform);
+			if (assignCamera) Set(controller, "mCamera", cam);
+			go.SetActive(true);
+			return controller;
+		}
+
+		// One finger on a device: Unity reports it as the mouse too.
+		static void Finger(float x) { Input.SetTouches(new Touch { position = new Vector2(x, 384), phase = TouchPhase.Moved }); Input.SetMousePosition(new Vector3(x, 384, 0)); }
 
 		static void Tap(Vector3 world) { Frame(T(0, TouchPhase.Began, world)); Frame(T(0, TouchPhase.Ended, world)); }
 		#endregion
@@ -297,6 +315,55 @@ namespace Compubot.Tests
 			Frame(T(0, TouchPhase.Ended, new Vector3(-0.7f, -2, 0)));
 			Assert.Equal(8.7f, menu.MenuCamera.transform.localPosition.x, 3);
 			Assert.Equal(-6.7f, menu.CurrentScroll.x, 3);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void CameraControllerOrbitsOnADragZoomsOnAPinchAndReturns()
+		{
+			CameraController controller = null;
+			Camera cam = null;
+			CameraUIInputInterface drag = null;
+			ZoomControls zoom = null;
+			Scene(() =>
+			{
+				controller = Controller(out cam);
+				drag = Obj<CameraUIInputInterface>("DragArea", Vector3.zero);
+				zoom = Obj<ZoomControls>("Zoom", Vector3.zero);
+				Set(zoom, "zoomCamera", cam);
+			});
+			Transform pivot = cam.transform.parent;
+			var pointer = new PointerEventData(EventSystem.current);
+			Finger(600);
+			drag.OnBeginDrag(pointer);
+			Finger(500);
+			drag.OnDrag(pointer);
+			Assert.Equal(360 - 360 * 100 / 1024f * 0.5f, pivot.localEulerAngles.y, 2);
+			drag.OnEndDrag(pointer);
+			Input.SetTouches();
+			Engine.RunSeconds(0.6f);
+			Assert.Equal(0f, Quaternion.Angle(Quaternion.identity, pivot.rotation), 2);
+
+			Frame(new Touch { position = new Vector2(400, 384) }, new Touch { position = new Vector2(700, 384), deltaPosition = new Vector2(100, 0) });
+			Assert.Equal(60 - 100 * 0.35f, cam.fieldOfView, 3);
+			Finger(600);
+			drag.OnBeginDrag(pointer);
+			Finger(400);
+			drag.OnDrag(pointer);
+			controller.DisableCameraController();
+			Engine.RunSeconds(1.1f);
+			Assert.Equal(60f, cam.fieldOfView, 3);
+			Assert.Equal(0f, Quaternion.Angle(Quaternion.identity, pivot.rotation), 2);
+
+			zoom.ZoomInOn();
+			Engine.RunSeconds(1);
+			zoom.ZoomInOff();
+			Engine.RunSeconds(1);
+			Assert.Equal(-8f, cam.transform.position.z, 3);
+
+			Assert.True(CameraHelper.DoesCameraDrawLayer(new GameObject().AddComponent<Camera>(), 5));
+			Rect view = CameraHelper.GetCameraWorldRect(sCam);
+			Assert.Equal(new[] { -6.667f, -5f, 13.333f, 10f }, new[] { view.x, view.y, view.width, view.height }.Select(v => (float)Math.Round(v, 3)));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
