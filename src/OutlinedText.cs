@@ -20,9 +20,6 @@ public class OutlinedText : MonoBehaviour
 
     void Awake()
     {
-        if(gameObject.name.Contains("Clone"))
-           return;
-
         myMesh = GetComponent<TextMesh>();
 
         outlineMaterial = new Material(myMesh.GetComponent<Renderer>().sharedMaterial);

@@ -19,9 +19,6 @@ public class OutlinedVuforiaText : MonoBehaviour
 
     void Awake()
     {
-        if(gameObject.name.Contains("Clone"))
-           return;
-
         myMesh = GetComponent<TextMesh>();
 
         outlineMaterial = new Material(myMesh.GetComponent<Renderer>().sharedMaterial);

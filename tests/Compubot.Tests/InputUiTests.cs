@@ -4,6 +4,8 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
 using UnityLib;
 using Xunit;
 using static Startup.Boot;
@@ -82,6 +84,20 @@ namespace Compubot.Tests
 			go.SetActive(true);
 			return menu;
 		}
+
+		// An object built as a scene file holds it: its fields set before Awake.
+		static T Inactive<T>(string name, Action<T> set, Transform parent = null) where T : Component
+		{
+			var go = new GameObject(name);
+			go.SetActive(false);
+			if (parent != null) go.transform.SetParent(parent, false);
+			T t = go.AddComponent<T>();
+			set(t);
+			go.SetActive(true);
+			return t;
+		}
+
+		static float[] Round(Rect r, int digits = 3) { return new[] { r.x, r.y, r.width, r.height }.Select(v => (float)Math.Round(v, digits)).ToArray(); }
 
 		// A level camera under its pivot, and the controller set up as the level scene holds them (fields set before Awake).
 		static CameraController Controller(out Camera cam, bool assignCamera = true)
@@ -364,6 +380,144 @@ namespace Compubot.Tests
 			Assert.True(CameraHelper.DoesCameraDrawLayer(new GameObject().AddComponent<Camera>(), 5));
 			Rect view = CameraHelper.GetCameraWorldRect(sCam);
 			Assert.Equal(new[] { -6.667f, -5f, 13.333f, 10f }, new[] { view.x, view.y, view.width, view.height }.Select(v => (float)Math.Round(v, 3)));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void ResponsiveRectsFitSpritesInPixelsCmAndPercent()
+		{
+			ResponsiveSprite sprite = null;
+			ResponsiveUIRect half = null;
+			Scene(() =>
+			{
+				sprite = Inactive<ResponsiveSprite>("Banner", s =>
+				{
+					s.GetComponent<SpriteRenderer>().sprite = Sprite.Create(null, new Rect(0, 0, 100, 50), Vector2.zero);
+					var r = s.GetComponent<ResponsiveUIRect>();
+					(r.x, r.y, r.width, r.height) = (Field(ResponsiveUnit.Pixels, 10), Field(ResponsiveUnit.Cm, 1), Field(ResponsiveUnit.Percent, 0.5f), Field(ResponsiveUnit.Cm, 2));
+					(r.anchor, r.originAlignment, r.worldDepth) = (AnchorPosition.bottomLeft, AnchorPosition.bottomLeft, 10);
+				});
+				half = Inactive<ResponsiveUIRect>("Half", r =>
+				{
+					(r.x, r.y, r.width, r.height) = (Field(ResponsiveUnit.Percent, 0), Field(ResponsiveUnit.Percent, 0), Field(ResponsiveUnit.Percent, 0.5f), Field(ResponsiveUnit.Percent, 1));
+					(r.anchor, r.originAlignment, r.worldDepth) = (AnchorPosition.center, AnchorPosition.center, 10);
+				}, sprite.transform);
+			});
+			float px = 10 / 76.8f, cm = 96 / 2.54f / 76.8f;
+			Near(new Vector3(-6.6667f + px, -5 + cm, 10), sprite.transform.position);
+			Near(new Vector3(6.6667f, 2 * cm / 0.5f, 1), sprite.transform.localScale);
+			Assert.Equal(Round(new Rect(-6.6667f + px + 6.6667f / 4, -5 + cm, 6.6667f / 2, 2 * cm)), Round(half.getWorldRect()));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		static FieldWithUnit Field(ResponsiveUnit unit, float value) { return new FieldWithUnit { unit = unit, value = value }; }
+
+		[Fact]
+		public void Scale9GridAndGridLayoutScalerLayOutTheirParts()
+		{
+			Scale9Grid grid = null;
+			RectTransform panel = null;
+			Scene(() =>
+			{
+				var part = new Mesh { bounds = new Bounds(Vector3.zero, Vector3.one) };
+				grid = Inactive<Scale9Grid>("Frame", g =>
+				{
+					g.boundingRect = new Rect(0, 0, 5, 4);
+					foreach (string n in new[] { "TL", "T", "TR", "L", "C", "R", "BL", "B", "BR" })
+					{
+						Set(g, n, Obj<MeshFilter>(n, Vector3.zero, g.transform).gameObject);
+						g.transform.Find(n).GetComponent<MeshFilter>().sharedMesh = part;
+					}
+				});
+				var layout = Inactive<GridLayoutGroup>("Grid", l => (l.constraintCount, l.spacing) = (3, new Vector2(10, 10)));
+				panel = layout.GetComponent<RectTransform>();
+				panel.sizeDelta = new Vector2(300, 200);
+				for (int i = 0; i < 5; i++) Obj<LayoutElement>("Tile", Vector3.zero, panel).preferredWidth = 100;
+				foreach (LayoutElement e in panel.GetComponentsInChildren<LayoutElement>()) e.preferredHeight = 50;
+				layout.gameObject.AddComponent<GridLayoutScaler>();
+			});
+			Assert.Equal(new[] { "0,3,1,1", "1,3,3,1", "4,3,1,1", "0,1,1,2", "1,1,3,2", "4,1,1,2", "0,0,1,1", "1,0,3,1", "4,0,1,1" },
+				grid.transform.Cast<Transform>().Select(t => string.Join(",", new[] { t.localPosition.x, t.localPosition.y, t.localScale.x, t.localScale.y })));
+			grid.boundingRect = new Rect(0, 0, 1, 1);
+			Engine.Step();
+			Assert.Equal(new Rect(0, 0, 2, 2), grid.boundingRect);
+
+			GridLayoutGroup cells = panel.GetComponent<GridLayoutGroup>();
+			Assert.Equal(new[] { 93.333f, 46.667f, 103.333f }, new[] { cells.cellSize.x, cells.cellSize.y, panel.rect.height }.Select(v => (float)Math.Round(v, 3)));
+			panel.sizeDelta = new Vector2(600, panel.sizeDelta.y);
+			Engine.Step();
+			Assert.Equal(new[] { 20f, 186.667f, 93.333f, 206.667f }, new[] { cells.spacing.x, cells.cellSize.x, cells.cellSize.y, panel.rect.height }.Select(v => (float)Math.Round(v, 3)));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void TextsBarsShadowsAndAnimationsLookAsSet()
+		{
+			GameObject[] labels = new GameObject[2];
+			TextMesh dancing = null;
+			ProgressBarRendererController bar = null;
+			ShadowController shadow = null;
+			SpriteRenderer fill = null, shade = null;
+			Animation anim = null;
+			Scene(() =>
+			{
+				using (Engine.BuildingPrefabs())
+				{
+					foreach (Type outline in new[] { typeof(OutlinedText), typeof(OutlinedVuforiaText) })
+					{
+						var label = new GameObject("Score");
+						label.AddComponent<TextMesh>().text = "12";
+						Set(label.AddComponent(outline), "outlineColor", Color.red);
+						labels[Array.IndexOf(labels, null)] = label;
+					}
+				}
+				labels = labels.Select(l => Object.Instantiate(l)).ToArray();
+				dancing = Obj<TextMesh>("Title", Vector3.zero);
+				dancing.text = "Hi";
+				dancing.gameObject.AddComponent<DancingText>();
+				fill = Obj<SpriteRenderer>("Fill", Vector3.zero);
+				bar = Inactive<ProgressBarRendererController>("Bar", b => Set(b, "progressBarFill", fill));
+				shade = Obj<SpriteRenderer>("Shadow", Vector3.zero);
+				shade.color = new Color(0, 0, 0, 0.5f);
+				shadow = Inactive<ShadowController>("Robot", c => Set(c, "mShadowSpriteRenderer", shade));
+				anim = Obj<Animation>("Runner", Vector3.zero);
+				anim.AddClip(new AnimationClip(), "Run");
+				anim.gameObject.AddComponent<AnimationSpeed>().runSpeed = 2;
+			});
+			foreach (GameObject label in labels)
+			{
+				TextMesh[] outlines = label.transform.Cast<Transform>().Select(t => t.GetComponent<TextMesh>()).ToArray();
+				Assert.Equal(4, outlines.Length);
+				Assert.All(outlines, o => Assert.Equal(("12", Color.red), (o.text, o.color)));
+				label.GetComponent<TextMesh>().text = "13";
+				Engine.Step();
+				Assert.All(outlines, o => Assert.Equal("13", o.text));
+				label.SetActive(false);
+				Assert.All(outlines, o => Assert.Equal("", o.text));
+			}
+
+			Assert.Matches("^<size=(1\\d|20)>H</size><size=(1\\d|20)>i</size>$", dancing.text);
+			string before = dancing.text;
+			Engine.RunSeconds(0.5f);
+			Assert.NotEqual(before, dancing.text);
+
+			var block = new MaterialPropertyBlock();
+			bar.MaxValue = 4;
+			bar.Value = 3;
+			fill.GetPropertyBlock(block);
+			Assert.Equal(0.75f, block.GetFloat("_Cutoff"), 4);
+			bar.Value = 9;
+			fill.GetPropertyBlock(block);
+			Assert.Equal((4f, 1f), (bar.Value, block.GetFloat("_Cutoff")));
+
+			shadow.HideShadow();
+			Engine.RunSeconds(0.2f);
+			Assert.Equal(0f, shade.color.a);
+			shadow.ShowShadow();
+			Engine.RunSeconds(0.2f);
+			Assert.Equal(0.5f, shade.color.a, 4);
+
+			Assert.Equal(2f, anim["Run"].speed);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
