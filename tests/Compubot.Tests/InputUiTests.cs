@@ -520,5 +520,70 @@ namespace Compubot.Tests
 			Assert.Equal(2f, anim["Run"].speed);
 			Assert.Empty(Engine.Exceptions);
 		}
+
+		[Fact]
+		public void TouchRulesSkipStrayTouchesDisabledButtonsAndMovedTapsButKeepReturningFingers()
+		{
+			SocialManager.LastShown = null;
+			SimpleButton button = null, off = null;
+			Manipulatable card = null;
+			Scene(() =>
+			{
+				TouchManager(Obj<InputManagerProvider>("Input", Vector3.zero)).ConsiderOnlyTouchables = true;
+				button = Touchable<SimpleButton>("Button", Vector3.zero);
+				Obj<BoxCollider>("Glass", new Vector3(0, 0, -3));
+				off = Touchable<SimpleButton>("Off", new Vector3(2, 0, 0));
+				off.touchEnabled = false;
+				card = Touchable<Manipulatable>("Card", new Vector3(-2, 0, 0));
+				Touchable<SceneButton>("Blank", new Vector3(0, 2, 0)).TargetSceneName = "";
+				Touchable<SceneButton>("Unknown", new Vector3(2, 2, 0)).TargetSceneName = "Nowhere";
+				Touchable<SocialButton>("Achievements", new Vector3(-2, 2, 0));
+			});
+			int taps = 0, offTaps = 0, cardTaps = 0;
+			button.AddTapHandler(b => taps++);
+			off.AddTapHandler(b => offTaps++);
+			card.AddTapHandler(b => cardTaps++);
+
+			Frame(T(0, TouchPhase.Began, Vector3.zero));
+			Frame(T(0, TouchPhase.Moved, new Vector3(0, -1.5f, 0)));
+			Frame(T(0, TouchPhase.Moved, new Vector3(0.2f, 0, 0)));
+			Assert.Equal(ButtonState.ButtonDown, button.CurrentState);
+			Frame(T(0, TouchPhase.Ended, new Vector3(0.2f, 0, 0)));
+			Assert.Equal(1, taps);
+			Frame(T(10, TouchPhase.Began, Vector3.zero));
+			Assert.Equal(ButtonState.ButtonUp, button.CurrentState);
+			Assert.Contains("Warning: WARNING: Touch ID 10 is beyond maximum 9. This touch will be ignored", Engine.Logs);
+			Frame(T(3, TouchPhase.Ended, Vector3.zero));
+			Assert.Contains(Engine.Logs, l => l.StartsWith("Warning: Received a touch up for a touch not managed by this manager."));
+			Tap(new Vector3(2, 0, 0));
+			Assert.Equal((ButtonState.ButtonUp, 0), (off.CurrentState, offTaps));
+
+			Tap(new Vector3(-2, 0, 0));
+			Frame(T(0, TouchPhase.Began, new Vector3(-2, 0, 0)));
+			Frame(T(0, TouchPhase.Moved, new Vector3(4, 0, 0)));
+			Frame(T(0, TouchPhase.Ended, new Vector3(4, 0, 0)));
+			Assert.Equal(1, cardTaps);
+			Near(new Vector3(4, 0, 0), card.transform.position);
+
+			Frame(T(0, TouchPhase.Began, new Vector3(-2, 2, 0)));
+			Frame(T(0, TouchPhase.Moved, new Vector3(-2, 4, 0)));
+			Frame(T(0, TouchPhase.Ended, new Vector3(-2, 4, 0)));
+			Assert.Null(SocialManager.LastShown);
+			Tap(new Vector3(-2, 2, 0));
+			Assert.Equal("Achievements", SocialManager.LastShown);
+
+			Engine.BuildScenes.Add("InputUi");
+			try
+			{
+				Tap(new Vector3(0, 2, 0));
+				Tap(new Vector3(2, 2, 0));
+				Engine.Step();
+			}
+			finally { Engine.BuildScenes.Clear(); }
+			Assert.Contains("Error: Error: Missing target scene name.", Engine.Logs);
+			Assert.Contains("Error: Error: Target scene name does not exist: Nowhere", Engine.Logs);
+			Assert.Equal("InputUi", SceneManager.GetActiveScene().name);
+			Assert.Empty(Engine.Exceptions);
+		}
 	}
 }
