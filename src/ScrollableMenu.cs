@@ -417,7 +417,7 @@ public class ScrollableMenu : TouchableComponent
 
 	public void ScrollToMenuItem(int index)
 	{
-		Vector3 newcameraposition = MenuCamera.transform.position;
+		Vector3 newcameraposition = MenuCamera.transform.localPosition;
 		if (index < mMenuItems.Count)
 		{
 			if (ScrollOrientation == Orientation.Horizontal)

@@ -66,7 +66,7 @@ namespace Compubot.Tests
 		static void Near(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 1e-3f, expected + " != " + actual); }
 
 		// A menu 6 x 2 units below the screen's centre, showing 3 items 2 units wide in a row, with its scene-set fields.
-		static T Menu<T>(int items) where T : ScrollableMenu
+		static T Menu<T>(int items, Action<T> set = null) where T : ScrollableMenu
 		{
 			var go = new GameObject("Menu");
 			go.SetActive(false);
@@ -81,6 +81,7 @@ namespace Compubot.Tests
 			{
 				for (int i = 0; i < items; i++) menu.DefaultMenuItems.Add(new GameObject("Item" + i));
 			}
+			set?.Invoke(menu);
 			go.SetActive(true);
 			return menu;
 		}
@@ -583,6 +584,49 @@ namespace Compubot.Tests
 			Assert.Contains("Error: Error: Missing target scene name.", Engine.Logs);
 			Assert.Contains("Error: Error: Target scene name does not exist: Nowhere", Engine.Logs);
 			Assert.Equal("InputUi", SceneManager.GetActiveScene().name);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void ScrollMenuRulesForColumnsIndicesHidingAndCrossDrags()
+		{
+			ScrollableMenu column = null;
+			DragScrollableMenu row = null;
+			Scene(() =>
+			{
+				TouchManager(Obj<InputManagerProvider>("Input", Vector3.zero));
+				column = Menu<ScrollableMenu>(5, m =>
+				{
+					(m.ScrollOrientation, m.MenuBackground) = (Orientation.Vertical, new GameObject("Background"));
+					m.transform.position = new Vector3(0, 2, 0);
+				});
+				row = Menu<DragScrollableMenu>(6, m => (m.MenuDragTolerance, m.DragItemTolerance) = (0.2f, 0.5f));
+			});
+			Engine.RunSeconds(0.6f);
+			List<GameObject> items = column.GetMenuItems();
+			Assert.Equal(new[] { "0,0", "2,0", "4,0", "0,-2", "2,-2" }, items.Select(i => i.transform.localPosition.x + "," + i.transform.localPosition.y));
+			column.ScrollToMenuItem(3);
+			Engine.RunSeconds(1.1f);
+			Near(new Vector3(2, -2, -50), column.MenuCamera.transform.localPosition);
+			Assert.Equal((0f, 2f, true), (column.CurrentScroll.x, column.CurrentScroll.y, column.IsScrolledToEnd));
+
+			column.AddMenuItemAtIndex(new GameObject("First"), 0);
+			column.AddMenuItemAtIndex(new GameObject("Last"), -1);
+			Assert.Equal(("First", "Last"), (items[0].name, items[6].name));
+			Assert.Throws<Exception>(() => column.RemoveMenuItem(new GameObject("Stranger")));
+			column.HideMenu();
+			Assert.Equal((false, false, false), (column.gameObject.activeSelf, column.MenuCamera.enabled, column.MenuBackground.activeSelf));
+			column.ShowMenu();
+			Assert.Equal((true, true, true, true), (column.IsMenuShowing, column.gameObject.activeSelf, column.MenuCamera.enabled, column.MenuBackground.activeSelf));
+
+			Vector2 onSecond = Px(new Vector3(0, -2, 0)), above = Px(new Vector3(0, 0.5f, 0));
+			Assert.Same(row.GetMenuItems()[1], row.GetMenuObjectAtScreenPoint(onSecond.x, onSecond.y));
+			Assert.Null(row.GetMenuObjectAtScreenPoint(above.x, above.y));
+			Frame(T(0, TouchPhase.Began, new Vector3(1, -2, 0)));
+			Frame(T(0, TouchPhase.Moved, new Vector3(1, -1.4f, 0)));
+			Frame(T(0, TouchPhase.Moved, new Vector3(-1, -1.4f, 0)));
+			Frame(T(0, TouchPhase.Ended, new Vector3(-1, -1.4f, 0)));
+			Assert.Equal(2f, row.MenuCamera.transform.localPosition.x, 4);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
