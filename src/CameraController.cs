@@ -50,7 +50,6 @@ public class CameraController : MonoBehaviour
 
     private void Awake()
     {
-        originalFOV = mCamera.fieldOfView;
     }
 
     // Use this for initialization
@@ -61,6 +60,7 @@ public class CameraController : MonoBehaviour
             Debug.Log("Camera was not defined, camera defaulting to main camera");
             mCamera = Camera.main;
         }
+        originalFOV = mCamera.fieldOfView;
         mPivotOriginalAngle = mPivot.transform.localEulerAngles;
         mCameraOriginalAngle = mCamera.transform.localEulerAngles;
         mOriginalCameraRotation = mCamera.transform.rotation;

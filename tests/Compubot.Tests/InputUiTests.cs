@@ -629,5 +629,51 @@ namespace Compubot.Tests
 			Assert.Equal(2f, row.MenuCamera.transform.localPosition.x, 4);
 			Assert.Empty(Engine.Exceptions);
 		}
+
+		[Fact]
+		public void CameraRulesClampOrbitAndZoomFallBackToTheMainCameraAndIgnoreExtraFingers()
+		{
+			CameraController controller = null;
+			Camera cam = null;
+			Scene(() =>
+			{
+				controller = Controller(out cam);
+				Controller(out _, false);
+			});
+			Transform pivot = cam.transform.parent;
+			Engine.IsEditor = true;
+			try
+			{
+				Input.SetMouseButton(2, true);
+				Engine.Step(10);
+				Assert.Equal((60f, 60f), (cam.fieldOfView, sCam.fieldOfView));
+				Input.SetMouseButton(2, false);
+				Input.SetMouseButton(1, true);
+				Engine.Step(200);
+				Input.SetMouseButton(1, false);
+				Assert.Equal(12f, cam.fieldOfView, 3);
+				Input.SetMousePosition(new Vector3(600, 384, 0));
+				controller.ControlCameraMouseDown();
+				Input.SetMousePosition(new Vector3(0, 384, 0));
+				controller.ControlCameraMouseHold();
+				Assert.Equal(300f, pivot.localEulerAngles.y, 2);
+				controller.ControlCameraMouseUp();
+			}
+			finally { Engine.IsEditor = false; }
+			Engine.RunSeconds(0.6f);
+
+			Input.SetTouches(new Touch { position = new Vector2(600, 384) }, new Touch { position = new Vector2(700, 384) });
+			controller.ControlCameraMouseDown();
+			Input.SetMousePosition(new Vector3(300, 384, 0));
+			controller.ControlCameraMouseHold();
+			Assert.Equal(0f, Quaternion.Angle(Quaternion.identity, pivot.rotation), 2);
+			controller.DisableCameraController();
+			Finger(600);
+			controller.ControlCameraMouseDown();
+			Finger(300);
+			controller.ControlCameraMouseHold();
+			Assert.Equal(0f, Quaternion.Angle(Quaternion.identity, pivot.rotation), 2);
+			Assert.Empty(Engine.Exceptions);
+		}
 	}
 }
