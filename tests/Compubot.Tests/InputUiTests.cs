@@ -104,14 +104,12 @@ namespace Compubot.Tests
 		static CameraController Controller(out Camera cam, bool assignCamera = true)
 		{
 			var pivot = new GameObject("Pivot");
-			cam = Obj<Camera>("Level Camera", new Vector3(0, 2, -10), pivot.transform);
-			var go = new GameObject("CameraController");
-			go.SetActive(false);
-			var controller = go.AddComponent<CameraController>();
-			Set(controller, "mPivot", pivot.transform);
-			if (assignCamera) Set(controller, "mCamera", cam);
-			go.SetActive(true);
-			return controller;
+			Camera levelCam = cam = Obj<Camera>("Level Camera", new Vector3(0, 2, -10), pivot.transform);
+			return Inactive<CameraController>("CameraController", c =>
+			{
+				Set(c, "mPivot", pivot.transform);
+				if (assignCamera) Set(c, "mCamera", levelCam);
+			});
 		}
 
 		// One finger on a device: Unity reports it as the mouse too.
@@ -143,11 +141,12 @@ namespace Compubot.Tests
 				screen = Obj<ScreenTouchManager>("Screen", Vector3.zero);
 				screen.TouchableArea = new Rect(0, 0, 0.5f, 1);
 			});
-			int worldTaps = 0, hudTaps = 0, flatTaps = 0, screenDowns = 0;
+			int worldTaps = 0, hudTaps = 0, flatTaps = 0, screenDowns = 0, screenUps = 0;
 			world.AddTapHandler(b => worldTaps++);
 			hud.AddTapHandler(b => hudTaps++);
 			flat.AddTapHandler(b => flatTaps++);
 			screen.RegisterTouchDownListener(t => screenDowns++);
+			screen.RegisterTouchUpListener(t => screenUps++);
 
 			Frame(T(0, TouchPhase.Began, new Vector3(0.4f, 0, 0)));
 			Assert.Equal(ButtonState.ButtonDown, world.CurrentState);
@@ -166,7 +165,7 @@ namespace Compubot.Tests
 			Frame(T(0, TouchPhase.Moved, new Vector3(-2, 0, 0)));
 			Assert.Equal(ButtonState.ButtonUp, world.CurrentState);
 			Frame(T(0, TouchPhase.Ended, new Vector3(-2, 0, 0)));
-			Assert.Equal((1, 1), (worldTaps, screenDowns));
+			Assert.Equal((1, 1, 4), (worldTaps, screenDowns, screenUps));
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -174,14 +173,16 @@ namespace Compubot.Tests
 		public void ButtonsAndTouchablesActOnTheirTouches()
 		{
 			SocialManager.LastShown = null;
-			Mesh up = new Mesh(), down = new Mesh();
-			Sprite pressed = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero), left = Sprite.Create(null, new Rect(0, 0, 2, 2), Vector2.zero);
+			Mesh up = null, down = null;
+			Sprite pressed = null, left = null;
 			SimpleMeshButton mesh = null;
 			TouchableActionComponent action = null;
 			SimpleButton master = null;
 			Scene(() =>
 			{
 				TouchManager(Obj<InputManagerProvider>("Input", Vector3.zero));
+				(up, down) = (new Mesh(), new Mesh());
+				(pressed, left) = (Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero), Sprite.Create(null, new Rect(0, 0, 2, 2), Vector2.zero));
 				mesh = Touchable<SimpleMeshButton>("Mesh", new Vector3(-3, 0, 0));
 				mesh.gameObject.AddComponent<MeshFilter>().mesh = up;
 				(mesh.UpStateMesh, mesh.DownStateMesh) = (up, down);
@@ -189,7 +190,7 @@ namespace Compubot.Tests
 				mesh.gameObject.AddComponent<DoubleTapDetector>();
 				Touchable<SocialButton>("Social", new Vector3(-1, 0, 0)).ButtonType = SocialType.Leaderboard;
 				action = Touchable<TouchableActionComponent>("Action", new Vector3(1, 0, 0));
-				var image = action.gameObject.AddComponent<SpriteRenderer>();
+				action.gameObject.AddComponent<SpriteRenderer>();
 				action.downAction = ImageAction(action, pressed);
 				action.touchOutAction = ImageAction(action, left);
 				master = Obj<SimpleButton>("Master", new Vector3(3, 0, 0));
@@ -281,7 +282,7 @@ namespace Compubot.Tests
 		public void ScrollableMenuBuildsAddsInsertsRemovesAndScrollsItems()
 		{
 			ScrollableMenu menu = null;
-			Scene(() => menu = Menu<ScrollableMenu>(3).gameObject.AddComponent<ScrollableMenuPreview>().GetComponent<ScrollableMenu>());
+			Scene(() => menu = Menu<ScrollableMenu>(3, m => m.gameObject.AddComponent<ScrollableMenuPreview>()));
 			Engine.RunSeconds(0.6f);
 			List<GameObject> items = menu.GetMenuItems();
 			Assert.Equal(new[] { "Item0(Clone)", "Item1(Clone)", "Item2(Clone)" }, items.Select(i => i.name));
@@ -290,8 +291,7 @@ namespace Compubot.Tests
 			Assert.All(items, i => Assert.Equal(LayerMask.NameToLayer("ScrollMenu"), i.layer));
 			Near(new Vector3(500, 0, 0), menu.ScrollableMenuContainer.transform.position);
 			Assert.Equal(("ScrollMenuCamera", true), (menu.MenuCamera.name, menu.MenuCamera.orthographic));
-			Rect view = menu.MenuCamera.rect;
-			Assert.Equal(new[] { 0.275f, 0.2f, 0.45f, 0.2f }, new[] { view.x, view.y, view.width, view.height }.Select(v => (float)Math.Round(v, 4)));
+			Assert.Equal(new[] { 0.275f, 0.2f, 0.45f, 0.2f }, Round(menu.MenuCamera.rect));
 
 			GameObject removed = items[1];
 			menu.AddMenuItem(new GameObject("Added"));
@@ -320,8 +320,7 @@ namespace Compubot.Tests
 			Scene(() =>
 			{
 				TouchManager(Obj<InputManagerProvider>("Input", Vector3.zero));
-				menu = Menu<DragScrollableMenu>(6);
-				(menu.MenuDragTolerance, menu.DragItemTolerance, menu.DragFling) = (0.2f, 0.5f, true);
+				menu = Menu<DragScrollableMenu>(6, m => (m.MenuDragTolerance, m.DragItemTolerance, m.DragFling) = (0.2f, 0.5f, true));
 			});
 			Frame(T(0, TouchPhase.Began, new Vector3(1, -2, 0)));
 			Frame(T(0, TouchPhase.Moved, new Vector3(0, -2, 0)));
@@ -378,9 +377,9 @@ namespace Compubot.Tests
 			Engine.RunSeconds(1);
 			Assert.Equal(-8f, cam.transform.position.z, 3);
 
-			Assert.True(CameraHelper.DoesCameraDrawLayer(new GameObject().AddComponent<Camera>(), 5));
-			Rect view = CameraHelper.GetCameraWorldRect(sCam);
-			Assert.Equal(new[] { -6.667f, -5f, 13.333f, 10f }, new[] { view.x, view.y, view.width, view.height }.Select(v => (float)Math.Round(v, 3)));
+			cam.cullingMask = 1 << 5;
+			Assert.Equal((true, false), (CameraHelper.DoesCameraDrawLayer(cam, 5), CameraHelper.DoesCameraDrawLayer(cam, 0)));
+			Assert.Equal(new[] { -6.667f, -5f, 13.333f, 10f }, Round(CameraHelper.GetCameraWorldRect(sCam)));
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -673,6 +672,53 @@ namespace Compubot.Tests
 			Finger(300);
 			controller.ControlCameraMouseHold();
 			Assert.Equal(0f, Quaternion.Angle(Quaternion.identity, pivot.rotation), 2);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void LayoutRulesAnchorKeepAspectClampBarsWarnOnBareTilesAndHoldShadowsWhilePaused()
+		{
+			ResponsiveUIRect corner = null, keep = null;
+			ProgressBarRendererController bar = null;
+			SpriteRenderer fill = null, shade = null;
+			ShadowController shadow = null;
+			Scene(() =>
+			{
+				corner = Obj<ResponsiveUIRect>("Corner", Vector3.zero);
+				(corner.x, corner.y, corner.width, corner.height) = (Field(ResponsiveUnit.Pixels, -10), Field(ResponsiveUnit.Pixels, -10), Field(ResponsiveUnit.Pixels, 100), Field(ResponsiveUnit.Pixels, 50));
+				(corner.anchor, corner.originAlignment, corner.worldDepth) = (AnchorPosition.topRight, AnchorPosition.topRight, 10);
+				keep = Obj<ResponsiveUIRect>("Keep", Vector3.zero);
+				keep.gameObject.AddComponent<SpriteRenderer>().sprite = Sprite.Create(null, new Rect(0, 0, 100, 50), Vector2.zero);
+				(keep.x, keep.y, keep.width, keep.height) = (Field(ResponsiveUnit.Pixels, 0), Field(ResponsiveUnit.Pixels, 0), Field(ResponsiveUnit.Pixels, 200), Field(ResponsiveUnit.Pixels, 300));
+				(keep.anchor, keep.originAlignment, keep.worldDepth, keep.maintainAspectRatioHeight) = (AnchorPosition.center, AnchorPosition.center, 10, true);
+				fill = Obj<SpriteRenderer>("Fill", Vector3.zero);
+				bar = Inactive<ProgressBarRendererController>("Bar", b => Set(b, "progressBarFill", fill));
+				shade = Obj<SpriteRenderer>("Shadow", Vector3.zero);
+				shadow = Inactive<ShadowController>("Robot", c => Set(c, "mShadowSpriteRenderer", shade));
+				var grid = Obj<GridLayoutGroup>("Grid", Vector3.zero);
+				Obj<RectTransform>("Tile", Vector3.zero, grid.transform);
+				grid.gameObject.AddComponent<GridLayoutScaler>();
+			});
+			Assert.Equal(Round(new Rect(-6.6667f + 914 / 76.8f, -5 + 708 / 76.8f, 100 / 76.8f, 50 / 76.8f)), Round(corner.getWorldRect()));
+			Assert.Equal(Round(new Rect(-100 / 76.8f, -50 / 76.8f, 200 / 76.8f, 100 / 76.8f)), Round(keep.getWorldRect()));
+			Assert.Contains("Warning: Grid tiles must have Layout Elements with preferred width and height!", Engine.Logs);
+
+			var block = new MaterialPropertyBlock();
+			bar.Value = 3;
+			fill.GetPropertyBlock(block);
+			Assert.Equal((0f, 0f), (bar.Value, block.GetFloat("_Cutoff")));
+			bar.MaxValue = 5;
+			bar.Value = -2;
+			fill.GetPropertyBlock(block);
+			Assert.Equal((0f, 0f), (bar.Value, block.GetFloat("_Cutoff")));
+
+			Managers.TimeManager.PauseTime();
+			shadow.HideShadow();
+			Engine.RunSeconds(0.2f);
+			Assert.Equal(1f, shade.color.a);
+			Managers.TimeManager.ResumeTime();
+			Engine.RunSeconds(0.2f);
+			Assert.Equal(0f, shade.color.a);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
