@@ -25,7 +25,7 @@ public class InputManagerProvider : MonoBehaviour
 
     private IInputManager CreateInputManager()
     {
-        return new TouchscreenInputManager();
+        return Input.touchSupported ? (IInputManager)new TouchscreenInputManager() : new MouseKeyboardInputManager();
     }
 
     private void Awake()

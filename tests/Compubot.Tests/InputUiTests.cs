@@ -170,6 +170,34 @@ namespace Compubot.Tests
 		}
 
 		[Fact]
+		public void WithoutATouchScreenTheMouseDrivesTheSameTouchables()
+		{
+			SimpleButton button = null;
+			ScreenTouchManager screen = null;
+			Scene(() =>
+			{
+				Input.touchSupported = false;
+				TouchManager(Obj<InputManagerProvider>("Input", Vector3.zero));
+				button = Touchable<SimpleButton>("Button", Vector3.zero);
+				screen = Obj<ScreenTouchManager>("Screen", Vector3.zero);
+			});
+			int taps = 0, drags = 0;
+			button.AddTapHandler(b => taps++);
+			screen.RegisterTouchDragListener(t => drags++);
+
+			Input.SetMousePosition(Px(Vector3.zero));
+			Input.SetMouseButton(0, true);
+			Engine.Step();
+			Assert.Equal(ButtonState.ButtonDown, button.CurrentState);
+			Input.SetMousePosition(Px(new Vector3(0.2f, 0.1f, 0)));
+			Engine.Step();
+			Input.SetMouseButton(0, false);
+			Engine.Step();
+			Assert.Equal((1, 1), (taps, drags));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
 		public void ButtonsAndTouchablesActOnTheirTouches()
 		{
 			SocialManager.LastShown = null;

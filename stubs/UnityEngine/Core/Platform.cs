@@ -87,7 +87,7 @@ namespace UnityEngine
 			foreach (KeyCode k in sTapped) SetKey(k, false);
 			sTapped.Clear();
 		}
-		internal static void Clear() { sHeld.Clear(); sDown.Clear(); sUp.Clear(); sTapped.Clear(); sTouches = new Touch[0]; mousePosition = Vector3.zero; }
+		internal static void Clear() { sHeld.Clear(); sDown.Clear(); sUp.Clear(); sTapped.Clear(); sTouches = new Touch[0]; mousePosition = Vector3.zero; touchSupported = true; }
 	}
 
 	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, Landscape = 3, LandscapeRight = 4, AutoRotation = 5 }
