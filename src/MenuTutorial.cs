@@ -146,6 +146,8 @@ public class MenuTutorial : MonoBehaviour
 	public void StopTutorial()
 	{
 		PauseTutorial(true);
+		StopAllCoroutines();
+		mCurrentTutorial = null;
 
 		if( mTextBG != null )
 		{
