@@ -647,6 +647,7 @@ public class TutorialManager : MonoBehaviour {
 
     void OnLoseConditionFinish() {
         mTextBG.rectTransform.anchoredPosition = new Vector2(-1000, -1000);
+        StartCoroutine(OnLoseConditionFinishCoroutine());
     }
 
     IEnumerator OnLoseConditionFinishCoroutine() {

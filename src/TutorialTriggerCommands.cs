@@ -141,6 +141,12 @@ public class TutorialTriggerCommands : TutorialType
   public override void BeginTutorial()
   {
     base.BeginTutorial();
+    mCommandsInQueue.Clear();
+    for (int i = 0; i < mGameMaster.CommandQueueList.Count; ++i)
+    {
+      mGameMaster.CommandQueueList[i].UnregisterCommandAddedListener(this.CheckCommandQueues);
+      mGameMaster.CommandQueueList[i].RegisterCommandAddedListener(this.CheckCommandQueues);
+    }
   }
   
   void CheckCommandQueues(RobotCommand command)

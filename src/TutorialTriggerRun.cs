@@ -43,6 +43,8 @@ public class TutorialTriggerRun : TutorialType
   public override void BeginTutorial()
   {
     base.BeginTutorial();
+    mCompubotGameMaster.UnregisterPushedCommandButtonListener(this.PushedRunCommandsButton);
+    Initialize(mCompubotGameMaster);
   }
 
   void PushedRunCommandsButton()

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Commands;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -168,6 +169,120 @@ namespace Compubot.Tests
 			Engine.RunSeconds(0.3f);
 			Assert.Equal("Second", m.Text.text);
 			Assert.Single(Engine.OpenedUrls);
+		}
+		#endregion
+
+		#region Level tutorial
+		// The level's tutorial manager, as a level scene holds it: a blank step object prefab, the arrow, the text box and its text.
+		class Tut
+		{
+			public TestLevel Level;
+			public TutorialManager Manager;
+			public Image Box, Arrow;
+			public Text Text;
+		}
+
+		static Tut LoadTutorialLevel(int number = 1, string[] map = null, System.Action<TestLevel> addObjects = null)
+		{
+			Tut t = new Tut();
+			t.Level = TestLevel.Load(map, level =>
+			{
+				GameObject stepPrefab;
+				using (Engine.BuildingPrefabs())
+				{
+					stepPrefab = new GameObject("TutorialStep");
+				}
+				Transform canvas = level.Root.transform.Find("Canvas");
+				t.Manager = TestLevel.Add<TutorialManager>(Child<RectTransform>(canvas.gameObject, "TutorialManager").gameObject);
+				t.Arrow = Child<Image>(canvas.gameObject, "Arrow");
+				t.Box = Child<Image>(canvas.gameObject, "TextBG");
+				t.Text = Child<Text>(t.Box.gameObject, "Text");
+				Set.Set(t.Manager, "mTutorialObjectPrefab", stepPrefab);
+				Set.Set(t.Manager, "mArrow", t.Arrow);
+				Set.Set(t.Manager, "mTextBG", t.Box);
+				Set.Set(t.Manager, "mTextField", t.Text);
+				if (addObjects != null)
+				{
+					addObjects(level);
+				}
+			}, 1, number);
+			return t;
+		}
+
+		static bool Highlighted(TestLevel level, Names command)
+		{
+			Sprite sprite = level.Palette[command].GetComponent<Image>().sprite;
+			return sprite != null && sprite.name == command + "Highlight";
+		}
+
+		[Fact]
+		public void LevelTutorialStepsEndByTimeCommandsAndRunThenTheWinMessageHoldsTheVictory()
+		{
+			Tut t = LoadTutorialLevel(map: new[] { ".S", "W." });
+			TestLevel level = t.Level;
+			Image arrow = t.Manager.CurrentTutorial.mTutorialArrows[0].mArrowObj;
+			Assert.Equal("Welcome!\nLet's go.", t.Text.text);
+			Assert.Equal(new Vector2(0, 84), t.Box.rectTransform.anchoredPosition);
+			Assert.True(arrow.gameObject.activeSelf);
+			Assert.Equal(new Vector2(-412, 184), arrow.rectTransform.anchoredPosition);
+			Assert.True(Managers.AudioSource.ContainsAudioClip("intro_1"));
+
+			Assert.True(Engine.StepUntil(() => t.Text.text == "Drag the forward command."));
+			Assert.InRange(Time.time, 6f, 6.5f);
+			Assert.False(arrow.gameObject.activeSelf);
+			Assert.Equal(new Vector2(0, 284), t.Box.rectTransform.anchoredPosition);
+			Assert.True(Highlighted(level, Names.MOVE_FORWARD));
+			level.Tap(Names.MOVE_FORWARD);
+			Assert.Equal("Drag the forward command.", t.Text.text);
+			level.Tap(Names.TURN_LEFT);
+			Assert.Equal("Press run.", t.Text.text);
+
+			level.Tap(Names.MOVE_FORWARD);
+			level.Play();
+			Assert.Contains("Log: Finished Last Tutorial", Engine.Logs);
+			Assert.Equal(new Vector3(-1000, -1000, 0), t.Box.transform.position);
+
+			Animator robot = level.Robot.GetComponentInChildren<Animator>();
+			Assert.True(Engine.StepUntil(() => t.Text.text == "Well done!", 200));
+			Assert.Equal(new Vector2(0, 284), t.Box.rectTransform.anchoredPosition);
+			Engine.RunSeconds(2.8f);
+			Assert.False(robot.GetCurrentAnimatorStateInfo(0).IsName("Victory"));
+			Engine.RunSeconds(0.4f);
+			Assert.True(robot.GetCurrentAnimatorStateInfo(0).IsName("Victory"));
+			Assert.Equal(new Vector3(-1000, -1000, 0), t.Box.transform.position);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void CommandsInAnotherOrderKeepTheStepAndALoseMessageShowsThenTheStepsRunAgain()
+		{
+			Tut t = LoadTutorialLevel(addObjects: level => Set.Set(level.GameMaster, "mFailureAction", TestLevel.Add<KeepScreenAwakeAction>(level.GameMaster.gameObject)));
+			TestLevel level = t.Level;
+			Assert.True(Engine.StepUntil(() => t.Text.text == "Drag the forward command."));
+			level.Tap(Names.TURN_LEFT);
+			level.Tap(Names.MOVE_FORWARD);
+			Assert.Equal("Drag the forward command.", t.Text.text);
+			level.Tap(Names.MOVE_FORWARD);
+			level.Tap(Names.TURN_LEFT);
+			Assert.Equal("Press run.", t.Text.text);
+			level.Play();
+
+			Assert.True(Engine.StepUntil(() => t.Text.text == "Try again.", 300));
+			Assert.Equal(new Vector2(0, 284), t.Box.rectTransform.anchoredPosition);
+			Engine.RunSeconds(1.3f);
+			Assert.Equal("Try again.", t.Text.text);
+			Engine.RunSeconds(0.4f);
+			Assert.Equal("Welcome!\nLet's go.", t.Text.text);
+			Assert.Equal(new Vector2(0, 84), t.Box.rectTransform.anchoredPosition);
+			Assert.True(t.Manager.CurrentTutorial.mTutorialArrows[0].mArrowObj.gameObject.activeSelf);
+			Assert.True(Engine.StepUntil(() => t.Text.text == "Drag the forward command."));
+			level.Tap(Names.MOVE_FORWARD);
+			Assert.Equal("Drag the forward command.", t.Text.text);
+			level.Tap(Names.TURN_LEFT);
+			Assert.Equal("Press run.", t.Text.text);
+			level.Play();
+			Assert.Equal(2, Engine.Logs.Count(l => l == "Log: Finished Last Tutorial"));
+			Assert.Empty(Engine.Exceptions);
 		}
 		#endregion
 	}
