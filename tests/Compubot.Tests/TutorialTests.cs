@@ -22,7 +22,7 @@ namespace Compubot.Tests
 			public OpenURLAction Extra;
 		}
 
-		static Menu BuildMenuTutorial(bool startAutomatically, bool canSkip, float delay)
+		static Menu BuildMenuTutorial(bool startAutomatically, bool canSkip, float delay, bool final = true)
 		{
 			Menu m = new Menu();
 			GameObject root = new GameObject("Tutorial");
@@ -32,8 +32,8 @@ namespace Compubot.Tests
 			m.Picture = Child<Image>(root, "Picture");
 			m.Extra = Child<OpenURLAction>(root, "Extra");
 			m.Extra.URLtoVisit = "http://compubot.example/help";
-			LoadSceneAction final = Child<LoadSceneAction>(root, "Final");
-			final.TargetSceneName = Scenes.Names.MainMenu.ToString();
+			LoadSceneAction finalAction = Child<LoadSceneAction>(root, "Final");
+			finalAction.TargetSceneName = Scenes.Names.MainMenu.ToString();
 			MenuTutorialEntry first = Entry(root, "Voice1", 2f, "Hello/nthere", 0f);
 			Set.Set(first, "optionalImage", m.Picture);
 			first.extraActionsList.Add(m.Extra);
@@ -41,7 +41,7 @@ namespace Compubot.Tests
 			MenuTutorialEntry second = Entry(root, "Voice2", 1f, "Second", 3f);
 			MenuTutorialList list = Child<MenuTutorialList>(root, "List");
 			Set.Set(list, "mTutorialList", new List<MenuTutorialEntry> { first, second });
-			Set.Set(list, "mFinalAction", final);
+			Set.Set(list, "mFinalAction", final ? finalAction : null);
 			Set.Set(list, "mStartAutomatically", startAutomatically);
 			m.Tutorial = root.AddComponent<MenuTutorial>();
 			Set.Set(m.Tutorial, "mTextBG", m.Box);
@@ -117,6 +117,7 @@ namespace Compubot.Tests
 			Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
 			Assert.Empty(Engine.Exceptions);
 		}
+
 		[Fact]
 		public void MenuTutorialStopHidesAndHoldsItAndAStartAfterAStopPlaysTheEntriesOnce()
 		{
@@ -147,6 +148,7 @@ namespace Compubot.Tests
 			Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
 			Assert.Equal(1, finished);
 		}
+
 		[Fact]
 		public void MenuTutorialStartsWhenAskedWaitsTheVoiceDelayIgnoresClicksWhenUnskippableAndASecondStart()
 		{
@@ -282,6 +284,101 @@ namespace Compubot.Tests
 			Assert.Equal("Press run.", t.Text.text);
 			level.Play();
 			Assert.Equal(2, Engine.Logs.Count(l => l == "Log: Finished Last Tutorial"));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void ArInfoHoldsTheLevelTutorialAndArModeRepeatsTheMenuTutorialUntilTurnedOff()
+		{
+			Menu m = null;
+			ARInstructionsAction info = null;
+			ARActivateAction activate = null;
+			Tut t = LoadTutorialLevel(addObjects: level =>
+			{
+				level.Root.transform.Find("Canvas").tag = "CompubotUI";
+				info = TestLevel.Add<ARInstructionsAction>(level.Root);
+				activate = TestLevel.Add<ARActivateAction>(level.Root);
+				m = BuildMenuTutorial(false, true, 0f, false);
+				ARTutorialReminder reminder = TestLevel.Add<ARTutorialReminder>(level.Root);
+				Set.Set(reminder, "mTutorial", m.Tutorial);
+			});
+			Image arrow = t.Manager.CurrentTutorial.mTutorialArrows[0].mArrowObj;
+			info.ExecuteAction();
+			Assert.True(Managers.ARManager.ARInformation.activeSelf);
+			Assert.False(t.Box.gameObject.activeSelf);
+			Assert.False(arrow.gameObject.activeSelf);
+			Engine.RunSeconds(5f);
+			activate.ExecuteAction();
+			Assert.True(Managers.ARManager.ARActivated);
+			Assert.False(Managers.ARManager.ARInformation.activeSelf);
+
+			Engine.RunSeconds(11.8f);
+			Assert.False(m.Box.gameObject.activeSelf);
+			Engine.RunSeconds(0.3f);
+			Assert.True(m.Box.gameObject.activeSelf);
+			Assert.True(Playing("Voice1"));
+			Engine.RunSeconds(5.2f);
+			Assert.False(m.Box.gameObject.activeSelf);
+			Engine.RunSeconds(7f);
+			Assert.True(m.Box.gameObject.activeSelf);
+			Assert.Equal("Hello\nthere", m.Text.text);
+			Assert.Equal("Welcome!\nLet's go.", t.Text.text);
+
+			info.ExecuteAction();
+			Assert.False(Managers.ARManager.ARActivated);
+			Assert.False(m.Box.gameObject.activeSelf);
+			Assert.True(t.Box.gameObject.activeSelf);
+			Assert.True(arrow.gameObject.activeSelf);
+			Assert.True(Engine.StepUntil(() => t.Text.text == "Drag the forward command.", 200));
+			Engine.RunSeconds(13f);
+			Assert.False(m.Box.gameObject.activeSelf);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		static T Step<T>(TestLevel level, string text, float x = 0, float y = 0) where T : TutorialType
+		{
+			GameObject go = new GameObject(text);
+			go.transform.SetParent(level.Root.transform, false);
+			T step = TestLevel.Add<T>(go);
+			Set.Set(step, "mText", text);
+			Set.Set(step, "mTextPosition", new Vector2(x, y));
+			return step;
+		}
+
+		[Fact]
+		public void StepsGivenInTheSceneComeBeforeTheFileAndALevelWithNeitherPlaysWithoutATutorial()
+		{
+			Tut t = LoadTutorialLevel(map: new[] { ".S", "W." }, addObjects: level =>
+			{
+				TutorialTriggerTime first = Step<TutorialTriggerTime>(level, "Scene step.", 512, 300);
+				Set.Set(first, "mTime", 5f);
+				TutorialTriggerCommands turn = Step<TutorialTriggerCommands>(level, "Turn right.");
+				Set.Set(turn, "mStringCommandList", new List<string> { "TURN_RIGHT" });
+				Set.Set(turn, "mCommandsToHighlight", new List<RobotCommand> { level.Palette[Names.TURN_RIGHT] });
+				TutorialManagerFinder finder = TestLevel.Add<TutorialManagerFinder>(level.Root);
+				Set.Set(finder, "mTutorialList", new List<TutorialType> { first, turn, Step<TutorialTriggerRun>(level, "Run it.") });
+			});
+			TestLevel level = t.Level;
+			Assert.Equal("Scene step.", t.Text.text);
+			Assert.Equal(new Vector2(0, 84), t.Box.rectTransform.anchoredPosition);
+			Assert.False(Managers.AudioSource.ContainsAudioClip("intro_1"));
+			Assert.True(Engine.StepUntil(() => t.Text.text == "Turn right."));
+			Assert.True(Highlighted(level, Names.TURN_RIGHT));
+			level.Tap(Names.TURN_RIGHT);
+			Assert.Equal("Run it.", t.Text.text);
+			level.Play();
+			Assert.Contains("Log: Finished Last Tutorial", Engine.Logs);
+
+			t = LoadTutorialLevel(2, new[] { ".S", "W." });
+			Assert.False(t.Box.gameObject.activeSelf);
+			Assert.False(t.Arrow.gameObject.activeSelf);
+			Assert.Contains("Warning: There are no tutorials in this level", Engine.Logs);
+			t.Level.Tap(Names.MOVE_FORWARD);
+			t.Level.Tap(Names.TURN_LEFT);
+			t.Level.Tap(Names.MOVE_FORWARD);
+			t.Level.Play();
+			Animator robot = t.Level.Robot.GetComponentInChildren<Animator>();
+			Assert.True(Engine.StepUntil(() => robot.GetCurrentAnimatorStateInfo(0).IsName("Victory"), 150));
 			Assert.Empty(Engine.Exceptions);
 		}
 		#endregion
