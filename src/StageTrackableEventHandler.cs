@@ -3,8 +3,8 @@ using UnityEngine;
 namespace Vuforia
 {
     // Sits on the stage image target. In AR mode the level grid is carried by ChildObject, which
-    // is shown while tracking is on (the stage counts as found) and hidden when tracking is off.
-    public class StageTrackableEventHandler : MonoBehaviour
+    // is shown while tracking is on and the target is found, and hidden otherwise.
+    public class StageTrackableEventHandler : MonoBehaviour, ITrackableEventHandler
     {
         [SerializeField]
         private GameObject mLevelGridObject;
@@ -33,9 +33,32 @@ namespace Vuforia
             get { return mChildObject; }
         }
 
+        private TrackableBehaviour mTrackableBehaviour;
+        private bool mTrackingEnabled;
+
+        void Awake()
+        {
+            mTrackableBehaviour = GetComponent<TrackableBehaviour>();
+            if (mTrackableBehaviour != null)
+            {
+                mTrackableBehaviour.RegisterTrackableEventHandler(this);
+            }
+        }
+
         public void EnableTracking(bool enableTracking)
         {
-            mChildObject.SetActive(enableTracking);
+            mTrackingEnabled = enableTracking;
+            ShowChildIfFound();
+        }
+
+        public void OnTrackableStateChanged(TrackableBehaviour.Status previousStatus, TrackableBehaviour.Status newStatus)
+        {
+            ShowChildIfFound();
+        }
+
+        private void ShowChildIfFound()
+        {
+            mChildObject.SetActive(mTrackingEnabled && mTrackableBehaviour != null && mTrackableBehaviour.CurrentStatus != TrackableBehaviour.Status.NOT_FOUND);
         }
     }
 }

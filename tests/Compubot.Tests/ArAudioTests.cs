@@ -219,6 +219,7 @@ namespace Compubot.Tests
 		{
 			public TestLevel Level;
 			public GameObject Stage, Camera, TargetChild, Canvas;
+			public Vuforia.TrackableBehaviour Tracker;
 			public ARInstructionsAction Instructions, ForcedInstructions;
 			public ARActivateAction Activate;
 			public TutorialManager Tutorial;
@@ -237,7 +238,9 @@ namespace Compubot.Tests
 				ar.Stage.tag = "Stage";
 				ar.Camera = Child(root, "ARCamera");
 				ar.Camera.AddComponent<Vuforia.VuforiaBehaviour>();
-				Vuforia.StageTrackableEventHandler target = Child(root, "StageTarget").AddComponent<Vuforia.StageTrackableEventHandler>();
+				GameObject stageTarget = Child(root, "StageTarget");
+				ar.Tracker = stageTarget.AddComponent<Vuforia.TrackableBehaviour>();
+				Vuforia.StageTrackableEventHandler target = stageTarget.AddComponent<Vuforia.StageTrackableEventHandler>();
 				ar.TargetChild = Child(target.transform, "StageContent");
 				Set(target, "mChildObject", ar.TargetChild);
 				ar.Canvas = root.Find("Canvas").gameObject;
@@ -281,7 +284,8 @@ namespace Compubot.Tests
 
 			ar.Activate.ExecuteAction();
 			Engine.Step();
-			Assert.False(info.activeSelf);
+			Assert.False(info.activeSelf || ar.TargetChild.activeSelf);
+			ar.Tracker.SetStatus(Vuforia.TrackableBehaviour.Status.TRACKED);
 			Assert.True(Managers.ARManager.ARActivated && ar.Camera.activeSelf && ar.TargetChild.activeSelf);
 			Assert.Same(ar.TargetChild.transform, ar.Grid.parent);
 			Assert.False(ar.Stage.activeSelf);
@@ -302,6 +306,7 @@ namespace Compubot.Tests
 		public void ARButtonsToggleOnceUsedShowForcedHelpAndStopAfterAVictory()
 		{
 			ArLevel ar = LoadArLevel(new[] { "S", "W" });
+			ar.Tracker.SetStatus(Vuforia.TrackableBehaviour.Status.TRACKED);
 			GameObject info = Managers.ARManager.ARInformation;
 			ar.Instructions.ExecuteAction();
 			ar.Activate.ExecuteAction();
