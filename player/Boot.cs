@@ -117,7 +117,7 @@ namespace Startup
 				blocks.startBlock = Model("StartBlock");
 				blocks.endBlock = Model("EndBlock");
 				blocks.lowerActivateBlock = Model("LowerActivateBlock");
-				blocks.batteryActivateBlock = Model("BatteryActivateBlock");
+				blocks.batteryActivateBlock = BatteryBlock();
 				Set(environment, "blockPrefabs", blocks);
 				Set(environment, "levelBlockSpawnParticle", Model("BlockSpawnParticle").AddComponent<ParticleSystem>());
 
@@ -136,6 +136,18 @@ namespace Startup
 			}
 			Set(levels, "sections", sections);
 			return levels;
+		}
+
+		// The battery block's mesh: its battery hides (and its particle plays) when the block is activated.
+		private static GameObject BatteryBlock()
+		{
+			GameObject model = Model("BatteryActivateBlock");
+			LevelBlockMeshBattery mesh = model.AddComponent<LevelBlockMeshBattery>();
+			Set(mesh, "mMeshObject", Child(model, "Mesh"));
+			Set(mesh, "mGlowObject", Child(model, "Glow"));
+			Set(mesh, "mBatteryObject", Child(model, "Battery"));
+			Set(mesh, "mActivateParticleEffect", Child(model, "BatteryParticle").AddComponent<ParticleSystem>());
+			return model;
 		}
 
 		private static GameObject RobotModel<TAnimator>(string name) where TAnimator : PalAnimatorController

@@ -1,0 +1,182 @@
+using System.Collections.Generic;
+using Commands;
+using UnityEngine;
+using Xunit;
+using Boot = Startup.Boot;
+
+namespace Compubot.Tests
+{
+	public class LevelObjectTests
+	{
+		static void Near(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 1e-3f, "Expected " + expected + ", actual " + actual); }
+
+		static GameObject Child(Component parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go;
+		}
+
+		// An obstacle standing on the block of cell (x, z), turned by yaw degrees, with its mesh.
+		static T Obstacle<T>(TestLevel level, int x, int z, float yaw = 0) where T : Obstacle
+		{
+			GameObject go = level.AddObject(typeof(T).Name, x, 0, z);
+			go.transform.eulerAngles = new Vector3(0, yaw, 0);
+			T obstacle = TestLevel.Add<T>(go);
+			Boot.Set(obstacle, "mMeshObject", Child(obstacle, "Mesh"));
+			return obstacle;
+		}
+
+		static T Action<T>(Component holder, string field, object target) where T : BaseActionHolder
+		{
+			T action = TestLevel.Add<T>(Child(holder, typeof(T).Name));
+			Boot.Set(action, field, target);
+			return action;
+		}
+
+		static HardLightTrap Trap(TestLevel level, int x, int z, bool on)
+		{
+			HardLightTrap trap = Obstacle<HardLightTrap>(level, x, z);
+			Boot.Set(trap, "mIsActivated", on);
+			Boot.Set(trap, "mParticleOn", Child(trap, "ParticleOn"));
+			Boot.Set(trap, "mTrappedPlayerParticle", Child(trap, "TrappedParticle"));
+			return trap;
+		}
+
+		static void Program(TestLevel level, params Names[] commands)
+		{
+			foreach (Names command in commands)
+			{
+				level.Tap(command);
+			}
+		}
+
+		static ParticleSystem Particle(Component parent, string name) { return Child(parent, name).AddComponent<ParticleSystem>(); }
+
+		// Plays the program until the robot is destroyed and returns where it vanished. Its commands stop (the queue stays at
+		// command number `running`), then the lose event and the level resets.
+		static Vector3 PlayUntilDestroyed(TestLevel level, int running)
+		{
+			int loses = 0, commandAtLose = -1;
+			level.GameMaster.RegisterLoseConditionListener(() => { loses++; commandAtLose = level.Queue.CurCommandNum; });
+			level.Play();
+			Assert.True(Engine.StepUntil(() => !level.Robot.gameObject.activeSelf, 300));
+			Vector3 vanished = level.Robot.transform.position;
+			Assert.True(Engine.StepUntil(() => loses == 1, 200));
+			Assert.Equal(running, commandAtLose);
+			Engine.RunSeconds(1);
+			Assert.Equal(1, loses);
+			Assert.False(level.GameMaster.IsPlayingCommands);
+			Assert.True(level.Robot.gameObject.activeSelf);
+			Near(level.Robot.mSavedPosition, level.Robot.mCurrentPosition);
+			Assert.Empty(Engine.Exceptions);
+			return vanished;
+		}
+
+		static Vector3 CellOf(Vector3 position) { return new Vector3(Mathf.Floor(position.x), 0, Mathf.Floor(position.z)); }
+
+		[Fact]
+		public void AnActivateBlockLowersABlockTogglesAnObstacleAndEmptiesItsBatteryUntilTheLevelResets()
+		{
+			ActivateBlock lever = null;
+			LevelBlock raised = null;
+			HardLightTrap trap = null;
+			TestLevel level = TestLevel.Load(new[] { "S." }, l =>
+			{
+				lever = l.AddBlock<ActivateBlock>(0, 0, 1);
+				Boot.Set(lever, "mMyBlockType", LevelBlock.BlockType.ACTIVATEBLOCK_BATTERY);
+				raised = l.AddBlock<LevelBlock>(0, 1, 2);
+				trap = Trap(l, 1, 0, false);
+				Boot.Set(lever, "triggerLevelActionList", new List<BaseActionHolder>
+				{
+					Action<LowerLevelBlockAction>(lever, "targetBlock", raised), Action<ToggleObstacleAction>(lever, "mTargetObstacle", trap)
+				});
+			});
+			GameObject battery = lever.LevelBlockMesh.transform.Find("Battery").gameObject;
+			GameObject trapOn = trap.transform.Find("ParticleOn").gameObject;
+			Assert.True(battery.activeSelf);
+			Assert.False(trapOn.activeSelf);
+			Program(level, Names.MOVE_FORWARD, Names.ACTIVATE, Names.MOVE_FORWARD);
+
+			level.PlayToEnd();
+			Assert.True(lever.IsActivated);
+			Near(TestLevel.Cell(0, 2), raised.mCurrentPosition);
+			Near(new Vector3(0.5f, 0.5f, 2.5f), raised.transform.position);
+			Near(TestLevel.Cell(0, 2), level.Robot.mCurrentPosition);
+			Assert.True(trapOn.activeSelf);
+			Assert.False(battery.activeSelf);
+
+			Engine.RunSeconds(2);
+			Assert.False(level.GameMaster.IsPlayingCommands);
+			Assert.False(lever.IsActivated);
+			Near(TestLevel.Cell(0, 2, 1), raised.mCurrentPosition);
+			Near(new Vector3(0.5f, 1.5f, 2.5f), raised.transform.position);
+			Assert.False(trapOn.activeSelf);
+			Assert.True(battery.activeSelf);
+			Assert.Empty(Engine.Exceptions);
+		}
+	
+		[Fact]
+		public void ACrusherCrushesTheRobotInItsCellOnItsTurn()
+		{
+			TestLevel level = TestLevel.Load(new[] { "S", ".", "." }, l =>
+			{
+				Crusher crusher = Obstacle<Crusher>(l, 0, 1);
+				Boot.Set(crusher, "mCommandWaitIntervals", 1);
+				Boot.Set(crusher, "mParticleSystem", Particle(crusher, "Dust"));
+				Boot.Set(crusher, "mCrusherParticleMesh", Child(crusher, "ParticleMesh"));
+				Boot.Set(crusher, "mGroundImage", Child(crusher, "Ground").AddComponent<SpriteRenderer>());
+				Boot.Set(crusher, "mGroundSprites", new List<Sprite> { Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero) });
+			});
+			Program(level, Names.MOVE_FORWARD, Names.MOVE_FORWARD, Names.MOVE_FORWARD);
+			Near(TestLevel.Cell(0, 1), CellOf(PlayUntilDestroyed(level, 1)));
+		}
+
+		[Fact]
+		public void APusherPushesTheRobotBehindItOffTheGrid()
+		{
+			TestLevel level = TestLevel.Load(new[] { "S", "." }, l =>
+			{
+				Pusher pusher = Obstacle<Pusher>(l, 0, 1);
+				foreach (string part in new[] { "mPusherOn", "mPusherOff", "mObjectToLaunch" })
+				{
+					Boot.Set(pusher, part, Child(pusher, part.Substring(1)));
+				}
+				foreach (string particle in new[] { "mFireParticle", "mChargeParticle", "mSteamParticle", "mBurstParticle" })
+				{
+					Boot.Set(pusher, particle, Particle(pusher, particle.Substring(1)));
+				}
+			});
+			Program(level, Names.TURN_LEFT, Names.TURN_LEFT);
+			Near(TestLevel.Cell(0, 3), CellOf(PlayUntilDestroyed(level, 0)));
+		}
+
+		[Fact]
+		public void ALaserBeamToTheReceiverInLineDestroysTheRobotWalkingIntoIt()
+		{
+			DigitalRuby.LightningBolt.LightningBoltScript bolt = null;
+			TestLevel level = TestLevel.Load(new[] { ".S.", "...", "..." }, l =>
+			{
+				LaserEmitter emitter = Obstacle<LaserEmitter>(l, 2, 1, 270);
+				Obstacle<LaserReceiver>(l, 0, 1, 90);
+				GameObject beam = Child(emitter, "Beam");
+				beam.transform.localPosition = new Vector3(0, 1, 0);
+				BoxCollider collider = beam.AddComponent<BoxCollider>();
+				collider.isTrigger = true;
+				collider.size = new Vector3(0.2f, 0.2f, 1);
+				Boot.Set(beam.AddComponent<PlayerDestroyerCollider>(), "mHitPlayerParticle", Particle(beam.transform, "Hit"));
+				bolt = Child(emitter, "Bolt").AddComponent<DigitalRuby.LightningBolt.LightningBoltScript>();
+				bolt.StartObject = Child(bolt, "Start");
+				bolt.EndObject = Child(bolt, "End");
+				Boot.Set(emitter, "mLightningObject", bolt);
+				Boot.Set(emitter, "mCollider", collider);
+				Boot.Set(emitter, "mExtraLaserParticle", Particle(emitter, "Glow"));
+			});
+			Program(level, Names.MOVE_FORWARD, Names.MOVE_FORWARD);
+			Assert.True(bolt.gameObject.activeSelf);
+			Near(new Vector3(0.5f, 0.5f, 1.5f), bolt.EndObject.transform.position);
+			Vector3 vanished = PlayUntilDestroyed(level, 0);
+			Assert.InRange(vanished.z, 0.9f, 1.5f);
+		}
+	}
+}
