@@ -73,6 +73,8 @@ namespace Compubot.Tests
 			return vanished;
 		}
 
+		static Vector3 Flat(Component c) { return Vector3.Scale(c.transform.position, new Vector3(1, 0, 1)); }
+
 		static Vector3 CellOf(Vector3 position) { return new Vector3(Mathf.Floor(position.x), 0, Mathf.Floor(position.z)); }
 
 		[Fact]
@@ -177,6 +179,109 @@ namespace Compubot.Tests
 			Near(new Vector3(0.5f, 0.5f, 1.5f), bolt.EndObject.transform.position);
 			Vector3 vanished = PlayUntilDestroyed(level, 0);
 			Assert.InRange(vanished.z, 0.9f, 1.5f);
+		}
+	
+		[Fact]
+		public void MagnetsPullARobotInRangeToTheCellInFrontOfThemOneAfterAnotherAndCheckTheWin()
+		{
+			TestLevel level = TestLevel.Load(new[] { "S..", "...", ".W.", "..." }, l =>
+			{
+				foreach (Magnet magnet in new[] { Obstacle<Magnet>(l, 0, 3, 180), Obstacle<Magnet>(l, 2, 2, 270) })
+				{
+					Boot.Set(magnet, "mParticleOn", Child(magnet, "ParticleOn"));
+					Boot.Set(magnet, "mParticleSystemToSpawnOnPlayerObj", Child(magnet, "PullParticle"));
+				}
+			});
+			level.Tap(Names.MOVE_FORWARD);
+			level.PlayToEnd();
+			Assert.True(level.GameMaster.Victory);
+			Near(TestLevel.Cell(1, 2), level.Robot.mCurrentPosition);
+			Near(new Vector3(1.5f, 0, 2.5f), Flat(level.Robot));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void AHardLightTrapFreezesTheRobotOnItAndClosesItsBlockUntilTheLevelResets()
+		{
+			HardLightTrap trap = null;
+			TestLevel level = TestLevel.Load(new[] { "S", ".", "." }, l =>
+			{
+				trap = Trap(l, 0, 1, true);
+				PlayAudioClipActionHolder audio = TestLevel.Add<PlayAudioClipActionHolder>(Child(trap, "TrapAudio"));
+				audio.ClipToPlay = AudioClip.CreatePlaceholder("Trapped", 1f);
+				Boot.Set(trap, "mTrappingAudio", audio);
+			});
+			LevelBlock trapBlock = level.Grid.GetLevelBlockFromPosition(TestLevel.Cell(0, 1));
+			Program(level, Names.MOVE_FORWARD, Names.MOVE_FORWARD, Names.MOVE_FORWARD);
+			level.PlayToEnd();
+			Near(TestLevel.Cell(0, 1), level.Robot.mCurrentPosition);
+			Assert.True(trap.transform.Find("TrappedParticle").gameObject.activeSelf);
+			Assert.False(trapBlock.IsWalkable);
+			Engine.RunSeconds(2);
+			Assert.True(trapBlock.IsWalkable);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void ATeleporterSendsTheRobotToItsLinkedPadWhereItCarriesOn()
+		{
+			TestLevel level = TestLevel.Load(new[] { "S..", "...", "..." }, l =>
+			{
+				Teleporter from = Obstacle<Teleporter>(l, 0, 1), to = Obstacle<Teleporter>(l, 2, 2, 180);
+				foreach (Teleporter pad in new[] { from, to })
+				{
+					Boot.Set(pad, "mLinkedTeleporter", pad == from ? to : from);
+					Boot.Set(pad, "mTeleporterOnObject", Child(pad, "On"));
+					Boot.Set(pad, "mTeleporterOffObject", Child(pad, "Off"));
+				}
+			});
+			Program(level, Names.MOVE_FORWARD, Names.MOVE_FORWARD);
+			level.PlayToEnd();
+			Near(TestLevel.Cell(2, 1), level.Robot.mCurrentPosition);
+			Near(Vector3.back, level.Robot.transform.forward);
+			Near(new Vector3(2.5f, 0, 1.5f), Flat(level.Robot));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void ATriggerActionRunsItsActionWhenTheRobotEntersItsCollider()
+		{
+			AudioClip chime = null;
+			TestLevel level = TestLevel.Load(new[] { "S", "." }, l =>
+			{
+				GameObject zone = l.AddObject("Zone", 0, 1, 1);
+				zone.AddComponent<BoxCollider>().isTrigger = true;
+				PlayAudioClipActionHolder audio = TestLevel.Add<PlayAudioClipActionHolder>(zone);
+				audio.ClipToPlay = chime = AudioClip.CreatePlaceholder("Chime", 1f);
+				zone.AddComponent<TriggerAction>().actionToRun = audio;
+			});
+			level.Tap(Names.MOVE_FORWARD);
+			Assert.Null(Managers.AudioSource.GetAudioSource(chime, true));
+			level.Play();
+			Assert.True(Engine.StepUntil(() => Managers.AudioSource.GetAudioSource(chime, true) != null, 60));
+			Assert.InRange(level.Robot.transform.position.z, 0.5f, 1.5f);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void AGridReplacerPutsTheEnvironmentsGridInPlaceOfItsPlane()
+		{
+			GameObject holder = null, plane = null;
+			TestLevel level = TestLevel.Load(null, l =>
+			{
+				holder = Child(l.Root.transform, "GridHolder");
+				plane = Child(holder.transform, "GridPlane");
+				plane.transform.localPosition = new Vector3(1, 2, 3);
+				Boot.Set(holder.AddComponent<GridReplacer>(), "mGridPlane", plane);
+				Child(l.Root.transform, "Unset").AddComponent<GridReplacer>();
+			});
+			Assert.True(plane == null);
+			Transform grid = holder.transform.GetChild(0);
+			Assert.Equal(1, holder.transform.childCount);
+			Assert.Equal("Grid(Clone)", grid.name);
+			Near(Vector3.zero, grid.localPosition);
+			Assert.Contains("Error: Cannot replace grid as mGridPlane is not set", Engine.Logs);
+			Assert.Empty(Engine.Exceptions);
 		}
 	}
 }
