@@ -436,12 +436,12 @@ public class CommandQueue : MonoBehaviour {
     public void CheckNextCommandForConflicts() {
         // Check to see if the command targeting our desintation
         if (mCurCommandNum < mCommandsToRunList.Count) {
-            CommandForward forwardCommand = CommandsToRunList[mCurCommandNum].GetComponent<CommandForward>();
+            CommandForward forwardCommand = CommandsToRunList[mCurCommandNum] as CommandForward;
             if (forwardCommand != null) {
                 forwardCommand.RequestBlockLanding(mTargetPlayer);
             }
 
-            CommandJump jumpCommand = CommandsToRunList[mCurCommandNum].GetComponent<CommandJump>();
+            CommandJump jumpCommand = CommandsToRunList[mCurCommandNum] as CommandJump;
             if (jumpCommand != null) {
                 jumpCommand.RequestBlockLanding(mTargetPlayer);
             }

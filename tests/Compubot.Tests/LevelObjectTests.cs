@@ -78,7 +78,7 @@ namespace Compubot.Tests
 		static Vector3 CellOf(Vector3 position) { return new Vector3(Mathf.Floor(position.x), 0, Mathf.Floor(position.z)); }
 
 		[Fact]
-		public void AnActivateBlockLowersABlockTogglesAnObstacleAndEmptiesItsBatteryUntilTheLevelResets()
+		public void AnActivateBlockLowersABlockTogglesAnObstacleAndEmptiesItsBatteryOncePerRoundUntilTheLevelResets()
 		{
 			ActivateBlock lever = null;
 			LevelBlock raised = null;
@@ -98,7 +98,7 @@ namespace Compubot.Tests
 			GameObject trapOn = trap.transform.Find("ParticleOn").gameObject;
 			Assert.True(battery.activeSelf);
 			Assert.False(trapOn.activeSelf);
-			Program(level, Names.MOVE_FORWARD, Names.ACTIVATE, Names.MOVE_FORWARD);
+			Program(level, Names.MOVE_FORWARD, Names.ACTIVATE, Names.ACTIVATE, Names.MOVE_FORWARD);
 
 			level.PlayToEnd();
 			Assert.True(lever.IsActivated);
@@ -119,19 +119,25 @@ namespace Compubot.Tests
 		}
 	
 		[Fact]
-		public void ACrusherCrushesTheRobotInItsCellOnItsTurn()
+		public void ACrusherCrushesTheRobotInItsCellOnlyOnItsTurn()
 		{
-			TestLevel level = TestLevel.Load(new[] { "S", ".", "." }, l =>
+			TestLevel level = TestLevel.Load(new[] { "S", ".", ".", "." }, l =>
 			{
 				Crusher crusher = Obstacle<Crusher>(l, 0, 1);
-				Boot.Set(crusher, "mCommandWaitIntervals", 1);
+				Boot.Set(crusher, "mCommandWaitIntervals", 2);
 				Boot.Set(crusher, "mParticleSystem", Particle(crusher, "Dust"));
 				Boot.Set(crusher, "mCrusherParticleMesh", Child(crusher, "ParticleMesh"));
 				Boot.Set(crusher, "mGroundImage", Child(crusher, "Ground").AddComponent<SpriteRenderer>());
 				Boot.Set(crusher, "mGroundSprites", new List<Sprite> { Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero) });
 			});
 			Program(level, Names.MOVE_FORWARD, Names.MOVE_FORWARD, Names.MOVE_FORWARD);
-			Near(TestLevel.Cell(0, 1), CellOf(PlayUntilDestroyed(level, 1)));
+			level.PlayToEnd();
+			Near(TestLevel.Cell(0, 3), level.Robot.mCurrentPosition);
+			Engine.RunSeconds(2);
+
+			level.PressReset();
+			Program(level, Names.MOVE_FORWARD, Names.TURN_LEFT, Names.TURN_RIGHT, Names.MOVE_FORWARD);
+			Near(TestLevel.Cell(0, 1), CellOf(PlayUntilDestroyed(level, 2)));
 		}
 
 		[Fact]
@@ -154,13 +160,15 @@ namespace Compubot.Tests
 		}
 
 		[Fact]
-		public void ALaserBeamToTheReceiverInLineDestroysTheRobotWalkingIntoIt()
+		public void ALaserBeamToTheNearestReceiverInLineDestroysTheRobotWalkingIntoIt()
 		{
 			DigitalRuby.LightningBolt.LightningBoltScript bolt = null;
 			TestLevel level = TestLevel.Load(new[] { ".S.", "...", "..." }, l =>
 			{
 				LaserEmitter emitter = Obstacle<LaserEmitter>(l, 2, 1, 270);
 				Obstacle<LaserReceiver>(l, 0, 1, 90);
+				Obstacle<LaserReceiver>(l, 1, 1, 90);
+				Obstacle<LaserReceiver>(l, 1, 2, 90);
 				GameObject beam = Child(emitter, "Beam");
 				beam.transform.localPosition = new Vector3(0, 1, 0);
 				BoxCollider collider = beam.AddComponent<BoxCollider>();
@@ -176,17 +184,17 @@ namespace Compubot.Tests
 			});
 			Program(level, Names.MOVE_FORWARD, Names.MOVE_FORWARD);
 			Assert.True(bolt.gameObject.activeSelf);
-			Near(new Vector3(0.5f, 0.5f, 1.5f), bolt.EndObject.transform.position);
+			Near(new Vector3(1.5f, 0.5f, 1.5f), bolt.EndObject.transform.position);
 			Vector3 vanished = PlayUntilDestroyed(level, 0);
 			Assert.InRange(vanished.z, 0.9f, 1.5f);
 		}
 	
 		[Fact]
-		public void MagnetsPullARobotInRangeToTheCellInFrontOfThemOneAfterAnotherAndCheckTheWin()
+		public void MagnetsPullARobotInRangeInFrontOfThemToTheirFrontCellOneAfterAnotherAndCheckTheWin()
 		{
 			TestLevel level = TestLevel.Load(new[] { "S..", "...", ".W.", "..." }, l =>
 			{
-				foreach (Magnet magnet in new[] { Obstacle<Magnet>(l, 0, 3, 180), Obstacle<Magnet>(l, 2, 2, 270) })
+				foreach (Magnet magnet in new[] { Obstacle<Magnet>(l, 1, 1, 90), Obstacle<Magnet>(l, 0, 3, 180), Obstacle<Magnet>(l, 2, 2, 270) })
 				{
 					Boot.Set(magnet, "mParticleOn", Child(magnet, "ParticleOn"));
 					Boot.Set(magnet, "mParticleSystemToSpawnOnPlayerObj", Child(magnet, "PullParticle"));
