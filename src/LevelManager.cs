@@ -288,7 +288,7 @@ public class LevelManager : MonoBehaviour {
 
     public void LoadCurrentCampaignSection()
     {
-        if (mCurrentSection - 1 > mGameLevelsScriptableObject.Sections.Count)
+        if (mCurrentSection - 1 >= mGameLevelsScriptableObject.Sections.Count)
         {
             Debug.LogError("Could not load Campaign Section Screen");
             return;

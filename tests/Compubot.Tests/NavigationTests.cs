@@ -1,0 +1,504 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityLib;
+using Xunit;
+
+namespace Compubot.Tests
+{
+	// Jobs 2-7, 31, 32: scenes, menus, world and level maps, progress, action holders.
+	public class NavigationTests
+	{
+		#region Scene building (what the scene files would hold)
+		// Every object built for a scene, by name.
+		readonly Dictionary<string, GameObject> mParts = new Dictionary<string, GameObject>();
+
+		GameObject Part(string name) { return mParts[name]; }
+
+		T Part<T>(string name) where T : Component { return mParts[name].GetComponent<T>(); }
+
+		GameObject Obj(string name, GameObject parent = null)
+		{
+			GameObject go = mParts[name] = new GameObject(name);
+			if (parent != null) go.transform.SetParent(parent.transform, false);
+			return go;
+		}
+
+		T Add<T>(string name, GameObject parent = null) where T : Component { return Obj(name, parent).AddComponent<T>(); }
+
+		// A component whose serialized fields are set before its Awake, as a scene file loads it.
+		T Wired<T>(string name, Action<T> wire, GameObject parent = null) where T : Component
+		{
+			GameObject go = Obj(name, parent);
+			go.SetActive(false);
+			T component = go.AddComponent<T>();
+			wire(component);
+			go.SetActive(true);
+			return component;
+		}
+
+		static void Set(object target, string field, object value) { Startup.Boot.Set(target, field, value); }
+
+		PlayAudioClipActionHolder Audio(string clip)
+		{
+			PlayAudioClipActionHolder audio = Add<PlayAudioClipActionHolder>(clip);
+			audio.ClipToPlay = AudioClip.CreatePlaceholder(clip, 100f);
+			return audio;
+		}
+
+		static bool Playing(PlayAudioClipActionHolder audio) { return Managers.AudioSource.GetAudioSource(audio.ClipToPlay, true) != null; }
+
+		// An action whose run shows in Engine.OpenedUrls.
+		OpenURLAction Url(string url)
+		{
+			OpenURLAction action = Add<OpenURLAction>(url);
+			action.URLtoVisit = url;
+			return action;
+		}
+
+		static SS.SceneLoadConfig Then(Action<SceneViewController> done) { return new SS.SceneLoadConfig() { LoadCompleteCallback = done }; }
+
+		static void NoErrors() { Assert.Empty(Engine.Logs.FindAll(log => log.StartsWith("Error"))); }
+
+		static string Active { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
+
+		// The main menu scene: its HUD, raise/lower and home/creation actions record their runs as URLs.
+		MainMenuScene BuildMainMenu()
+		{
+			return Wired<MainMenuScene>("MainMenu", menu =>
+			{
+				Set(menu, "mRobotCreationManager", Add<RobotCreationManager>("Creation"));
+				Set(menu, "mCreationHUD", Obj("CreationHUD").transform);
+				Set(menu, "mCurrentCharacter", Add<RobotPartReplacer>("Robot"));
+				foreach (string name in new[] { "mRoboMouse", "mRoboMouseIcon", "mRobotIcon", "mQRObject", "mCameraObject", "mMainButtons", "mCreationPrompt", "mExtraIntroEffects" })
+				{
+					Set(menu, name, Obj(name));
+				}
+				Set(menu, "mRaiseCharacterAction", Url("raise"));
+				Set(menu, "mLowerCharacterAction", Url("lower"));
+				Set(menu, "mHomeHUDAction", Url("home"));
+				Set(menu, "mCreationHUDAction", Url("creation"));
+				MenuTutorial tutorial = Add<MenuTutorial>("Tutorial");
+				Set(tutorial, "mTextBG", Add<UnityEngine.UI.Image>("TextBG"));
+				Set(tutorial, "mText", Add<UnityEngine.UI.Text>("Text"));
+				Set(tutorial, "mTutorialList", Add<MenuTutorialList>("TutorialList"));
+				Set(Part<MenuTutorialList>("TutorialList"), "mFinalAction", Url("tutorial done"));
+				Set(menu, "mMainTutorial", tutorial);
+				Set(menu, "mCreationPromptAudioAction", Audio("Prompt"));
+				Set(menu, "mMainMenuMusic", Audio("MenuMusic"));
+			});
+		}
+
+		// The world select: a camera at z -10 facing four stages on a row, each zooming the camera and loading its section's map.
+		CampaignSelectScene BuildCampaignSelect()
+		{
+			Camera camera = Add<Camera>("Camera");
+			camera.transform.position = new Vector3(0, 0, -10);
+			List<CampaignStage> stages = new List<CampaignStage>();
+			for (int i = 1; i <= 4; i++)
+			{
+				GameObject zoom = Obj("Zoom" + i);
+				zoom.transform.position = new Vector3(i * 3 - 7.5f, 0, -3);
+				stages.Add(Wired<CampaignStage>("Stage" + i, stage =>
+				{
+					stage.transform.position = new Vector3(i * 3 - 7.5f, 0, 0);
+					stage.gameObject.AddComponent<BoxCollider>();
+					Set(stage, "mModelUnlocked", Obj("Unlocked" + i, stage.gameObject));
+					Set(stage, "mModelLocked", Obj("Locked" + i, stage.gameObject));
+					Set(stage, "mVictoryParticle", Add<ParticleSystem>("Victory" + i));
+					Set(stage, "mUnlockedAudio", Audio("Unlocked" + i));
+					Set(stage, "mLoadSceneActionHolder", Wired<LoadSceneActionHolder>("Load" + i, load => Set(load, "mSceneName", Startup.Boot.CampaignSceneName(i))));
+					Set(stage, "mCameraZoomAction", Wired<MoveGameObjectToTransformAction>("ZoomAction" + i, move =>
+					{
+						move.objectToMove = camera.gameObject;
+						move.targetTransform = zoom.transform;
+					}));
+				}));
+			}
+			return Wired<CampaignSelectScene>("CampaignSelect", scene =>
+			{
+				Set(scene, "mCampaignStages", stages);
+				Set(scene, "mCamera", camera);
+				Set(scene, "mAudioAction", Audio("Click"));
+				Set(scene, "mMusicAudioAction", Audio("CampaignMusic"));
+				Set(scene, "mLevelProbeLayerMask", (LayerMask)(-1));
+				Set(scene, "mHomeButton", Add<UnityEngine.UI.Button>("Home"));
+			});
+		}
+
+		// The map of world 1: a camera above three level probes and a comic probe on a row, scrolled between x 0 and 8.
+		LevelSelectScene BuildLevelSelect()
+		{
+			Camera camera = Add<Camera>("MapCamera");
+			camera.transform.position = new Vector3(0, 5, -10);
+			ScrollCamera scroll = Wired<ScrollCamera>("Scroll", s =>
+			{
+				Set(s, "mCamera", camera);
+				Set(s, "mLeftBounds", Obj("Left").transform);
+				Set(s, "mRightBounds", Obj("Right").transform);
+				Part("Left").transform.position = camera.transform.position;
+				Part("Right").transform.position = camera.transform.position + new Vector3(8, 0, 0);
+			});
+			Wired<ScrollCameraUIInputHandler>("MapInput", input => Set(input, "mCameraController", scroll));
+			List<LevelSelectProbe> probes = new List<LevelSelectProbe>();
+			for (int i = 1; i <= 3; i++)
+			{
+				probes.Add(Wired<LevelSelectProbe>("Probe" + i, probe =>
+				{
+					probe.transform.position = new Vector3(i * 4 - 4, 0, 0);
+					probe.gameObject.AddComponent<BoxCollider>();
+					Set(probe, "mLoadLevelAction", Wired<LoadLevelAction>("LoadLevel" + i, load => { Set(load, "mSectionToLoad", 1); Set(load, "mLevelToLoad", i); }));
+					Set(probe, "mModelUnlocked", Add<MeshRenderer>("ProbeUnlocked" + i, probe.gameObject).gameObject);
+					Set(probe, "mModelLocked", Obj("ProbeLocked" + i, probe.gameObject));
+				}));
+			}
+			Wired<ComicProbe>("Comic", comic =>
+			{
+				comic.transform.position = new Vector3(6, 0, 0);
+				comic.gameObject.AddComponent<BoxCollider>();
+				MenuTutorialEntry panel = Add<MenuTutorialEntry>("Panel");
+				panel.audioClipActionHolder = Audio("ComicVoice");
+				panel.textToDisplay = "Once upon a time";
+				panel.specifiedLength = 1;
+				panel.extraActionsList = new List<BaseActionHolder>();
+				Add<MenuTutorialList>("ComicList").TutorialList.Add(panel);
+				Set(comic, "mComic", Wired<MenuTutorial>("ComicPlayer", player =>
+				{
+					Set(player, "mTextBG", Add<UnityEngine.UI.Image>("ComicBG"));
+					Set(player, "mText", Add<UnityEngine.UI.Text>("ComicText"));
+					Set(player, "mTutorialList", Part<MenuTutorialList>("ComicList"));
+				}));
+			});
+			GameObject beam;
+			using (Engine.BuildingPrefabs())
+			{
+				beam = new GameObject("Beam");
+			}
+			return Wired<LevelSelectScene>("LevelSelect", scene =>
+			{
+				Set(scene, "mLevelSelectProbes", probes);
+				Set(scene, "mPlayerObject", Obj("Player"));
+				Set(scene, "mCamera", camera);
+				Set(scene, "mScrollCamera", scroll);
+				Set(scene, "mDummyCameraPosition", Obj("CameraTarget").transform);
+				Set(scene, "mTeleportBeamPrefab", beam);
+				Set(scene, "mAudioAction", Audio("Teleport"));
+				Set(scene, "mCameraMoveAction", Wired<MoveGameObjectToTransformAction>("MoveCamera", move => move.objectToMove = camera.gameObject));
+				Set(scene, "mLevelProbeLayerMask", (LayerMask)(-1));
+				Set(scene, "mMusicAudioAction", Audio("MapMusic"));
+				Set(scene, "mMenuButton", Add<UnityEngine.UI.Button>("Menu"));
+			});
+		}
+
+		// Pointer events on the map's input handler as the event system sends them: a tap, or a drag (moved) that ends in a click.
+		void Touch(string objectName, float dragX = 0)
+		{
+			Input.SetMousePosition(Part<Camera>("MapCamera").WorldToScreenPoint(Part(objectName).transform.position));
+			ScrollCameraUIInputHandler input = Part<ScrollCameraUIInputHandler>("MapInput");
+			UnityEngine.EventSystems.PointerEventData data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+			input.OnPointerDown(data);
+			if (dragX != 0)
+			{
+				input.OnBeginDrag(data);
+				Engine.Step();
+				Input.SetMousePosition(Input.mousePosition + new Vector3(dragX, 0, 0));
+				input.OnDrag(data);
+				Engine.Step();
+			}
+			input.OnPointerUp(data);
+			input.OnPointerClick(data);
+			input.OnEndDrag(data);
+			Engine.Step();
+		}
+
+		// Every level scene holds the game's UI canvas, where ARManager puts its info image when the level has loaded.
+		void BuildLevelScenes()
+		{
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				if (scene.name.StartsWith("Level_"))
+				{
+					Obj("UI").tag = "CompubotUI";
+				}
+			};
+		}
+
+		// A button's action: built in the open scene, then run.
+		void Run<T>(Action<T> wire = null) where T : BaseActionHolder
+		{
+			Wired<T>(typeof(T).Name, action => { if (wire != null) wire(action); }).ExecuteAction();
+		}
+
+		void RunLoadLevel(int section, int level)
+		{
+			Run<LoadLevelAction>(load => { Set(load, "mSectionToLoad", section); Set(load, "mLevelToLoad", level); });
+			Engine.Step(6);
+		}
+
+		// The open level (the overlay) and its background, as "background/level".
+		static string Loaded { get { return Active + "/" + Managers.Scene.CurrentSceneName; } }
+
+		// A mouse click at the point on screen where the camera sees the object.
+		void Click(string cameraName, string objectName)
+		{
+			Input.SetMousePosition(Part<Camera>(cameraName).WorldToScreenPoint(Part(objectName).transform.position));
+			Input.SetMouseButton(0, true);
+			Engine.Step();
+			Input.SetMouseButton(0, false);
+			Engine.Step();
+		}
+
+		bool Shown(string name) { return Part(name).activeSelf; }
+		#endregion
+
+		[Fact]
+		public void SceneManagerLoadsSingleThenOverlayInOrder()
+		{
+			TestGame.Boot();
+			List<string> order = new List<string>();
+			TestGame.OnSceneLoaded("Playground", () =>
+			{
+				order.Add("awake " + Managers.Scene.CurrentSceneName);
+				Add<PlaygroundScene>("Playground");
+				Add<RunActionOnStartActionHolder>("OnStart").actionToRun = Url("start");
+			});
+			TestGame.OnSceneLoaded("Creation", () => Add<RobotCreationScene>("Creation"));
+			SceneViewController loaded = null;
+			Managers.Scene.LoadScene("Playground", Then(c => { order.Add("complete " + Engine.OpenedUrls.Count); loaded = c; }));
+			Engine.Step(3);
+			Assert.Equal(new[] { "awake Playground", "complete 1" }, order);
+			Assert.IsType<PlaygroundScene>(loaded);
+			Assert.Equal("Playground", Active);
+
+			Managers.Scene.LoadScene("Creation", Then(c => loaded = c), new SceneConfig() { IsOverlay = true });
+			Engine.Step(3);
+			Assert.IsType<RobotCreationScene>(loaded);
+			Assert.Equal("Creation", Managers.Scene.CurrentSceneName);
+			Assert.True(UnityEngine.Object.FindObjectOfType<PlaygroundScene>() != null);
+			NoErrors();
+		}
+	
+		[Fact]
+		public void MainMenuStartsShowsRobotsAndSwitchesViews()
+		{
+			TestGame.Boot();
+			MainMenuScene menu = null;
+			TestGame.OnSceneLoaded("MainMenu", () => menu = BuildMainMenu());
+			Managers.Scene.LoadScene(Scenes.Names.MainMenu.ToString());
+			Engine.RunSeconds(5);
+			Assert.True(Playing(Part<PlayAudioClipActionHolder>("MenuMusic")));
+			Assert.True(Shown("mMainButtons"));
+			Assert.True(Shown("mRoboMouse"));
+			Assert.False(Shown("Robot"));
+
+			menu.ShowRobot(true);
+			Engine.RunSeconds(1.5f);
+			Assert.Equal(0, PlayerPrefs.GetInt("UsingRoboMouse"));
+			Assert.True(Shown("Robot"));
+			Assert.False(Shown("mRoboMouse"));
+			menu.ShowRoboMouse(true);
+			Engine.RunSeconds(1.5f);
+			Assert.Equal(1, PlayerPrefs.GetInt("UsingRoboMouse"));
+			Assert.True(Shown("mRoboMouse"));
+
+			menu.SwitchToCreation();
+			Engine.RunSeconds(4);
+			Assert.Equal(1, PlayerPrefs.GetInt("CreationTutorial"));
+			Assert.Contains("tutorial done", Engine.OpenedUrls);
+			Assert.False(Shown("mMainButtons"));
+
+			menu.ActivateQRObject();
+			Assert.True(Shown("mQRObject"));
+			Assert.False(Shown("mCameraObject"));
+			menu.SwitchToHome();
+			Engine.RunSeconds(2.5f);
+			Assert.False(Shown("mQRObject"));
+			Assert.True(Shown("mCameraObject"));
+			Assert.True(Shown("mMainButtons"));
+			NoErrors();
+		}
+	
+		[Fact]
+		public void WorldSelectOpensAnUnlockedStageOnAClickAndIgnoresALockedOne()
+		{
+			TestGame.Boot();
+			TestGame.OnSceneLoaded("CampaignSelect", () => BuildCampaignSelect());
+			Managers.Scene.LoadScene(Scenes.Names.CampaignSelect.ToString());
+			Engine.RunSeconds(2);
+			Assert.True(Playing(Part<PlayAudioClipActionHolder>("CampaignMusic")));
+			Assert.True(Shown("Unlocked1") && Shown("Unlocked2") && Shown("Locked3"));
+
+			Click("Camera", "Stage3");
+			Engine.RunSeconds(5);
+			Assert.Equal("CampaignSelect", Active);
+			Assert.Equal(new Vector3(0, 0, -10), Part("Camera").transform.position);
+
+			Click("Camera", "Stage1");
+			Engine.RunSeconds(2);
+			Assert.Equal(Part("Zoom1").transform.position, Part("Camera").transform.position);
+			Engine.RunSeconds(3);
+			Assert.Equal("LevelSelectScreenSection1", Active);
+			Assert.Equal("LevelSelectScreenSection1", Managers.Scene.CurrentSceneName);
+			Assert.False(Playing(Part<PlayAudioClipActionHolder>("CampaignMusic")));
+			NoErrors();
+		}
+	
+		[Fact]
+		public void LevelMapScrollsOnADragAndLoadsTheLevelOfATappedProbe()
+		{
+			TestGame.Boot();
+			Managers.LevelManager.UnlockNextLevel();
+			BuildLevelScenes();
+			TestGame.OnSceneLoaded("LevelSelectScreenSection1", () => BuildLevelSelect());
+			Managers.Scene.LoadScene(Startup.Boot.CampaignSceneName(1));
+			Engine.RunSeconds(2);
+			Assert.Equal(1, Managers.LevelManager.CurrentSection);
+			Assert.True(Shown("ProbeUnlocked2") && Shown("ProbeLocked3"));
+			Assert.Equal(4, Part("MapCamera").transform.position.x, 3);
+			Assert.Equal(new Vector3(4, -1.1f, 0), Part("LevelSelect").transform.GetChild(0).position);
+
+			Touch("Probe2", -20);
+			Engine.RunSeconds(1);
+			Assert.Equal(8, Part("MapCamera").transform.position.x, 3);
+
+			Touch("Probe2");
+			Engine.RunSeconds(4);
+			Assert.Equal(Startup.Boot.BackgroundSceneName(1), Active);
+			Assert.Equal(Startup.Boot.LevelName(1, 2), Managers.Scene.CurrentSceneName);
+			Assert.False(Playing(Part<PlayAudioClipActionHolder>("MapMusic")));
+			NoErrors();
+		}
+	
+		[Fact]
+		public void LevelMapIgnoresALockedProbeAndPlaysAComicProbe()
+		{
+			TestGame.Boot();
+			TestGame.OnSceneLoaded("LevelSelectScreenSection1", () => BuildLevelSelect());
+			Managers.Scene.LoadScene(Startup.Boot.CampaignSceneName(1));
+			Engine.RunSeconds(2);
+			Touch("Probe3");
+			Engine.RunSeconds(4);
+			Assert.Equal("LevelSelectScreenSection1", Active);
+
+			Touch("Comic");
+			Engine.Step();
+			Assert.Equal("Once upon a time", Part<UnityEngine.UI.Text>("ComicText").text);
+			Assert.True(Shown("ComicBG"));
+			Assert.False(Part<ScrollCamera>("Scroll").enabled);
+			Touch("Probe1");
+			Engine.RunSeconds(2);
+			Assert.Contains("Log: WE DONE", Engine.Logs);
+			Assert.True(Part<ScrollCamera>("Scroll").enabled);
+			Assert.False(Shown("ComicBG"));
+			Assert.Equal("LevelSelectScreenSection1", Active);
+			NoErrors();
+		}
+	
+		[Fact]
+		public void ProgressLoadsALevelOverItsBackgroundAndTheNextOneAtASectionsEnd()
+		{
+			TestGame.Boot();
+			BuildLevelScenes();
+			RunLoadLevel(1, 3);
+			Assert.Equal("LevelBackground1/Level_1_3", Loaded);
+			Assert.Equal(1, Part("UI").transform.childCount);
+			Assert.Equal(3, PlayerPrefs.GetInt("LastLevelPlayed"));
+
+			Run<LoadNextLevelAction>();
+			Engine.Step(3);
+			Assert.Equal("MainMenu/MainMenu", Loaded);
+			Assert.Equal(4, PlayerPrefs.GetInt("World1"));
+			Assert.Equal(2, PlayerPrefs.GetInt("LastSectionPlayed"));
+			Assert.Equal(1, PlayerPrefs.GetInt("LastLevelPlayed"));
+			NoErrors();
+		}
+	
+		[Fact]
+		public void NextLevelPastASectionsEndGoesToTheMapOrTheWorldSelect()
+		{
+			TestGame.Boot();
+			BuildLevelScenes();
+			PlayerPrefs.SetInt("CreationTutorial", 1);
+			RunLoadLevel(1, 3);
+			Run<LoadNextLevelAction>();
+			Engine.Step(3);
+			Assert.Equal("LevelSelectScreenSection2/LevelSelectScreenSection2", Loaded);
+			RunLoadLevel(2, 3);
+			Run<LoadNextLevelAction>();
+			Engine.Step(3);
+			Assert.Equal("CampaignSelect/CampaignSelect", Loaded);
+			Assert.Equal(3, PlayerPrefs.GetInt("SavedSection"));
+			RunLoadLevel(4, 2);
+			Run<LoadNextLevelAction>();
+			Engine.Step(6);
+			Assert.Equal("LevelBackground4/Level_4_3", Loaded);
+			Run<LoadNextLevelAction>();
+			Engine.Step(3);
+			Assert.Equal("CampaignSelect/CampaignSelect", Loaded);
+			Assert.Equal(4, PlayerPrefs.GetInt("SavedSection"));
+			NoErrors();
+		}
+
+		[Fact]
+		public void LastPlayedReloadAndCampaignLoadsAndAMissingLevelRefused()
+		{
+			TestGame.Boot();
+			BuildLevelScenes();
+			Run<LoadLastLevelAction>();
+			Engine.Step(6);
+			Assert.Equal("LevelBackground2/Level_2_1", Loaded);
+			RunLoadLevel(1, 2);
+			Run<ReloadLevelAction>();
+			Engine.Step(6);
+			Assert.Equal("LevelBackground1/Level_1_2", Loaded);
+			Assert.Equal(2, Engine.Logs.FindAll(log => log.StartsWith("Log: Loading scene: Level_1_2")).Count);
+			Run<ReturnToCampaignSectionAction>();
+			Engine.Step(3);
+			Assert.Equal("LevelSelectScreenSection1/LevelSelectScreenSection1", Loaded);
+			Run<LoadLastPlayedLevelAction>();
+			Engine.Step(6);
+			Assert.Equal("LevelBackground1/Level_1_2", Loaded);
+
+			RunLoadLevel(5, 1);
+			Assert.Equal("LevelBackground1/Level_1_2", Loaded);
+			Assert.Equal(1, PlayerPrefs.GetInt("LastSectionPlayed"));
+			Run<ReturnToCampaignSectionAction>();
+			Engine.Step(3);
+			Assert.Equal("LevelBackground1/Level_1_2", Loaded);
+			Assert.Empty(Engine.Exceptions);
+			Assert.Contains("Error: Could not load Campaign Section Screen", Engine.Logs);
+		}
+
+		[Fact]
+		public void UnlockingRulesKeysAndTheEndOfTheGame()
+		{
+			TestGame.Boot();
+			LevelManager levels = Managers.LevelManager;
+			Assert.True(levels.IsLevelUnlocked(1, 1) && levels.IsLevelUnlocked(2, 1));
+			Assert.False(levels.IsLevelUnlocked(1, 2) || levels.IsLevelUnlocked(3, 1) || levels.IsLevelUnlocked(0, 1));
+			levels.UnlockNextLevel();
+			Assert.True(levels.IsLevelUnlocked(1, 2));
+			Assert.Equal(2, PlayerPrefs.GetInt("World1"));
+
+			Input.TapKey(KeyCode.L);
+			Engine.Step();
+			Assert.Equal(4, PlayerPrefs.GetInt("SavedSection"));
+			Assert.Equal(99, PlayerPrefs.GetInt("World3"));
+			Assert.True(levels.IsLevelUnlocked(4, 3));
+			Input.TapKey(KeyCode.D);
+			Engine.Step();
+			Assert.False(PlayerPrefs.HasKey("SavedSection") || PlayerPrefs.HasKey("World1"));
+			Run<UnlockEverythingAction>();
+			Assert.Equal(99, PlayerPrefs.GetInt("World4"));
+
+			BuildLevelScenes();
+			RunLoadLevel(4, 3);
+			levels.UnlockNextLevel();
+			Assert.Contains("Warning: Cannot unlock next level.", Engine.Logs);
+			Run<LoadLastPlayedLevelAction>();
+			Engine.Step(3);
+			Assert.Equal("CampaignSelect/CampaignSelect", Loaded);
+			NoErrors();
+		}
+	}
+}
