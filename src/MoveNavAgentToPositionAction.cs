@@ -31,8 +31,8 @@ public class MoveNavAgentToPositionAction : BaseActionHolder
         base.ExecuteAction();
 
         isWalking = true;
-        agentToMove.SetDestination(target.transform.position);
         agentToMove.enabled = true;
+        agentToMove.SetDestination(target.transform.position);
     }
 
     void EndWalk()

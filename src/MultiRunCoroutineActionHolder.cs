@@ -23,7 +23,7 @@ public class MultiRunCoroutineActionHolder : CoroutineActionHolder
         StartCoroutine(ExecuteActionCoroutine(actionFinishedCallback));
     }
 
-    protected IEnumerator ExecuteActionCoroutine(Action actionFinishedCallback = null)
+    public override IEnumerator ExecuteActionCoroutine(Action actionFinishedCallback = null)
     {
         do
         {

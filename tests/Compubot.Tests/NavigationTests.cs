@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityLib;
 using Xunit;
@@ -27,14 +28,33 @@ namespace Compubot.Tests
 		T Add<T>(string name, GameObject parent = null) where T : Component { return Obj(name, parent).AddComponent<T>(); }
 
 		// A component whose serialized fields are set before its Awake, as a scene file loads it.
-		T Wired<T>(string name, Action<T> wire, GameObject parent = null) where T : Component
+		T Wired<T>(string name, Action<T> wire = null, GameObject parent = null) where T : Component
 		{
 			GameObject go = Obj(name, parent);
 			go.SetActive(false);
 			T component = go.AddComponent<T>();
-			wire(component);
+			FillSerialized(component);
+			if (wire != null) wire(component);
 			go.SetActive(true);
 			return component;
+		}
+
+		// Unity's serializer leaves no serialized list or [Serializable] game object of a component null.
+		static void FillSerialized(object target)
+		{
+			for (Type type = target.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+			{
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					Type fieldType = field.FieldType;
+					bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), false);
+					bool container = fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>) || fieldType.IsSerializable && fieldType.Assembly == typeof(Managers).Assembly && !fieldType.IsSubclassOf(typeof(UnityEngine.Object));
+					if (serialized && (container || fieldType.IsArray) && field.GetValue(target) == null)
+					{
+						field.SetValue(target, fieldType.IsArray ? Array.CreateInstance(fieldType.GetElementType(), 0) : Activator.CreateInstance(fieldType));
+					}
+				}
+			}
 		}
 
 		static void Set(object target, string field, object value) { Startup.Boot.Set(target, field, value); }
@@ -156,11 +176,12 @@ namespace Compubot.Tests
 			{
 				comic.transform.position = new Vector3(6, 0, 0);
 				comic.gameObject.AddComponent<BoxCollider>();
-				MenuTutorialEntry panel = Add<MenuTutorialEntry>("Panel");
-				panel.audioClipActionHolder = Audio("ComicVoice");
-				panel.textToDisplay = "Once upon a time";
-				panel.specifiedLength = 1;
-				panel.extraActionsList = new List<BaseActionHolder>();
+				MenuTutorialEntry panel = Wired<MenuTutorialEntry>("Panel", entry =>
+				{
+					entry.audioClipActionHolder = Audio("ComicVoice");
+					entry.textToDisplay = "Once upon a time";
+					entry.specifiedLength = 1;
+				});
 				Add<MenuTutorialList>("ComicList").TutorialList.Add(panel);
 				Set(comic, "mComic", Wired<MenuTutorial>("ComicPlayer", player =>
 				{
@@ -237,6 +258,23 @@ namespace Compubot.Tests
 
 		// The open level (the overlay) and its background, as "background/level".
 		static string Loaded { get { return Active + "/" + Managers.Scene.CurrentSceneName; } }
+
+		// Level scenes with their controller, default camera, start sound and level number text.
+		void BuildLevelControllers()
+		{
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				if (scene.name.StartsWith("Level_"))
+				{
+					Wired<LevelScene>("Level", level =>
+					{
+						Set(level, "mDefaultStartingCamera", Add<Camera>("DefaultCamera"));
+						Set(level, "mLevelStartingSound", Audio("LevelStart"));
+					});
+					Wired<DisplayCurrentLevel>("LevelNumber", display => Set(display, "mText", Add<UnityEngine.UI.Text>("LevelNumberText")));
+				}
+			};
+		}
 
 		// A mouse click at the point on screen where the camera sees the object.
 		void Click(string cameraName, string objectName)
@@ -498,6 +536,109 @@ namespace Compubot.Tests
 			Run<LoadLastPlayedLevelAction>();
 			Engine.Step(3);
 			Assert.Equal("CampaignSelect/CampaignSelect", Loaded);
+			NoErrors();
+		}
+	
+		[Fact]
+		public void LevelSceneShowsTheLevelNameAndPlaysItsStartSound()
+		{
+			TestGame.Boot();
+			BuildLevelScenes();
+			BuildLevelControllers();
+			RunLoadLevel(2, 3);
+			Assert.Equal("Level_2_3", Managers.LevelManager.mRealLevelName);
+			Assert.False(Shown("DefaultCamera"));
+			Assert.Equal("Level_2_3\n \n World 2 - 3", Managers.HUD.LevelDisplayText.text);
+			Assert.Equal("World 2 - 3", Part<UnityEngine.UI.Text>("LevelNumberText").text);
+			Assert.False(Playing(Part<PlayAudioClipActionHolder>("LevelStart")));
+			Engine.RunSeconds(1.1f);
+			Assert.True(Playing(Part<PlayAudioClipActionHolder>("LevelStart")));
+			NoErrors();
+		}
+
+		[Fact]
+		public void FinalLevelSceneGivesTheGameMasterItsEndAction()
+		{
+			TestGame.Boot();
+			BuildLevelScenes();
+			CompubotGameMaster master = null;
+			TestGame.OnSceneLoaded("Level_4_3", () =>
+			{
+				master = Wired<CompubotGameMaster>("GameMaster", gameMaster =>
+				{
+					Sprite sprite = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
+					Set(gameMaster, "mLevelGrid", Wired<LevelGrid>("Grid"));
+					Set(gameMaster, "mLevelSettings", Wired<LevelSettings>("Settings"));
+					Set(gameMaster, "mTutorialManager", Wired<TutorialManager>("Tutorials", tutorials =>
+					{
+						Set(tutorials, "mArrow", Add<UnityEngine.UI.Image>("Arrow"));
+						Set(tutorials, "mTextField", Add<UnityEngine.UI.Text>("TutorialText"));
+						Set(tutorials, "mTextBG", Add<UnityEngine.UI.Image>("TutorialBG"));
+					}));
+					Set(gameMaster, "mControlCommands", Wired<ControlCommand>("Control", control =>
+					{
+						control.gameObject.AddComponent<UnityEngine.UI.Image>();
+						Set(control, "mStartSprite", sprite);
+						Set(control, "mStopSprite", sprite);
+						Set(control, "mMemoryPanelBlocker", Add<UnityEngine.UI.Image>("MemoryBlocker"));
+						Set(control, "mInstructionPanelBlocker", Add<UnityEngine.UI.Image>("InstructionBlocker"));
+					}));
+					gameMaster.mEndAction = Url("next level");
+				});
+				Wired<FinalLevelScene>("FinalLevel", final => Set(final, "mEndAction", Url("credits")));
+			});
+			RunLoadLevel(4, 3);
+			Assert.Equal("credits", ((OpenURLAction)master.mEndAction).URLtoVisit);
+			NoErrors();
+		}
+	
+		[Fact]
+		public void ActionHoldersDelayCycleSequenceWalkAndMove()
+		{
+			TestGame.Boot();
+			Screen.sleepTimeout = SleepTimeout.SystemSetting;
+			Wired<DelayActionHolder>("Delay", delay => { delay.actionToRun = Url("delayed"); delay.delayTime = 1; }).ExecuteAction();
+			Engine.RunSeconds(0.5f);
+			Assert.DoesNotContain("delayed", Engine.OpenedUrls);
+			Engine.RunSeconds(0.6f);
+			Assert.Contains("delayed", Engine.OpenedUrls);
+
+			Engine.OpenedUrls.Clear();
+			MultiRunActionHolder cycle = Wired<MultiRunActionHolder>("Cycle", multi => multi.actionsToRun = new BaseActionHolder[] { Url("a"), Url("b") });
+			cycle.ExecuteAction();
+			cycle.ExecuteAction();
+			cycle.ExecuteAction();
+			Assert.Equal(new[] { "a", "b", "b" }, Engine.OpenedUrls);
+
+			Engine.OpenedUrls.Clear();
+			MultiRunCoroutineActionHolder inner = Wired<MultiRunCoroutineActionHolder>("Inner", multi => multi.ActionsToRun = new BaseActionHolder[] { Url("2") });
+			Wired<MultiRunCoroutineActionHolder>("Outer", multi => multi.ActionsToRun = new BaseActionHolder[] { Url("1"), inner, Url("3") }).ExecuteAction();
+			Engine.Step();
+			Assert.Equal(new[] { "1", "2", "3" }, Engine.OpenedUrls);
+
+			Run<KeepScreenAwakeAction>();
+			Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
+			Wired<RunActionOnStartActionHolder>("OnStart", onStart => onStart.actionToRun = Url("started"));
+			Engine.Step();
+			Assert.Contains("started", Engine.OpenedUrls);
+
+			NavMeshAgent agent = Add<NavMeshAgent>("Agent");
+			agent.enabled = false;
+			GameObject goal = Obj("Goal");
+			goal.transform.position = new Vector3(7, 0, 0);
+			Wired<MoveNavAgentToPositionAction>("Walk", walk => { walk.agentToMove = agent; walk.target = goal; walk.endAction = Url("arrived"); }).ExecuteAction();
+			Engine.RunSeconds(1);
+			Assert.Equal(3.5f, agent.transform.position.x, 1);
+			Assert.DoesNotContain("arrived", Engine.OpenedUrls);
+			Engine.RunSeconds(1.2f);
+			Assert.Equal(goal.transform.position, agent.transform.position);
+			Assert.Contains("arrived", Engine.OpenedUrls);
+
+			Wired<MoveGameObjectToTransformAction>("Move", move => { move.targetTransform = goal.transform; move.time = 2; }).ExecuteAction();
+			Engine.RunSeconds(1);
+			Assert.Equal(3.5f, Part("Move").transform.position.x, 1);
+			Engine.RunSeconds(1.1f);
+			Assert.Equal(goal.transform.position, Part("Move").transform.position);
 			NoErrors();
 		}
 	}

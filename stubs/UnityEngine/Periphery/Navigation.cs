@@ -17,7 +17,11 @@ namespace UnityEngine
 		public float remainingDistance { get { return mHasPath ? Vector3.Distance(transform.position, mDestination) : 0f; } }
 		public Vector3 velocity { get; private set; }
 
-		public bool SetDestination(Vector3 target) { mDestination = target; mHasPath = true; return true; }
+		public bool SetDestination(Vector3 target)
+		{
+			if (!isActiveAndEnabled) { Debug.LogError("\"SetDestination\" can only be called on an active agent that has been placed on a NavMesh."); return false; }
+			mDestination = target; mHasPath = true; return true;
+		}
 		public void Stop() { mStopped = true; velocity = Vector3.zero; }
 		public void Resume() { mStopped = false; }
 		public bool Warp(Vector3 newPosition) { transform.position = newPosition; mHasPath = false; velocity = Vector3.zero; return true; }
