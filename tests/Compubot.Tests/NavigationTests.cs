@@ -87,7 +87,7 @@ namespace Compubot.Tests
 		{
 			return Wired<MainMenuScene>("MainMenu", menu =>
 			{
-				Set(menu, "mRobotCreationManager", Add<RobotCreationManager>("Creation"));
+				Set(menu, "mRobotCreationManager", Add<RobotCreationManager>("CreationManager"));
 				Set(menu, "mCreationHUD", Obj("CreationHUD").transform);
 				Set(menu, "mCurrentCharacter", Add<RobotPartReplacer>("Robot"));
 				foreach (string name in new[] { "mRoboMouse", "mRoboMouseIcon", "mRobotIcon", "mQRObject", "mCameraObject", "mMainButtons", "mCreationPrompt", "mExtraIntroEffects" })
@@ -126,7 +126,7 @@ namespace Compubot.Tests
 					Set(stage, "mModelUnlocked", Obj("Unlocked" + i, stage.gameObject));
 					Set(stage, "mModelLocked", Obj("Locked" + i, stage.gameObject));
 					Set(stage, "mVictoryParticle", Add<ParticleSystem>("Victory" + i));
-					Set(stage, "mUnlockedAudio", Audio("Unlocked" + i));
+					Set(stage, "mUnlockedAudio", Audio("UnlockedAudio" + i));
 					Set(stage, "mLoadSceneActionHolder", Wired<LoadSceneActionHolder>("Load" + i, load => Set(load, "mSceneName", Startup.Boot.CampaignSceneName(i))));
 					Set(stage, "mCameraZoomAction", Wired<MoveGameObjectToTransformAction>("ZoomAction" + i, move =>
 					{
@@ -247,7 +247,7 @@ namespace Compubot.Tests
 		// A button's action: built in the open scene, then run.
 		void Run<T>(Action<T> wire = null) where T : BaseActionHolder
 		{
-			Wired<T>(typeof(T).Name, action => { if (wire != null) wire(action); }).ExecuteAction();
+			Wired<T>(typeof(T).Name, wire).ExecuteAction();
 		}
 
 		void RunLoadLevel(int section, int level)
@@ -315,7 +315,7 @@ namespace Compubot.Tests
 			Assert.True(UnityEngine.Object.FindObjectOfType<PlaygroundScene>() != null);
 			NoErrors();
 		}
-	
+
 		[Fact]
 		public void MainMenuStartsShowsRobotsAndSwitchesViews()
 		{
@@ -355,7 +355,7 @@ namespace Compubot.Tests
 			Assert.True(Shown("mMainButtons"));
 			NoErrors();
 		}
-	
+
 		[Fact]
 		public void WorldSelectOpensAnUnlockedStageOnAClickAndIgnoresALockedOne()
 		{
@@ -380,7 +380,7 @@ namespace Compubot.Tests
 			Assert.False(Playing(Part<PlayAudioClipActionHolder>("CampaignMusic")));
 			NoErrors();
 		}
-	
+
 		[Fact]
 		public void LevelMapScrollsOnADragAndLoadsTheLevelOfATappedProbe()
 		{
@@ -406,7 +406,7 @@ namespace Compubot.Tests
 			Assert.False(Playing(Part<PlayAudioClipActionHolder>("MapMusic")));
 			NoErrors();
 		}
-	
+
 		[Fact]
 		public void LevelMapIgnoresALockedProbeAndPlaysAComicProbe()
 		{
@@ -431,7 +431,7 @@ namespace Compubot.Tests
 			Assert.Equal("LevelSelectScreenSection1", Active);
 			NoErrors();
 		}
-	
+
 		[Fact]
 		public void ProgressLoadsALevelOverItsBackgroundAndTheNextOneAtASectionsEnd()
 		{
@@ -450,7 +450,7 @@ namespace Compubot.Tests
 			Assert.Equal(1, PlayerPrefs.GetInt("LastLevelPlayed"));
 			NoErrors();
 		}
-	
+
 		[Fact]
 		public void NextLevelPastASectionsEndGoesToTheMapOrTheWorldSelect()
 		{
@@ -538,7 +538,7 @@ namespace Compubot.Tests
 			Assert.Equal("CampaignSelect/CampaignSelect", Loaded);
 			NoErrors();
 		}
-	
+
 		[Fact]
 		public void LevelSceneShowsTheLevelNameAndPlaysItsStartSound()
 		{
@@ -591,7 +591,7 @@ namespace Compubot.Tests
 			Assert.Equal("credits", ((OpenURLAction)master.mEndAction).URLtoVisit);
 			NoErrors();
 		}
-	
+
 		[Fact]
 		public void ActionHoldersDelayCycleSequenceWalkAndMove()
 		{
@@ -608,7 +608,10 @@ namespace Compubot.Tests
 			cycle.ExecuteAction();
 			cycle.ExecuteAction();
 			cycle.ExecuteAction();
-			Assert.Equal(new[] { "a", "b", "b" }, Engine.OpenedUrls);
+			cycle.loop = true;
+			cycle.ExecuteAction();
+			cycle.ExecuteAction();
+			Assert.Equal(new[] { "a", "b", "b", "b", "a" }, Engine.OpenedUrls);
 
 			Engine.OpenedUrls.Clear();
 			MultiRunCoroutineActionHolder inner = Wired<MultiRunCoroutineActionHolder>("Inner", multi => multi.ActionsToRun = new BaseActionHolder[] { Url("2") });
@@ -639,6 +642,177 @@ namespace Compubot.Tests
 			Assert.Equal(3.5f, Part("Move").transform.position.x, 1);
 			Engine.RunSeconds(1.1f);
 			Assert.Equal(goal.transform.position, Part("Move").transform.position);
+			NoErrors();
+		}
+
+		[Fact]
+		public void OtherScenesLoadWithTheirControllersAndTheFirstComicMovesOn()
+		{
+			TestGame.Boot();
+			SceneViewController loaded = null;
+			foreach (Type controller in new[] { typeof(SplashScreenScene), typeof(PlaygroundScene), typeof(QRScanScene), typeof(RobotCreationScene) })
+			{
+				TestGame.OnSceneLoaded(controller.Name, () => Obj(controller.Name).AddComponent(controller));
+				Managers.Scene.LoadScene(controller.Name, Then(c => loaded = c));
+				Engine.Step(3);
+				Assert.IsType(controller, loaded);
+			}
+
+			foreach (string comic in new[] { "FirstComic", "FirstComicShown" })
+			{
+				TestGame.OnSceneLoaded(comic, () => Wired<FirstComicScene>(comic, scene =>
+				{
+					Set(scene, "mEndAction", Wired<LoadSceneActionHolder>("ToMenu", load => Set(load, "mSceneName", "MainMenu")));
+					Set(scene, "mAlterateEndAction", Wired<LoadSceneActionHolder>("ToWorlds", load => Set(load, "mSceneName", "CampaignSelect")));
+					Set(scene, "mSkipComic", comic == "FirstComic");
+				}));
+			}
+			Managers.Scene.LoadScene("FirstComic");
+			Engine.Step(4);
+			Assert.Equal("MainMenu/MainMenu", Loaded);
+			Managers.Scene.LoadScene("FirstComicShown");
+			Engine.Step(4);
+			Assert.Equal("FirstComicShown/FirstComicShown", Loaded);
+			PlayerPrefs.SetInt("CreationTutorial", 1);
+			Run<FirstComicAction>(action => Set(action, "mFirstComicScene", Part<FirstComicScene>("FirstComicShown")));
+			Engine.Step(4);
+			Assert.Equal("CampaignSelect/CampaignSelect", Loaded);
+
+			ShuffledRandomizer<int> shuffled = new ShuffledRandomizer<int>(new List<int> { 1, 2, 3 });
+			for (int round = 0; round < 2; round++)
+			{
+				List<int> drawn = new List<int> { shuffled.GetNextItem(), shuffled.GetNextItem(), shuffled.GetNextItem() };
+				drawn.Sort();
+				Assert.Equal(new[] { 1, 2, 3 }, drawn);
+			}
+			NoErrors();
+		}
+
+		[Fact]
+		public void RawSceneLoadersLoadByNameAndRefuseMissingNames()
+		{
+			TestGame.Boot();
+			int playgrounds = 0;
+			TestGame.OnSceneLoaded("Playground", () => playgrounds++);
+			Run<LoadSceneAction>(load => load.TargetSceneName = "Playground");
+			Engine.Step();
+			Assert.Equal("Playground", Active);
+			Run<LoadSceneAction>(load => { load.TargetSceneName = "Creation"; load.isAdditive = true; load.isAsync = true; });
+			Engine.Step();
+			Assert.Equal(2, UnityEngine.SceneManagement.SceneManager.sceneCount);
+			Run<ReloadCurrentSceneAction>(reload => reload.asyncronous = true);
+			Engine.Step();
+			Assert.Equal(2, playgrounds);
+			Assert.Equal(1, UnityEngine.SceneManagement.SceneManager.sceneCount);
+
+			SceneButton button = Wired<SceneButton>("Button", b => b.TargetSceneName = "MainMenu");
+			button.HandleTouchDown(new TouchData(0, Vector3.zero));
+			button.HandleTouchUp(new TouchData(0, Vector3.zero));
+			Engine.Step();
+			Assert.Equal("MainMenu", Active);
+
+			Run<LoadSceneAction>();
+			Wired<SceneButton>("Unnamed").HandleTouchHit(new TouchData(0, Vector3.zero));
+			Assert.Equal(2, Engine.Logs.FindAll(log => log == "Error: Error: Missing target scene name.").Count);
+			Engine.BuildScenes.Add("MainMenu");
+			try
+			{
+				Run<LoadSceneAction>(load => load.TargetSceneName = "Playground");
+				Engine.Step();
+			}
+			finally
+			{
+				Engine.BuildScenes.Clear();
+			}
+			Assert.Contains("Error: Error: Target scene name does not exist: Playground", Engine.Logs);
+			Assert.Equal("MainMenu", Active);
+		}
+
+		[Fact]
+		public void MainMenuTutorialStartPromptAndOtherData()
+		{
+			TestGame.Boot();
+			TestGame.OnSceneLoaded("MainMenu", () => BuildMainMenu());
+			Managers.Scene.LoadScene("MainMenu", null, new SceneConfig() { Data = "Tutorial" });
+			Engine.RunSeconds(10);
+			Assert.Contains("creation", Engine.OpenedUrls);
+			Assert.Contains("tutorial done", Engine.OpenedUrls);
+			Assert.Equal(1, PlayerPrefs.GetInt("CreationTutorial"));
+			Assert.False(Shown("mMainButtons"));
+
+			Engine.OpenedUrls.Clear();
+			Managers.Scene.LoadScene("MainMenu", null, new SceneConfig() { Data = "Tutorial" });
+			Engine.RunSeconds(5);
+			Assert.True(Shown("mMainButtons"));
+			Assert.DoesNotContain("creation", Engine.OpenedUrls);
+			Managers.Scene.LoadScene("MainMenu", null, new SceneConfig() { Data = "Other" });
+			Engine.RunSeconds(5);
+			Assert.Contains("Warning: String data sent was not tutorial", Engine.Logs);
+			Assert.True(Shown("mMainButtons"));
+
+			PlayerPrefs.DeleteKey("CreationTutorial");
+			Part<MainMenuScene>("MainMenu").SwitchToCreation(true);
+			Assert.True(Shown("mCreationPrompt"));
+			Assert.True(Playing(Part<PlayAudioClipActionHolder>("Prompt")));
+			Assert.Contains("Log: Analytics event: CompubotPlus / Creation_Prompt_Shown /  / -1", Engine.Logs);
+			Assert.DoesNotContain("creation", Engine.OpenedUrls);
+			NoErrors();
+		}
+
+		[Fact]
+		public void AnOverlayKeepsTheOpenSceneAndTheNextSingleLoadUnloadsBoth()
+		{
+			TestGame.Boot();
+			TestGame.OnSceneLoaded("CampaignSelect", () => BuildCampaignSelect());
+			TestGame.OnSceneLoaded("Creation", () => Add<RobotCreationScene>("Creation"));
+			Managers.Scene.LoadScene("CampaignSelect");
+			Engine.Step(3);
+			Managers.Scene.LoadScene("Creation", null, new SceneConfig() { IsOverlay = true });
+			Engine.Step(3);
+			Assert.True(Playing(Part<PlayAudioClipActionHolder>("CampaignMusic")));
+			Assert.Equal("CampaignSelect/Creation", Loaded);
+			Managers.Scene.LoadScene("Playground");
+			Engine.Step(3);
+			Assert.False(Playing(Part<PlayAudioClipActionHolder>("CampaignMusic")));
+			Assert.True(UnityEngine.Object.FindObjectOfType<RobotCreationScene>() == null && UnityEngine.Object.FindObjectOfType<CampaignSelectScene>() == null);
+			Assert.Equal("Playground/Playground", Loaded);
+			NoErrors();
+		}
+
+		[Fact]
+		public void ALevelSceneOpenedDirectlyReloadsItselfOverItsBackground()
+		{
+			TestGame.Boot();
+			BuildLevelScenes();
+			BuildLevelControllers();
+			Managers.Scene.LoadScene("Level_3_2");
+			Engine.Step(10);
+			Assert.Equal("LevelBackground3/Level_3_2", Loaded);
+			Assert.True(Managers.LevelManager.LoadedALevel);
+			Assert.Equal("Level_3_2\n \n World 3 - 2", Managers.HUD.LevelDisplayText.text);
+			Assert.Equal(1, Part("UI").transform.childCount);
+			NoErrors();
+		}
+
+		[Fact]
+		public void WorldSelectRevealsANewlyUnlockedWorldOnlyOnItsFirstLevel()
+		{
+			TestGame.Boot();
+			TestGame.OnSceneLoaded("CampaignSelect", () => BuildCampaignSelect());
+			Managers.Scene.LoadScene("CampaignSelect");
+			Engine.Step(3);
+			Assert.True(Shown("Locked2") && !Shown("Unlocked2"));
+			Engine.RunSeconds(1);
+			Assert.True(Shown("Unlocked2") && !Shown("Locked2"));
+			Assert.True(Part<ParticleSystem>("Victory2").isPlaying);
+			Assert.True(Playing(Part<PlayAudioClipActionHolder>("UnlockedAudio2")));
+
+			Managers.LevelManager.UnlockEverything();
+			Managers.Scene.LoadScene("CampaignSelect");
+			Engine.Step(3);
+			Assert.True(Shown("Unlocked2") && Shown("Unlocked4"));
+			Engine.RunSeconds(1.5f);
+			Assert.False(Part<ParticleSystem>("Victory4").isPlaying);
 			NoErrors();
 		}
 	}
