@@ -249,8 +249,8 @@ namespace Compubot.Tests
 				ar.ForcedInstructions = Child(ar.Canvas.transform, "ARHelpButton").AddComponent<ARInstructionsAction>();
 				Set(ar.ForcedInstructions, "mForceInformationScreen", true);
 				ar.Activate = Child(ar.Canvas.transform, "ARStartButton").AddComponent<ARActivateAction>();
-				ar.Tutorial = TestLevel.Add<TutorialManager>(Child(ar.Canvas.transform, "Tutorial"));
-				TutorialTriggerTime step = TestLevel.Add<TutorialTriggerTime>(Child(ar.Tutorial.transform, "Step"));
+				ar.Tutorial = (Child(ar.Canvas.transform, "Tutorial")).AddComponent<TutorialManager>();
+				TutorialTriggerTime step = (Child(ar.Tutorial.transform, "Step")).AddComponent<TutorialTriggerTime>();
 				Set(step, "mTime", 1000f);
 				Set(ar.Tutorial, "mTutorialList", new List<TutorialType> { step });
 				Set(ar.Tutorial, "mArrow", Image(ar.Tutorial.gameObject, "Arrow").GetComponent<Image>());

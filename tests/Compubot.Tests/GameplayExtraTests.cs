@@ -87,13 +87,13 @@ namespace Compubot.Tests
 			TestLevel level = TestLevel.Load(new[] { "S..", "...", "..." }, l =>
 			{
 				GameObject enemyObject = l.AddObject("EnemyRobot", 2, 0, 0);
-				enemy = TestLevel.Add<CompubotPlayer>(Child(enemyObject, "Robot"));
+				enemy = (Child(enemyObject, "Robot")).AddComponent<CompubotPlayer>();
 				enemy.gameObject.AddComponent<SnapToGrid>();
 				GameObject queueObject = Child(enemyObject, "Commands");
-				EnemyRobot enemyRobot = TestLevel.Add<EnemyRobot>(enemyObject);
+				EnemyRobot enemyRobot = enemyObject.AddComponent<EnemyRobot>();
 				Boot.Set(enemyRobot, "mRobot", enemy);
-				Boot.Set(enemyRobot, "mCommandQueue", TestLevel.Add<CommandQueue>(queueObject));
-				EnemyRobotController controller = TestLevel.Add<EnemyRobotController>(queueObject);
+				Boot.Set(enemyRobot, "mCommandQueue", queueObject.AddComponent<CommandQueue>());
+				EnemyRobotController controller = queueObject.AddComponent<EnemyRobotController>();
 				Boot.Set(controller, "mEnemyRobot", enemyRobot);
 				Boot.Set(controller, "mCommandList", new List<Names> { Names.MOVE_FORWARD, Names.TURN_LEFT, Names.MOVE_FORWARD });
 			});

@@ -157,7 +157,7 @@ namespace Compubot.Tests
 				GameObject hazard = l.AddObject("Hazard", 0, 1, 2);
 				hazard.AddComponent<BoxCollider>().isTrigger = true;
 				Startup.Boot.Set(hazard.AddComponent<PlayerDestroyerCollider>(), "mHitPlayerParticle", l.AddObject("HitParticle", 0, 1, 2).AddComponent<ParticleSystem>());
-				PlayAudioClipActionHolder failure = TestLevel.Add<PlayAudioClipActionHolder>(hazard);
+				PlayAudioClipActionHolder failure = hazard.AddComponent<PlayAudioClipActionHolder>();
 				failure.ClipToPlay = tryAgain = AudioClip.CreatePlaceholder("TryAgain", 1f);
 				Startup.Boot.Set(l.GameMaster, "mFailureAction", failure);
 			});

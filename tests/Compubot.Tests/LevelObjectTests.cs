@@ -22,14 +22,14 @@ namespace Compubot.Tests
 		{
 			GameObject go = level.AddObject(typeof(T).Name, x, 0, z);
 			go.transform.eulerAngles = new Vector3(0, yaw, 0);
-			T obstacle = TestLevel.Add<T>(go);
+			T obstacle = go.AddComponent<T>();
 			Boot.Set(obstacle, "mMeshObject", Child(obstacle, "Mesh"));
 			return obstacle;
 		}
 
 		static T Action<T>(Component holder, string field, object target) where T : BaseActionHolder
 		{
-			T action = TestLevel.Add<T>(Child(holder, typeof(T).Name));
+			T action = (Child(holder, typeof(T).Name)).AddComponent<T>();
 			Boot.Set(action, field, target);
 			return action;
 		}
@@ -215,7 +215,7 @@ namespace Compubot.Tests
 			TestLevel level = TestLevel.Load(new[] { "S", ".", "." }, l =>
 			{
 				trap = Trap(l, 0, 1, true);
-				PlayAudioClipActionHolder audio = TestLevel.Add<PlayAudioClipActionHolder>(Child(trap, "TrapAudio"));
+				PlayAudioClipActionHolder audio = (Child(trap, "TrapAudio")).AddComponent<PlayAudioClipActionHolder>();
 				audio.ClipToPlay = AudioClip.CreatePlaceholder("Trapped", 1f);
 				Boot.Set(trap, "mTrappingAudio", audio);
 			});
@@ -259,7 +259,7 @@ namespace Compubot.Tests
 			{
 				GameObject zone = l.AddObject("Zone", 0, 1, 1);
 				zone.AddComponent<BoxCollider>().isTrigger = true;
-				PlayAudioClipActionHolder audio = TestLevel.Add<PlayAudioClipActionHolder>(zone);
+				PlayAudioClipActionHolder audio = zone.AddComponent<PlayAudioClipActionHolder>();
 				audio.ClipToPlay = chime = AudioClip.CreatePlaceholder("Chime", 1f);
 				zone.AddComponent<TriggerAction>().actionToRun = audio;
 			});

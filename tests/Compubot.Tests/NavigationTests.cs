@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityLib;
 using Xunit;
@@ -33,28 +32,9 @@ namespace Compubot.Tests
 			GameObject go = Obj(name, parent);
 			go.SetActive(false);
 			T component = go.AddComponent<T>();
-			FillSerialized(component);
 			if (wire != null) wire(component);
 			go.SetActive(true);
 			return component;
-		}
-
-		// Unity's serializer leaves no serialized list or [Serializable] game object of a component null.
-		static void FillSerialized(object target)
-		{
-			for (Type type = target.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
-			{
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					Type fieldType = field.FieldType;
-					bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), false);
-					bool container = fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>) || fieldType.IsSerializable && fieldType.Assembly == typeof(Managers).Assembly && !fieldType.IsSubclassOf(typeof(UnityEngine.Object));
-					if (serialized && (container || fieldType.IsArray) && field.GetValue(target) == null)
-					{
-						field.SetValue(target, fieldType.IsArray ? Array.CreateInstance(fieldType.GetElementType(), 0) : Activator.CreateInstance(fieldType));
-					}
-				}
-			}
 		}
 
 		static void Set(object target, string field, object value) { Startup.Boot.Set(target, field, value); }

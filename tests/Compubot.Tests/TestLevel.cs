@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Commands;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -65,15 +64,15 @@ namespace Compubot.Tests
 				mPlayerPrefab = new GameObject("Player") { tag = "Player" };
 				mPlayerPrefab.AddComponent<BoxCollider>();
 				mPlayerPrefab.AddComponent<Rigidbody>().useGravity = false;
-				CompubotPlayer player = Add<CompubotPlayer>(mPlayerPrefab);
+				CompubotPlayer player = mPlayerPrefab.AddComponent<CompubotPlayer>();
 				Boot.Set(player, "mDestroyedParticlePrefab", new GameObject("RobotExplosion").AddComponent<ParticleSystem>());
 			}
 			Root = new GameObject("Level");
 			Root.SetActive(false);
-			Grid = Add<LevelGrid>(Child(Root.transform, "LevelGrid"));
-			GameMaster = Add<CompubotGameMaster>(Child(Root.transform, "GameMaster"));
-			Settings = Add<LevelSettings>(Child(Root.transform, "LevelSettings"));
-			Boot.Set(GameMaster, "mEndAction", Add<LoadNextLevelAction>(Child(GameMaster.transform, "EndAction")));
+			Grid = Child(Root.transform, "LevelGrid").AddComponent<LevelGrid>();
+			GameMaster = Child(Root.transform, "GameMaster").AddComponent<CompubotGameMaster>();
+			Settings = Child(Root.transform, "LevelSettings").AddComponent<LevelSettings>();
+			Boot.Set(GameMaster, "mEndAction", Child(GameMaster.transform, "EndAction").AddComponent<LoadNextLevelAction>());
 			for (int z = 0; z < map.Length; z++)
 			{
 				for (int x = 0; x < map[z].Length; x++)
@@ -96,7 +95,7 @@ namespace Compubot.Tests
 		{
 			GameObject block = Child(Grid.transform, typeof(T).Name + " " + x + "," + y + "," + z);
 			block.transform.position = new Vector3(x + 0.5f, y + 0.5f, z + 0.5f);
-			T levelBlock = Add<T>(block);
+			T levelBlock = block.AddComponent<T>();
 			Boot.Set(levelBlock, "mMeshObject", Child(block.transform, "Mesh"));
 			if (levelBlock is StartBlock)
 			{
@@ -126,33 +125,33 @@ namespace Compubot.Tests
 			{
 				Names name = PaletteOrder[i];
 				GameObject go = Ui(instructions.transform, name.ToString(), 60 + i * 90, 60, 80, 80);
-				RobotCommand command = name == Names.MOVE_FORWARD ? Add<CommandForward>(go) : name == Names.JUMP ? Add<CommandJump>(go)
-					: name == Names.ACTIVATE ? Add<CommandActivate>(go) : name == Names.FUNCTION ? Add<CommandFunction>(go) : (RobotCommand)Add<CommandTurn>(go);
+				RobotCommand command = name == Names.MOVE_FORWARD ? go.AddComponent<CommandForward>() : name == Names.JUMP ? go.AddComponent<CommandJump>()
+					: name == Names.ACTIVATE ? go.AddComponent<CommandActivate>() : name == Names.FUNCTION ? go.AddComponent<CommandFunction>() : (RobotCommand)go.AddComponent<CommandTurn>();
 				if (name == Names.TURN_LEFT)
 				{
 					Boot.Set(command, "turnLeft", true);
 				}
 				Boot.Set(command, "mOriginalSprite", NewSprite(name.ToString()));
 				Boot.Set(command, "mHighlightSprite", NewSprite(name + "Highlight"));
-				Add<CommandInputHandler>(go);
+				go.AddComponent<CommandInputHandler>();
 				Palette[name] = command;
 			}
 			// The function command holds its own queue and the panel generator of its memory slots.
 			GameObject function = Function.gameObject;
-			CommandQueue functionQueue = Add<CommandQueue>(function);
+			CommandQueue functionQueue = function.AddComponent<CommandQueue>();
 			Boot.Set(functionQueue, "mRegisteredThisQueue", false);
 			Boot.Set(functionQueue, "mMemoryPanel", functionPanel);
 			Boot.Set(Function, "mMyCommandQueue", functionQueue);
 			CommandListButtonGenerator functionGenerator = Generator(function, functionQueue, functionPanel, FunctionSlots, null, FunctionSlotCount);
 
-			Queue = Add<CommandQueue>(Child(Root.transform, "CommandQueue"));
+			Queue = Child(Root.transform, "CommandQueue").AddComponent<CommandQueue>();
 			Boot.Set(Queue, "mMemoryPanel", mainPanel);
 			Boot.Set(Queue, "mRegisteredCommandsList", new List<RobotCommand>(Palette.Values));
 			CommandListButtonGenerator mainGenerator = Generator(Queue.gameObject, Queue, mainPanel, Slots, BetweenSlots, MainSlotCount);
 			Boot.Set(GameMaster, "mCommandQueueList", new List<CommandQueue> { Queue });
 
 			GameObject play = Ui(canvas, "PlayButton", 960, 300, 80, 80);
-			PlayButton = Add<ControlCommand>(play);
+			PlayButton = play.AddComponent<ControlCommand>();
 			play.AddComponent<Button>().onClick.AddListener(GameMaster.PressCommandButton);
 			ResetButton = Ui(canvas, "ResetButton", 960, 200, 80, 80).AddComponent<Button>();
 			ResetButton.onClick.AddListener(GameMaster.RestartCommands);
@@ -163,12 +162,12 @@ namespace Compubot.Tests
 			Transform priority = Child(canvas, "CommandPriority").AddComponent<RectTransform>();
 			Boot.Set(PlayButton, "mMemoryPanelBlocker", Ui(canvas, "MemoryPanelBlocker", 512, 640, 1024, 240).GetComponent<Image>());
 			Boot.Set(PlayButton, "mInstructionPanelBlocker", Ui(canvas, "InstructionPanelBlocker", 512, 60, 1024, 120).GetComponent<Image>());
-			CommandInputHandlerMaster master = Add<CommandInputHandlerMaster>(canvas.gameObject);
+			CommandInputHandlerMaster master = canvas.gameObject.AddComponent<CommandInputHandlerMaster>();
 			Boot.Set(master, "mMainCanvas", canvas.GetComponent<Canvas>());
 			Boot.Set(master, "mCurCommandListButtonGenerator", mainGenerator);
 			Boot.Set(master, "mMemoryPanelList", new List<MemoryPanel> { mainPanel, functionPanel });
 			Boot.Set(master, "mCommandPriorityTransform", priority);
-			CompubotUI ui = Add<CompubotUI>(canvas.gameObject);
+			CompubotUI ui = canvas.gameObject.AddComponent<CompubotUI>();
 			Boot.Set(ui, "mPlayButton", PlayButton);
 			Boot.Set(ui, "mButtonsToDisableOnVictory", new List<Button> { play.GetComponent<Button>(), ResetButton });
 		}
@@ -181,13 +180,13 @@ namespace Compubot.Tests
 			Transform betweenRow = Child(panel.transform, "BetweenSlots").AddComponent<RectTransform>();
 			for (int i = 0; i < count; i++)
 			{
-				MemorySlot slot = Add<MemorySlot>(Ui(slotRow, "Slot" + i, SlotX(i), y, 60, 60));
+				MemorySlot slot = Ui(slotRow, "Slot" + i, SlotX(i), y, 60, 60).AddComponent<MemorySlot>();
 				Boot.Set(slot, "mFunctionNumber", functionNumber);
 				slots.Add(slot);
 			}
 			for (int i = 0; betweenSlots != null && i <= count; i++)
 			{
-				MemorySlot slot = Add<MemorySlot>(Ui(betweenRow, "BetweenSlot" + i, SlotX(i) - 35, y, 8, 60));
+				MemorySlot slot = Ui(betweenRow, "BetweenSlot" + i, SlotX(i) - 35, y, 8, 60).AddComponent<MemorySlot>();
 				Boot.Set(slot, "mIsInBetweenSlot", true);
 				betweenSlots.Add(slot);
 			}
@@ -199,14 +198,14 @@ namespace Compubot.Tests
 			layout.constraintCount = 1;
 			((RectTransform)buttons.transform).sizeDelta = new Vector2(70 * count - 10, 60);
 			buttons.transform.position = new Vector3(SlotX(0) - 30 + (70 * count - 10) / 2f, y, 0);
-			MemoryPanel memoryPanel = Add<MemoryPanel>(panel);
+			MemoryPanel memoryPanel = panel.AddComponent<MemoryPanel>();
 			Boot.Set(memoryPanel, "mGridLayout", buttons.transform);
 			return memoryPanel;
 		}
 
 		static CommandListButtonGenerator Generator(GameObject go, CommandQueue queue, MemoryPanel panel, List<MemorySlot> slots, List<MemorySlot> betweenSlots, int max)
 		{
-			CommandListButtonGenerator generator = Add<CommandListButtonGenerator>(go);
+			CommandListButtonGenerator generator = go.AddComponent<CommandListButtonGenerator>();
 			Boot.Set(generator, "mCommandQueue", queue);
 			Boot.Set(generator, "mMemorySlotList", slots);
 			Boot.Set(generator, "mMemorySlotBetweenList", betweenSlots ?? new List<MemorySlot>());
@@ -239,25 +238,6 @@ namespace Compubot.Tests
 			Sprite sprite = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
 			sprite.name = name;
 			return sprite;
-		}
-
-		// Adds a component with its serialized lists and classes empty, as a scene file holds them.
-		public static T Add<T>(GameObject go) where T : Component
-		{
-			T component = go.AddComponent<T>();
-			for (Type type = typeof(T); type != typeof(MonoBehaviour); type = type.BaseType)
-			{
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					Type fieldType = field.FieldType;
-					bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), false);
-					if (serialized && field.GetValue(component) == null && (fieldType.IsGenericType || fieldType.IsDefined(typeof(SerializableAttribute), false)) && fieldType != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(fieldType) && !typeof(Delegate).IsAssignableFrom(fieldType))
-					{
-						field.SetValue(component, Activator.CreateInstance(fieldType, true));
-					}
-				}
-			}
-			return component;
 		}
 		#endregion
 

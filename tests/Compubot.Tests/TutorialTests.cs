@@ -195,7 +195,7 @@ namespace Compubot.Tests
 					stepPrefab = new GameObject("TutorialStep");
 				}
 				Transform canvas = level.Root.transform.Find("Canvas");
-				t.Manager = TestLevel.Add<TutorialManager>(Child<RectTransform>(canvas.gameObject, "TutorialManager").gameObject);
+				t.Manager = (Child<RectTransform>(canvas.gameObject, "TutorialManager").gameObject).AddComponent<TutorialManager>();
 				t.Arrow = Child<Image>(canvas.gameObject, "Arrow");
 				t.Box = Child<Image>(canvas.gameObject, "TextBG");
 				t.Text = Child<Text>(t.Box.gameObject, "Text");
@@ -258,7 +258,7 @@ namespace Compubot.Tests
 		[Fact]
 		public void CommandsInAnotherOrderKeepTheStepAndALoseMessageShowsThenTheStepsRunAgain()
 		{
-			Tut t = LoadTutorialLevel(addObjects: level => Set.Set(level.GameMaster, "mFailureAction", TestLevel.Add<KeepScreenAwakeAction>(level.GameMaster.gameObject)));
+			Tut t = LoadTutorialLevel(addObjects: level => Set.Set(level.GameMaster, "mFailureAction", level.GameMaster.gameObject.AddComponent<KeepScreenAwakeAction>()));
 			TestLevel level = t.Level;
 			Assert.True(Engine.StepUntil(() => t.Text.text == "Drag the forward command."));
 			level.Tap(Names.TURN_LEFT);
@@ -296,10 +296,10 @@ namespace Compubot.Tests
 			Tut t = LoadTutorialLevel(addObjects: level =>
 			{
 				level.Root.transform.Find("Canvas").tag = "CompubotUI";
-				info = TestLevel.Add<ARInstructionsAction>(level.Root);
-				activate = TestLevel.Add<ARActivateAction>(level.Root);
+				info = level.Root.AddComponent<ARInstructionsAction>();
+				activate = level.Root.AddComponent<ARActivateAction>();
 				m = BuildMenuTutorial(false, true, 0f, false);
-				ARTutorialReminder reminder = TestLevel.Add<ARTutorialReminder>(level.Root);
+				ARTutorialReminder reminder = level.Root.AddComponent<ARTutorialReminder>();
 				Set.Set(reminder, "mTutorial", m.Tutorial);
 			});
 			Image arrow = t.Manager.CurrentTutorial.mTutorialArrows[0].mArrowObj;
@@ -339,7 +339,7 @@ namespace Compubot.Tests
 		{
 			GameObject go = new GameObject(text);
 			go.transform.SetParent(level.Root.transform, false);
-			T step = TestLevel.Add<T>(go);
+			T step = go.AddComponent<T>();
 			Set.Set(step, "mText", text);
 			Set.Set(step, "mTextPosition", new Vector2(x, y));
 			return step;
@@ -355,7 +355,7 @@ namespace Compubot.Tests
 				TutorialTriggerCommands turn = Step<TutorialTriggerCommands>(level, "Turn right.");
 				Set.Set(turn, "mStringCommandList", new List<string> { "TURN_RIGHT" });
 				Set.Set(turn, "mCommandsToHighlight", new List<RobotCommand> { level.Palette[Names.TURN_RIGHT] });
-				TutorialManagerFinder finder = TestLevel.Add<TutorialManagerFinder>(level.Root);
+				TutorialManagerFinder finder = level.Root.AddComponent<TutorialManagerFinder>();
 				Set.Set(finder, "mTutorialList", new List<TutorialType> { first, turn, Step<TutorialTriggerRun>(level, "Run it.") });
 			});
 			TestLevel level = t.Level;

@@ -80,6 +80,7 @@ namespace UnityEngine
 				foreach (Type req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
 					if (req != null && !req.IsAbstract && !req.IsInterface && GetComponent(req) == null) AddComponent(req);
 			var c = (Component)Activator.CreateInstance(type, true);
+			FillSerialized(c);
 			Attach(c);
 			if (c is Behaviour b) b.Refresh();
 			return c;

@@ -153,6 +153,14 @@ namespace UnityEngine
 			return !t.IsAbstract && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t) && (t.Attributes & TypeAttributes.Serializable) != 0;
 		}
 
+		// As Unity's serializer does for a new object: no serialized string, array, list or [Serializable] class is left null.
+		internal static void FillSerialized(object o)
+		{
+			if (o.GetType().Assembly == typeof(Object).Assembly) return;
+			foreach (FieldInfo f in SerializedFields(o.GetType()))
+				if (f.GetValue(o) == null && !typeof(Object).IsAssignableFrom(f.FieldType)) f.SetValue(o, CopyValue(null, f.FieldType, null, 0));
+		}
+
 		static void CopySerialized(object src, object dst, Dictionary<Object, Object> map, int depth = 0)
 		{
 			foreach (FieldInfo f in SerializedFields(src.GetType())) f.SetValue(dst, CopyValue(f.GetValue(src), f.FieldType, map, depth));
@@ -192,6 +200,7 @@ namespace UnityEngine
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			var so = (ScriptableObject)Activator.CreateInstance(type, true);
+			FillSerialized(so);
 			Engine.Message(so, "Awake");
 			Engine.Message(so, "OnEnable");
 			return so;
