@@ -6,6 +6,7 @@ using UnityLib;
 using Xunit;
 using static Startup.Boot;
 using Hits = SA.Analytics.Google.Manager;
+using static Compubot.Tests.TestGame;
 
 namespace Compubot.Tests
 {
@@ -259,13 +260,6 @@ namespace Compubot.Tests
 			});
 			Hits.Hits.Clear();
 			return ar;
-		}
-
-		static GameObject Child(Transform parent, string name)
-		{
-			GameObject child = new GameObject(name);
-			child.transform.SetParent(parent, false);
-			return child;
 		}
 
 		[Fact]

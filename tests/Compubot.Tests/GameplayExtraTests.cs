@@ -4,20 +4,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Boot = Startup.Boot;
+using static Compubot.Tests.TestGame;
 
 namespace Compubot.Tests
 {
 	public class GameplayExtraTests
 	{
-		static void Near(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 1e-3f, "Expected " + expected + ", actual " + actual); }
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			return go;
-		}
-
 		// Plays the program through the play button's handler and counts the frames until it has run to its end.
 		static int FramesToRun(TestLevel level, Vector3 end)
 		{

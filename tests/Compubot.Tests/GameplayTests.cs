@@ -3,13 +3,13 @@ using Commands;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Compubot.Tests.TestGame;
 
 namespace Compubot.Tests
 {
 	public class GameplayTests
 	{
 		static Vector3 Ground(Component c) { return new Vector3(c.transform.position.x, 0, c.transform.position.z); }
-		static void Near(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 1e-3f, "Expected " + expected + ", actual " + actual); }
 		static void TapAll(TestLevel level, params Names[] names) { foreach (Names name in names) { level.Tap(name); } }
 		static string SpriteName(Component c) { return c.GetComponent<Image>().sprite.name; }
 

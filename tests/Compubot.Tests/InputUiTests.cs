@@ -9,6 +9,7 @@ using Object = UnityEngine.Object;
 using UnityLib;
 using Xunit;
 using static Startup.Boot;
+using static Compubot.Tests.TestGame;
 
 namespace Compubot.Tests
 {
@@ -62,8 +63,6 @@ namespace Compubot.Tests
 
 		// The device's touches for one frame.
 		static void Frame(params Touch[] touches) { Input.SetTouches(touches); Engine.Step(); Input.SetTouches(); }
-
-		static void Near(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 1e-3f, expected + " != " + actual); }
 
 		// A menu 6 x 2 units below the screen's centre, showing 3 items 2 units wide in a row, with its scene-set fields.
 		static T Menu<T>(int items, Action<T> set = null) where T : ScrollableMenu

@@ -3,20 +3,12 @@ using Commands;
 using UnityEngine;
 using Xunit;
 using Boot = Startup.Boot;
+using static Compubot.Tests.TestGame;
 
 namespace Compubot.Tests
 {
 	public class LevelObjectTests
 	{
-		static void Near(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 1e-3f, "Expected " + expected + ", actual " + actual); }
-
-		static GameObject Child(Component parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			return go;
-		}
-
 		// An obstacle standing on the block of cell (x, z), turned by yaw degrees, with its mesh.
 		static T Obstacle<T>(TestLevel level, int x, int z, float yaw = 0) where T : Obstacle
 		{

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using ZXing;
 using ZXing.Common;
+using static Compubot.Tests.TestGame;
 
 namespace Compubot.Tests
 {
@@ -479,13 +480,6 @@ namespace Compubot.Tests
 			GameObject root = new GameObject(name);
 			root.SetActive(false);
 			return root;
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject child = new GameObject(name);
-			child.transform.SetParent(parent.transform, false);
-			return child;
 		}
 
 		static void Set(object target, string field, object value)

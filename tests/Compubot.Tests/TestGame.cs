@@ -21,6 +21,17 @@ namespace Compubot.Tests
 			return managers;
 		}
 
+		public static GameObject Child(Component parent, string name)
+		{
+			GameObject child = new GameObject(name);
+			child.transform.SetParent(parent.transform, false);
+			return child;
+		}
+
+		public static GameObject Child(GameObject parent, string name) { return Child(parent.transform, name); }
+
+		public static void Near(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 1e-3f, "Expected " + expected + ", actual " + actual); }
+
 		// Builds a scene's objects when the engine loads the scene with that name, as the scene file would hold them.
 		public static void OnSceneLoaded(string sceneName, Action build)
 		{

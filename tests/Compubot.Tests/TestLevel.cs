@@ -6,6 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Boot = Startup.Boot;
+using static Compubot.Tests.TestGame;
 
 namespace Compubot.Tests
 {
@@ -223,13 +224,6 @@ namespace Compubot.Tests
 			go.AddComponent<Image>();
 			((RectTransform)go.transform).sizeDelta = new Vector2(width, height);
 			go.transform.position = new Vector3(x, y, 0);
-			return go;
-		}
-
-		static GameObject Child(Transform parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent, false);
 			return go;
 		}
 
