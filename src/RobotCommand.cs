@@ -90,14 +90,14 @@ public class RobotCommand : MonoBehaviour
     public virtual void PlayCommand(CompubotPlayer targetPlayer)
     {
         DispatchCommandPlayed(this);
-        StartCoroutine(PlayAndFinishCoroutine(PlayCommandCoroutine(targetPlayer)));
+        mGameMaster.StartCoroutine(PlayAndFinishCoroutine(PlayCommandCoroutine(targetPlayer)));
     }
 
     // A frozen robot does not move: the command only takes its time
     public virtual void PlayFrozenCommand(CompubotPlayer targetPlayer)
     {
         DispatchCommandPlayed(this);
-        StartCoroutine(PlayAndFinishCoroutine(WaitDurationCoroutine()));
+        mGameMaster.StartCoroutine(PlayAndFinishCoroutine(WaitDurationCoroutine()));
     }
 
     protected virtual IEnumerator PlayCommandCoroutine(CompubotPlayer targetPlayer)
@@ -107,7 +107,7 @@ public class RobotCommand : MonoBehaviour
 
     private IEnumerator PlayAndFinishCoroutine(IEnumerator commandCoroutine)
     {
-        yield return StartCoroutine(commandCoroutine);
+        yield return commandCoroutine;
         DispatchCommandFinished();
     }
 

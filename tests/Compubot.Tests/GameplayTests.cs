@@ -101,6 +101,16 @@ namespace Compubot.Tests
 		}
 	
 		[Fact]
+		public void PlayRightAfterATapRunsTheCommandStillFlyingIntoItsSlot()
+		{
+			TestLevel level = TestLevel.Load();
+			level.TapAt(TestLevel.Center(level.Palette[Names.MOVE_FORWARD]), 0f);
+			level.PlayToEnd();
+			Near(TestLevel.Cell(0, 1), level.Robot.mCurrentPosition);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
 		public void AFunctionRunsItsOwnQueueLoopsWhenItCallsItselfAndHighlightsTheRunningCommand()
 		{
 			TestLevel level = TestLevel.Load(new[] { "S", ".", ".", ".", "." });

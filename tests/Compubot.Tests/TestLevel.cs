@@ -244,7 +244,7 @@ namespace Compubot.Tests
 		public void PressReset() { TapAt(Center(ResetButton)); }
 
 		// A press and release at a screen point: the EventSystem's topmost hit gets the pointer events.
-		public void TapAt(Vector2 position)
+		public void TapAt(Vector2 position, float waitSeconds = 0.5f)
 		{
 			PointerEventData data = Pointer(position);
 			GameObject target = TopHit(position);
@@ -252,7 +252,7 @@ namespace Compubot.Tests
 			Engine.Step();
 			Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
 			Send<IPointerClickHandler>(target, h => h.OnPointerClick(data));
-			Engine.RunSeconds(0.5f);
+			Engine.RunSeconds(waitSeconds);
 		}
 
 		// Presses at one point, drags to another (mouse position as the handlers read it) and releases there.
