@@ -191,7 +191,7 @@ public class DragScrollableMenu : ScrollableMenu {
 				HandleMenuItemClick( touchedMenuObj );
 			}
 		}
-		if (DragFling)
+		if (DragFling && mDragScrollEnabled)
 			SetMenuSlide (mEndingScroll.x, mEndingScroll.y, mFlingForce, FlingMultiplier);
 	}
 

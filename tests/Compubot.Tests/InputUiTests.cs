@@ -341,7 +341,7 @@ namespace Compubot.Tests
 		}
 
 		[Fact]
-		public void DragScrollableMenuScrollsWithTheFingerAndFlings()
+		public void DragScrollableMenuScrollsWithTheFingerFlingsAfterADragAndNotAfterATap()
 		{
 			DragScrollableMenu menu = null;
 			Scene(() =>
@@ -358,6 +358,11 @@ namespace Compubot.Tests
 			Frame(T(0, TouchPhase.Ended, new Vector3(-0.7f, -2, 0)));
 			Assert.Equal(8.7f, menu.MenuCamera.transform.localPosition.x, 3);
 			Assert.Equal(-6.7f, menu.CurrentScroll.x, 3);
+			Engine.RunSeconds(0.6f);
+			menu.ScrollToMenuItem(0);
+			Engine.RunSeconds(1.1f);
+			Tap(new Vector3(0, -2, 0));
+			Assert.Equal(2f, menu.MenuCamera.transform.localPosition.x, 3);
 			Assert.Empty(Engine.Exceptions);
 		}
 
