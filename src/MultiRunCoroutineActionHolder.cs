@@ -18,8 +18,6 @@ public class MultiRunCoroutineActionHolder : CoroutineActionHolder
 
     public override void ExecuteAction(Action actionFinishedCallback)
     {
-        base.ExecuteAction();
-
         StartCoroutine(ExecuteActionCoroutine(actionFinishedCallback));
     }
 

@@ -595,9 +595,9 @@ namespace Compubot.Tests
 
 			Engine.OpenedUrls.Clear();
 			MultiRunCoroutineActionHolder inner = Wired<MultiRunCoroutineActionHolder>("Inner", multi => multi.ActionsToRun = new BaseActionHolder[] { Url("2") });
-			Wired<MultiRunCoroutineActionHolder>("Outer", multi => multi.ActionsToRun = new BaseActionHolder[] { Url("1"), inner, Url("3") }).ExecuteAction();
+			Wired<MultiRunCoroutineActionHolder>("Outer", multi => multi.ActionsToRun = new BaseActionHolder[] { Url("1"), inner, Url("3") }).ExecuteAction(() => Engine.OpenedUrls.Add("done"));
 			Engine.Step();
-			Assert.Equal(new[] { "1", "2", "3" }, Engine.OpenedUrls);
+			Assert.Equal(new[] { "1", "2", "3", "done" }, Engine.OpenedUrls);
 
 			Run<KeepScreenAwakeAction>();
 			Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
