@@ -12,7 +12,7 @@ namespace Vuforia
 
 	public class TrackableBehaviour : MonoBehaviour
 	{
-		public enum Status { NOT_FOUND, DETECTED, TRACKED }
+		public enum Status { NOT_FOUND, TRACKED = 2 }
 
 		private readonly List<ITrackableEventHandler> mHandlers = new List<ITrackableEventHandler>();
 

@@ -15,25 +15,11 @@ namespace UnityEngine
 		public bool CompareTag(string t) => mGameObject.tag == t;
 
 		public T GetComponent<T>() => mGameObject.GetComponent<T>();
-		public Component GetComponent(Type type) => mGameObject.GetComponent(type);
-		public Component GetComponent(string type) => mGameObject.GetComponent(type);
 		public T[] GetComponents<T>() => mGameObject.GetComponents<T>();
-		public Component[] GetComponents(Type type) => mGameObject.GetComponents(type);
-		public void GetComponents<T>(List<T> results) => mGameObject.GetComponents(results);
 		public T GetComponentInChildren<T>() => mGameObject.GetComponentInChildren<T>();
-		public T GetComponentInChildren<T>(bool includeInactive) => mGameObject.GetComponentInChildren<T>(includeInactive);
-		public Component GetComponentInChildren(Type type) => mGameObject.GetComponentInChildren(type);
 		public T[] GetComponentsInChildren<T>() => mGameObject.GetComponentsInChildren<T>();
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => mGameObject.GetComponentsInChildren<T>(includeInactive);
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => mGameObject.GetComponentsInChildren(type, includeInactive);
 		public T GetComponentInParent<T>() => mGameObject.GetComponentInParent<T>();
-		public Component GetComponentInParent(Type type) => mGameObject.GetComponentInParent(type);
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) => mGameObject.GetComponentsInParent<T>(includeInactive);
-
-		public void SendMessage(string methodName, SendMessageOptions options) => mGameObject.SendMessage(methodName, null, options);
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => mGameObject.SendMessage(methodName, value, options);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => mGameObject.BroadcastMessage(methodName, null, options);
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => mGameObject.BroadcastMessage(methodName, parameter, options);
 	}
 
 	public class Behaviour : Component
@@ -80,9 +66,6 @@ namespace UnityEngine
 			co.Advance();
 			return co;
 		}
-		public void StopCoroutine(Coroutine routine) => routine?.Stop();
-		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in mCoroutines.ToArray()) if (c.mRoutine == routine) c.Stop(); }
 		public void StopAllCoroutines() { foreach (Coroutine c in mCoroutines.ToArray()) c.Stop(); }
-		public static void print(object message) => Debug.Log(message);
 	}
 }

@@ -14,32 +14,10 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { mSeconds = seconds; }
 	}
 
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current => null;
-		public bool MoveNext() => keepWaiting;
-		public virtual void Reset() { }
-	}
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> mPredicate;
-		public WaitUntil(Func<bool> predicate) { mPredicate = predicate; }
-		public override bool keepWaiting => !mPredicate();
-	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> mPredicate;
-		public WaitWhile(Func<bool> predicate) { mPredicate = predicate; }
-		public override bool keepWaiting => mPredicate();
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool mDone;
 		public bool isDone => mDone;
-		public float progress => mDone ? 1f : allowSceneActivation ? 0f : 0.9f;
-		public int priority { get; set; }
 		public bool allowSceneActivation { get; set; } = true;
 	}
 

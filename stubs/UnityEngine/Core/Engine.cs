@@ -19,7 +19,6 @@ namespace UnityEngine
 		public static bool IsEditor;
 		public static readonly List<string> OpenedUrls = new List<string>();
 		public static float ScreenDpi = 96;
-		public static RuntimePlatform Platform = RuntimePlatform.LinuxPlayer;
 		public static bool QuitRequested;
 		public static string[] Layers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
 
@@ -111,9 +110,6 @@ namespace UnityEngine
 				foreach (var d in due) DestroyNow(d.obj);
 			}
 		}
-
-		public static void SendApplicationPause(bool paused) { foreach (Behaviour b in sBehaviours.ToArray()) if (b.mAwoken && !b.mDestroyed && b.mGameObject.IsRunning) Message(b, "OnApplicationPause", paused); }
-		public static void Quit() { QuitRequested = true; foreach (Behaviour b in sBehaviours.ToArray()) if (b.mAwoken && !b.mDestroyed && b.mGameObject.IsRunning) Message(b, "OnApplicationQuit"); }
 		#endregion
 
 		#region Messages

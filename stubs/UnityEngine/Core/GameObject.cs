@@ -14,7 +14,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(Engine.sBuildingPrefabs > 0 ? null : SceneManager.sActive, name, typeof(Transform)) { }
-		public GameObject(string name, params Type[] components) : this(name) { foreach (Type t in components) AddComponent(t); }
 		internal GameObject(SceneData scene, string name, Type transformType)
 		{
 			this.name = name;
@@ -29,11 +28,9 @@ namespace UnityEngine
 		public GameObject gameObject => this;
 		public bool activeSelf => mActiveSelf;
 		public bool activeInHierarchy => mActiveSelf && (mTransform.mParent == null || mTransform.mParent.gameObject.activeInHierarchy);
-		public Scene scene => new Scene(RootScene);
 		internal SceneData RootScene => mTransform.root.gameObject.mScene;
 		internal bool IsLive => !mDestroyed && RootScene != null && RootScene.loaded;
 		internal bool IsRunning => IsLive && activeInHierarchy;
-		public bool CompareTag(string t) => tag == t;
 
 		public void SetActive(bool value)
 		{
@@ -88,21 +85,14 @@ namespace UnityEngine
 
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 		public Component GetComponent(Type type) { foreach (Component c in mComponents) if (type.IsInstanceOfType(c)) return c; return null; }
-		public Component GetComponent(string type) { foreach (Component c in mComponents) if (c.GetType().Name == type || c.GetType().FullName == type) return c; return null; }
 		public T[] GetComponents<T>() => Cast<T>(Search(typeof(T), 0, true));
-		public Component[] GetComponents(Type type) => Cast<Component>(Search(type, 0, true));
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 		public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-		public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
 		public Component GetComponentInChildren(Type type, bool includeInactive) { foreach (Component c in Search(type, 1, includeInactive)) return c; return null; }
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => Cast<T>(Search(typeof(T), 1, includeInactive));
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Cast<Component>(Search(type, 1, includeInactive));
 		public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
 		public Component GetComponentInParent(Type type) { foreach (Component c in Search(type, 2, false)) return c; return null; }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) => Cast<T>(Search(typeof(T), 2, includeInactive));
-		public Component[] GetComponentsInParent(Type type, bool includeInactive = false) => Cast<Component>(Search(type, 2, includeInactive));
 
 		static T[] Cast<T>(IEnumerable<Component> cs) { var l = new List<T>(); foreach (Component c in cs) l.Add((T)(object)c); return l.ToArray(); }
 
@@ -120,19 +110,11 @@ namespace UnityEngine
 		#endregion
 
 		#region Messages
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			bool found = false;
 			foreach (Component c in mComponents.ToArray()) if (c is Behaviour && Engine.Message(c, methodName, value)) found = true;
 			if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool found = false;
-			foreach (Behaviour b in GetComponentsInChildren<Behaviour>()) if (Engine.Message(b, methodName, parameter)) found = true;
-			if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
 		#endregion
 
@@ -151,9 +133,7 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
 		public static GameObject FindGameObjectWithTag(string tag) { foreach (GameObject go in Running()) if (go.tag == tag) return go; return null; }
-		public static GameObject[] FindGameObjectsWithTag(string tag) => new List<GameObject>(Running()).FindAll(g => g.tag == tag).ToArray();
 		#endregion
 	}
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
 		public TextAsset(string text) { mBytes = Encoding.UTF8.GetBytes(text ?? ""); }
 		internal TextAsset(byte[] bytes) { mBytes = bytes; }
 		public string text { get { string s = Encoding.UTF8.GetString(mBytes); return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s; } }
-		public byte[] bytes => mBytes;
 		public override string ToString() => text;
 	}
 
@@ -27,7 +26,6 @@ namespace UnityEngine
 		internal static void Clear() => sCache.Clear();
 
 		public static Object Load(string path) => Load(path, typeof(Object));
-		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			string dir = Path.Combine(Engine.ResourcesPath, Path.GetDirectoryName(path) ?? ""), stem = Path.GetFileName(path);
@@ -39,9 +37,6 @@ namespace UnityEngine
 			foreach (string f in files) { Object o = LoadFile(f, systemTypeInstance); if (o != null) return o; }
 			return null;
 		}
-
-		public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-		public static T[] LoadAll<T>(string path) where T : Object => Array.ConvertAll(LoadAll(path, typeof(T)), o => (T)o);
 		public static Object[] LoadAll(string path, Type systemTypeInstance)
 		{
 			var r = new List<Object>();

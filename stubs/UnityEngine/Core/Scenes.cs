@@ -24,14 +24,8 @@ namespace UnityEngine.SceneManagement
 		internal readonly SceneData mData;
 		internal Scene(SceneData data) { mData = data; }
 		public string name => mData?.name;
-		public int buildIndex => mData?.buildIndex ?? -1;
-		public bool isLoaded => mData != null && mData.loaded;
 		public int handle => mData?.handle ?? 0;
-		public bool IsValid() => mData != null && mData.loaded;
-		public int rootCount => GetRootGameObjects().Length;
 		public GameObject[] GetRootGameObjects() { SceneData d = mData; return Engine.sGameObjects.FindAll(g => d != null && !g.mDestroyed && g.mTransform.mParent == null && g.mScene == d).ToArray(); }
-		public static bool operator ==(Scene a, Scene b) => a.mData == b.mData;
-		public static bool operator !=(Scene a, Scene b) => a.mData != b.mData;
 		public override bool Equals(object o) => o is Scene s && s.mData == mData;
 		public override int GetHashCode() => handle;
 	}
@@ -57,24 +51,13 @@ namespace UnityEngine.SceneManagement
 		}
 
 		static int BuildIndex(string name) { int i = 0; foreach (string s in Engine.BuildScenes) { if (s == name) return i; i++; } return -1; }
-		static string BuildName(int index) { int i = 0; foreach (string s in Engine.BuildScenes) if (i++ == index) return s; return null; }
 
 		public static int sceneCount => sScenes.Count;
 		public static Scene GetActiveScene() => new Scene(sActive);
-		public static Scene GetSceneAt(int index) => new Scene(sScenes[index]);
-		public static Scene GetSceneByName(string name) => new Scene(sScenes.Find(s => s.name == name));
-		public static bool SetActiveScene(Scene scene)
-		{
-			if (!scene.isLoaded || scene.mData == sDontDestroy) return false;
-			SetActive(scene.mData);
-			return true;
-		}
 		static void SetActive(SceneData s) => sActive = s;
 
 		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Queue(sceneName, mode);
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Queue(BuildName(sceneBuildIndex), mode);
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Queue(sceneName, mode);
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Queue(BuildName(sceneBuildIndex), mode);
 
 		static AsyncOperation Queue(string name, LoadSceneMode mode)
 		{
@@ -86,16 +69,6 @@ namespace UnityEngine.SceneManagement
 			var op = new AsyncOperation();
 			sPending.Add((name, mode, op));
 			return op;
-		}
-
-		public static bool UnloadScene(string sceneName) => UnloadScene(GetSceneByName(sceneName));
-		public static bool UnloadScene(int sceneBuildIndex) => UnloadScene(new Scene(sScenes.Find(s => s.buildIndex == sceneBuildIndex)));
-		public static bool UnloadScene(Scene scene)
-		{
-			if (!scene.isLoaded || sScenes.Count < 2) return false;
-			Unload(scene.mData);
-			if (sActive == scene.mData) SetActive(sScenes[0]);
-			return true;
 		}
 
 		static void Unload(SceneData s)

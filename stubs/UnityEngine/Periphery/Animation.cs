@@ -29,9 +29,7 @@ namespace UnityEngine
 		}
 
 		public void SetTrigger(string name) { Play(name); }
-		public void ResetTrigger(string name) { }
 		public void SetBool(string name, bool value) { mBools[name] = value; }
-		public bool GetBool(string name) { bool v; return mBools.TryGetValue(name, out v) && v; }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
@@ -48,37 +46,17 @@ namespace UnityEngine
 		[SerializeField] float mSpeed = 1f;
 		[SerializeField] float mLength = 1f;
 		internal AnimationState(string name) { mName = name; mLength = Animator.StateLength; }
-		AnimationState() { }
 		public string name { get { return mName; } }
 		public float speed { get { return mSpeed; } set { mSpeed = value; } }
-		public float length { get { return mLength; } }
 	}
 
 	public sealed class Animation : Behaviour, IEnumerable
 	{
 		[SerializeField] List<AnimationState> mStates = new List<AnimationState>();
-		[NonSerialized] AnimationState mCurrent;
-		[NonSerialized] float mPlayStart;
 
 		public AnimationState this[string name] { get { return mStates.Find(s => s.name == name); } }
 		public void AddClip(AnimationClip clip, string newName) { mStates.Add(new AnimationState(newName)); }
 		public IEnumerator GetEnumerator() { return mStates.GetEnumerator(); }
-
-		public bool isPlaying
-		{
-			get { return mCurrent != null && (Time.time - mPlayStart) * Math.Abs(mCurrent.speed) < mCurrent.length; }
-		}
-
-		public bool Play() { return mStates.Count > 0 && Play(mStates[0].name); }
-
-		public bool Play(string animation)
-		{
-			AnimationState s = this[animation];
-			if (s == null) return false;
-			mCurrent = s;
-			mPlayStart = Time.time;
-			return true;
-		}
 
 	}
 }

@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, Depth = 3 }
 
 	public sealed class Camera : Behaviour
 	{
@@ -21,7 +21,6 @@ namespace UnityEngine
 		public float fieldOfView { get { return mFieldOfView; } set { mFieldOfView = value; } }
 		public bool orthographic { get { return mOrthographic; } set { mOrthographic = value; } }
 		public float orthographicSize { get { return mOrthographicSize; } set { mOrthographicSize = value; } }
-		public float nearClipPlane { get { return mNearClipPlane; } set { mNearClipPlane = value; } }
 		public float farClipPlane { get { return mFarClipPlane; } set { mFarClipPlane = value; } }
 		public float depth { get { return mDepth; } set { mDepth = value; } }
 		public int cullingMask { get { return mCullingMask; } set { mCullingMask = value; } }

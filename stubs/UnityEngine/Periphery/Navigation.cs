@@ -7,12 +7,6 @@ namespace UnityEngine
 		[SerializeField] float mStoppingDistance;
 		[System.NonSerialized] bool mHasPath, mStopped;
 		[System.NonSerialized] Vector3 mDestination;
-
-		public float speed { get { return mSpeed; } set { mSpeed = value; } }
-		public float stoppingDistance { get { return mStoppingDistance; } set { mStoppingDistance = value; } }
-		public Vector3 destination { get { return mDestination; } set { SetDestination(value); } }
-		public bool hasPath { get { return mHasPath; } }
-		public bool pathPending { get { return false; } }
 		public bool isPathStale { get { return false; } }
 		public float remainingDistance { get { return mHasPath ? Vector3.Distance(transform.position, mDestination) : 0f; } }
 		public Vector3 velocity { get; private set; }
@@ -23,7 +17,6 @@ namespace UnityEngine
 			mDestination = target; mHasPath = true; return true;
 		}
 		public void Stop() { mStopped = true; velocity = Vector3.zero; }
-		public void Resume() { mStopped = false; }
 		public bool Warp(Vector3 newPosition) { transform.position = newPosition; mHasPath = false; velocity = Vector3.zero; return true; }
 
 		void Update()

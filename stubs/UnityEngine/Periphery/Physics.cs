@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+	public enum QueryTriggerInteraction { UseGlobal, Collide = 2 }
 
 	public struct RaycastHit
 	{
@@ -21,7 +21,6 @@ namespace UnityEngine
 		[SerializeField] float mMass = 1f;
 		[SerializeField] float mDrag;
 		[SerializeField] bool mUseGravity = true;
-		public float mass { get { return mMass; } set { mMass = value; } }
 		public float drag { get { return mDrag; } set { mDrag = value; } }
 		public bool useGravity { get { return mUseGravity; } set { mUseGravity = value; } }
 		public Vector3 velocity { get; set; }
@@ -93,22 +92,10 @@ namespace UnityEngine
 		}
 	}
 
-	public class MeshCollider : BoxCollider
-	{
-		internal override void LocalBox(out Vector3 c, out Vector3 s)
-		{
-			MeshFilter f = GetComponent<MeshFilter>();
-			if (f != null && f.sharedMesh != null) { c = f.sharedMesh.bounds.center; s = f.sharedMesh.bounds.size; }
-			else { c = Vector3.zero; s = new Vector3(1, 1, 1); }
-		}
-	}
-
 	public class SphereCollider : Collider
 	{
 		[SerializeField] Vector3 mCenter;
 		[SerializeField] float mRadius = 0.5f;
-		public Vector3 center { get { return mCenter; } set { mCenter = value; } }
-		public float radius { get { return mRadius; } set { mRadius = value; } }
 		internal Vector3 WorldCenter { get { return transform.TransformPoint(mCenter); } }
 		internal float WorldRadius
 		{
@@ -209,7 +196,6 @@ namespace UnityEngine
 	public abstract class Collider2D : Behaviour
 	{
 		[SerializeField] Vector2 mOffset;
-		public Vector2 offset { get { return mOffset; } set { mOffset = value; } }
 		public bool OverlapPoint(Vector2 point)
 		{
 			Vector3 p = transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z));
@@ -223,13 +209,6 @@ namespace UnityEngine
 		[SerializeField] Vector2 mSize = new Vector2(1, 1);
 		public Vector2 size { get { return mSize; } set { mSize = value; } }
 		internal override bool Contains(Vector2 p) { return Math.Abs(p.x) <= Math.Abs(mSize.x) / 2 && Math.Abs(p.y) <= Math.Abs(mSize.y) / 2; }
-	}
-
-	public class CircleCollider2D : Collider2D
-	{
-		[SerializeField] float mRadius = 0.5f;
-		public float radius { get { return mRadius; } set { mRadius = value; } }
-		internal override bool Contains(Vector2 p) { return p.x * p.x + p.y * p.y <= mRadius * mRadius; }
 	}
 
 	public static class Physics2D

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum TextAlignment { Left, Center, Right }
+	public enum FontStyle { }
+	public enum TextAnchor { }
+	public enum TextAlignment { }
 
 	public class Font : Object { }
 
@@ -30,19 +30,15 @@ namespace UnityEngine
 	{
 		Dictionary<string, float> mFloats = new Dictionary<string, float>();
 		public void AddFloat(string name, float value) { mFloats[name] = value; }
-		public void SetFloat(string name, float value) { mFloats[name] = value; }
 		public float GetFloat(string name) { float v; return mFloats.TryGetValue(name, out v) ? v : 0f; }
 		internal void CopyFrom(MaterialPropertyBlock other) { mFloats = new Dictionary<string, float>(other.mFloats); }
 	}
 
 	public class Renderer : Component
 	{
-		[SerializeField] bool mEnabled = true;
 		[SerializeField] Material[] mMaterials = new Material[0];
 		[System.NonSerialized] bool mInstanced;
 		MaterialPropertyBlock mBlock;
-
-		public bool enabled { get { return mEnabled; } set { mEnabled = value; } }
 		public Material sharedMaterial
 		{
 			get
@@ -95,20 +91,7 @@ namespace UnityEngine
 
 	public sealed class Mesh : Object
 	{
-		Vector3[] mVertices = new Vector3[0];
 		public Bounds bounds { get; set; }
-		public Vector3[] vertices { get { return (Vector3[])mVertices.Clone(); } set { mVertices = (Vector3[])value.Clone(); RecalculateBounds(); } }
-		public void RecalculateBounds()
-		{
-			if (mVertices.Length == 0) { bounds = new Bounds(Vector3.zero, Vector3.zero); return; }
-			Vector3 lo = mVertices[0], hi = mVertices[0];
-			foreach (Vector3 v in mVertices)
-			{
-				lo = Vector3.Min(lo, v);
-				hi = Vector3.Max(hi, v);
-			}
-			bounds = new Bounds((lo + hi) * 0.5f, hi - lo);
-		}
 	}
 
 	public sealed class MeshFilter : Component

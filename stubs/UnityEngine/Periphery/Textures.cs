@@ -4,7 +4,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
 	public class Texture : Object
 	{
@@ -27,16 +27,9 @@ namespace UnityEngine
 
 		public override int width { get { return mWidth; } }
 		public override int height { get { return mHeight; } }
-		public TextureFormat format { get { return mFormat; } }
 
 		Color32 Store(Color32 c) { return mFormat == TextureFormat.RGB24 ? new Color32(c.r, c.g, c.b, 255) : c; }
-
-		public Color GetPixel(int x, int y) { return mPixels[Mathf.Clamp(y, 0, mHeight - 1) * mWidth + Mathf.Clamp(x, 0, mWidth - 1)]; }
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < mWidth && y < mHeight) mPixels[y * mWidth + x] = Store(color); }
-		public Color[] GetPixels() { return Array.ConvertAll(mPixels, c => (Color)c); }
-		public void SetPixels(Color[] colors) { for (int i = 0; i < mPixels.Length; i++) mPixels[i] = Store(colors[i]); }
-		public Color32[] GetPixels32() { return (Color32[])mPixels.Clone(); }
-		public void SetPixels32(Color32[] colors) { for (int i = 0; i < mPixels.Length; i++) mPixels[i] = Store(colors[i]); }
 		public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
 
 		public void ReadPixels(Rect source, int destX, int destY)
@@ -95,7 +88,6 @@ namespace UnityEngine
 	public struct WebCamDevice
 	{
 		public string name { get; internal set; }
-		public bool isFrontFacing { get; internal set; }
 	}
 
 	public sealed class WebCamTexture : Texture
