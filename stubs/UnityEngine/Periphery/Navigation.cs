@@ -4,7 +4,6 @@ namespace UnityEngine
 	public sealed class NavMeshAgent : Behaviour
 	{
 		[SerializeField] float mSpeed = 3.5f;
-		[SerializeField] float mStoppingDistance;
 		[System.NonSerialized] bool mHasPath, mStopped;
 		[System.NonSerialized] Vector3 mDestination;
 		public bool isPathStale { get { return false; } }
@@ -24,9 +23,9 @@ namespace UnityEngine
 			if (!mHasPath || mStopped) return;
 			Vector3 to = mDestination - transform.position;
 			float d = to.magnitude, step = mSpeed * Time.deltaTime;
-			if (d <= mStoppingDistance) { mHasPath = false; velocity = Vector3.zero; return; }
+			if (d <= 0f) { mHasPath = false; velocity = Vector3.zero; return; }
 			Vector3 dir = to * (1f / d);
-			transform.position += dir * System.Math.Min(step, d - mStoppingDistance);
+			transform.position += dir * System.Math.Min(step, d);
 			velocity = dir * mSpeed;
 		}
 	}

@@ -94,9 +94,8 @@ namespace UnityEngine
 
 	public class SphereCollider : Collider
 	{
-		[SerializeField] Vector3 mCenter;
 		[SerializeField] float mRadius = 0.5f;
-		internal Vector3 WorldCenter { get { return transform.TransformPoint(mCenter); } }
+		internal Vector3 WorldCenter { get { return transform.position; } }
 		internal float WorldRadius
 		{
 			get { Vector3 s = transform.lossyScale; return mRadius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); }
@@ -195,11 +194,10 @@ namespace UnityEngine
 
 	public abstract class Collider2D : Behaviour
 	{
-		[SerializeField] Vector2 mOffset;
 		public bool OverlapPoint(Vector2 point)
 		{
 			Vector3 p = transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z));
-			return Contains(new Vector2(p.x - mOffset.x, p.y - mOffset.y));
+			return Contains(new Vector2(p.x, p.y));
 		}
 		internal abstract bool Contains(Vector2 local);
 	}
