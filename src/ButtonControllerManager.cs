@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Manager slot for the button controllers; buttons route their touches through ObjectTouchManager.
 public class ButtonControllerManager : MonoBehaviour
 {
 }

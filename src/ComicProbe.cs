@@ -1,29 +1,28 @@
 using System;
 using UnityEngine;
 
-// A probe on the level map that plays a comic (a MenuTutorial of panels, text and voice) when tapped.
 public class ComicProbe : MonoBehaviour
 {
-	[SerializeField] private MenuTutorial mComic;
+    [SerializeField] private MenuTutorial mComic;
 
-	private bool mIsPlaying = false;
+    private bool mIsPlaying = false;
 
-	// Returns false when the comic is already playing.
-	public bool StartComic(Action onFinished)
-	{
-		if (mIsPlaying)
-		{
-			return false;
-		}
-		mIsPlaying = true;
-		mComic.StartTutorial(() =>
-		{
-			mIsPlaying = false;
-			if (onFinished != null)
-			{
-				onFinished();
-			}
-		});
-		return true;
-	}
+    // Returns false when the comic is already playing.
+    public bool StartComic(Action onFinished)
+    {
+        if (mIsPlaying)
+        {
+            return false;
+        }
+        mIsPlaying = true;
+        mComic.StartTutorial(() =>
+        {
+            mIsPlaying = false;
+            if (onFinished != null)
+            {
+                onFinished();
+            }
+        });
+        return true;
+    }
 }

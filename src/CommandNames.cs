@@ -1,6 +1,5 @@
 namespace Commands
 {
-    // The commands a robot can be programmed with.
     public enum Names
     {
         MOVE_FORWARD,

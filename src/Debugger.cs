@@ -1,20 +1,19 @@
 using UnityEngine;
 
-// The game's log calls.
 public static class Debugger
 {
-	public static void Log(string message)
-	{
-		Debug.Log(message);
-	}
+    public static void Log(string message)
+    {
+        Debug.Log(message);
+    }
 
-	public static void LogWarning(string message)
-	{
-		Debug.LogWarning(message);
-	}
+    public static void LogWarning(string message)
+    {
+        Debug.LogWarning(message);
+    }
 
-	public static void LogError(string message)
-	{
-		Debug.LogError(message);
-	}
+    public static void LogError(string message)
+    {
+        Debug.LogError(message);
+    }
 }

@@ -1,14 +1,12 @@
 using UnityEngine;
 
-// Plays the robot model's animations through its Animator (one trigger per animation)
-// and tells its listeners when a victory animation has played to its end.
 [RequireComponent(typeof(Animator))]
 public class PalAnimatorController : MonoBehaviour
 {
     [System.Serializable]
     public class PalSounds
     {
-        [SerializeField] public PlayAudioClipActionHolder mVictorySound;
+        public PlayAudioClipActionHolder mVictorySound;
     }
 
     [SerializeField]

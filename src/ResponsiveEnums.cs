@@ -1,21 +1,20 @@
-// Where a ResponsiveUIRect is anchored and aligned; the first value keeps the rect uncentred.
 public enum AnchorPosition
 {
-	bottom,
-	bottomLeft,
-	bottomRight,
-	center,
-	left,
-	right,
-	top,
-	topLeft,
-	topRight
+    bottom,
+    bottomLeft,
+    bottomRight,
+    center,
+    left,
+    right,
+    top,
+    topLeft,
+    topRight
 }
 
 // The unit of a ResponsiveUIRect field.
 public enum ResponsiveUnit
 {
-	Pixels,
-	Cm,
-	Percent
+    Pixels,
+    Cm,
+    Percent
 }

@@ -3,9 +3,6 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 
-// Base of every command a robot plays (forward, turn, jump, activate, function).
-// A play dispatches commandPlayed, runs PlayCommandCoroutine and then dispatches commandFinished,
-// which steps the CommandQueue that holds the command.
 public class RobotCommand : MonoBehaviour
 {
     #region Member Variables

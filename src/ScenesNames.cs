@@ -1,10 +1,9 @@
 namespace Scenes
 {
-	// Scene names; ToString() gives the scene's name.
-	public enum Names
-	{
-		MainMenu,
-		CampaignSelect,
-		LevelSelectScreenSection2
-	}
+    public enum Names
+    {
+        MainMenu,
+        CampaignSelect,
+        LevelSelectScreenSection2
+    }
 }

@@ -1,5 +1,5 @@
 public enum SocialType
 {
-	Achievements,
-	Leaderboard
+    Achievements,
+    Leaderboard
 }

@@ -2,8 +2,6 @@ using UnityEngine;
 
 namespace Vuforia
 {
-    // Sits on the stage image target. In AR mode the level grid is carried by ChildObject, which
-    // is shown while tracking is on and the target is found, and hidden otherwise.
     public class StageTrackableEventHandler : MonoBehaviour, ITrackableEventHandler
     {
         [SerializeField]

@@ -1,6 +1,5 @@
 namespace UnityLib
 {
-	// Turns device input into TouchData and hands it to the registered handlers.
 	public interface IInputManager
 	{
 		void UpdateInput();

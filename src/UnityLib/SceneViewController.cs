@@ -3,8 +3,6 @@ using UnityEngine;
 
 namespace UnityLib
 {
-	// Base of a scene's controller. SS.SceneManager calls PreUnload before the scene goes, and PreLoad
-	// after the new scene's Awake and before its Start. Subclasses call the base first.
 	public class SceneViewController : MonoBehaviour
 	{
 		#region MonoBehaviour
