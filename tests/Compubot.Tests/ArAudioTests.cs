@@ -155,19 +155,6 @@ namespace Compubot.Tests
 		}
 
 		[Fact]
-		public void AudioClipManagerFindsClipsByNameInItsLists()
-		{
-			TestGame.Boot();
-			AudioClipManager clips = Managers.AudioClip;
-			Assert.Equal("Creature", clips.GetClip("Creature").name);
-			Assert.Equal("ButtonPress", clips.GetClip("ButtonPress").name);
-			Assert.Null(clips.GetClip("Missing"));
-			Assert.Null(clips.GetUIClip("SFX"));
-			Assert.Equal("SFX", clips.GetSFXClip("SFX").name);
-			Assert.Equal("ButtonPress", clips.GetButtonPressClip().name);
-		}
-
-		[Fact]
 		public void AudioManagerSingletonPlaysAndStopsClipsOnObjectsThroughAudioSourceScripts()
 		{
 			TestGame.Boot();

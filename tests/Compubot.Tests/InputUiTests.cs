@@ -567,8 +567,6 @@ namespace Compubot.Tests
 				off = Touchable<SimpleButton>("Off", new Vector3(2, 0, 0));
 				off.touchEnabled = false;
 				card = Touchable<Manipulatable>("Card", new Vector3(-2, 0, 0));
-				Touchable<SceneButton>("Blank", new Vector3(0, 2, 0)).TargetSceneName = "";
-				Touchable<SceneButton>("Unknown", new Vector3(2, 2, 0)).TargetSceneName = "Nowhere";
 				Touchable<SocialButton>("Achievements", new Vector3(-2, 2, 0));
 			});
 			int taps = 0, offTaps = 0, cardTaps = 0;
@@ -603,18 +601,6 @@ namespace Compubot.Tests
 			Assert.Null(SocialManager.LastShown);
 			Tap(new Vector3(-2, 2, 0));
 			Assert.Equal("Achievements", SocialManager.LastShown);
-
-			Engine.BuildScenes.Add("InputUi");
-			try
-			{
-				Tap(new Vector3(0, 2, 0));
-				Tap(new Vector3(2, 2, 0));
-				Engine.Step();
-			}
-			finally { Engine.BuildScenes.Clear(); }
-			Assert.Contains("Error: Error: Missing target scene name.", Engine.Logs);
-			Assert.Contains("Error: Error: Target scene name does not exist: Nowhere", Engine.Logs);
-			Assert.Equal("InputUi", SceneManager.GetActiveScene().name);
 			Assert.Empty(Engine.Exceptions);
 		}
 

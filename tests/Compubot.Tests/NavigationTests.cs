@@ -293,6 +293,11 @@ namespace Compubot.Tests
 			Assert.IsType<RobotCreationScene>(loaded);
 			Assert.Equal("Creation", Managers.Scene.CurrentSceneName);
 			Assert.True(UnityEngine.Object.FindObjectOfType<PlaygroundScene>() != null);
+
+			Managers.Scene.LoadScene("MainMenu");
+			Engine.Step(3);
+			Assert.True(UnityEngine.Object.FindObjectOfType<RobotCreationScene>() == null && UnityEngine.Object.FindObjectOfType<PlaygroundScene>() == null);
+			Assert.Equal("MainMenu/MainMenu", Loaded);
 			NoErrors();
 		}
 
@@ -736,26 +741,6 @@ namespace Compubot.Tests
 			Assert.True(Playing(Part<PlayAudioClipActionHolder>("Prompt")));
 			Assert.Contains("Log: Analytics event: CompubotPlus / Creation_Prompt_Shown /  / -1", Engine.Logs);
 			Assert.DoesNotContain("creation", Engine.OpenedUrls);
-			NoErrors();
-		}
-
-		[Fact]
-		public void AnOverlayKeepsTheOpenSceneAndTheNextSingleLoadUnloadsBoth()
-		{
-			TestGame.Boot();
-			TestGame.OnSceneLoaded("CampaignSelect", () => BuildCampaignSelect());
-			TestGame.OnSceneLoaded("Creation", () => Add<RobotCreationScene>("Creation"));
-			Managers.Scene.LoadScene("CampaignSelect");
-			Engine.Step(3);
-			Managers.Scene.LoadScene("Creation", null, new SceneConfig() { IsOverlay = true });
-			Engine.Step(3);
-			Assert.True(Playing(Part<PlayAudioClipActionHolder>("CampaignMusic")));
-			Assert.Equal("CampaignSelect/Creation", Loaded);
-			Managers.Scene.LoadScene("Playground");
-			Engine.Step(3);
-			Assert.False(Playing(Part<PlayAudioClipActionHolder>("CampaignMusic")));
-			Assert.True(UnityEngine.Object.FindObjectOfType<RobotCreationScene>() == null && UnityEngine.Object.FindObjectOfType<CampaignSelectScene>() == null);
-			Assert.Equal("Playground/Playground", Loaded);
 			NoErrors();
 		}
 

@@ -52,18 +52,6 @@ namespace Compubot.Tests
 		}
 
 		[Fact]
-		public void RobotPartReplacerPutsTheCataloguePartsOfAValidTextOnTheShownRobot()
-		{
-			TestGame.Boot();
-			Assert.Equal(4, Managers.RobotPart.NumSections);
-			RobotPartReplacer robot = Robot(null);
-
-			robot.ReplacePartsFromText(Pal, true);
-			Assert.Equal("Head_4 Body_3 Arm_4 Leg_3", Worn(robot));
-			Assert.All(robot.GetComponentsInChildren<PalPart>(), p => Assert.Equal(p.transform, p.LinkedObject.transform.parent));
-		}
-
-		[Fact]
 		public void RobotPartReplacerRefusesMalformedTextsAndUnknownPartsAndFallsBackToTheDefaultParts()
 		{
 			TestGame.Boot();

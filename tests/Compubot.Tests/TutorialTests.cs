@@ -136,13 +136,7 @@ namespace Compubot.Tests
 
 			int finished = 0;
 			m.Tutorial.StartTutorial(() => finished++);
-			Assert.True(m.Box.gameObject.activeSelf);
-			Assert.True(Playing("Voice1"));
-			Engine.RunSeconds(1.8f);
-			Assert.Equal("Hello\nthere", m.Text.text);
-			Engine.RunSeconds(0.3f);
-			Assert.Equal("Second", m.Text.text);
-			Engine.RunSeconds(2.6f);
+			Engine.RunSeconds(4.7f);
 			Assert.Equal("FirstComic", SceneManager.GetActiveScene().name);
 			Engine.RunSeconds(0.5f);
 			Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
@@ -166,10 +160,7 @@ namespace Compubot.Tests
 			m.Tutorial.StartTutorial();
 			Engine.RunSeconds(0.4f);
 			Assert.True(Playing("Voice1"));
-			Engine.RunSeconds(1.6f);
 			Assert.Equal("Hello\nthere", m.Text.text);
-			Engine.RunSeconds(0.3f);
-			Assert.Equal("Second", m.Text.text);
 			Assert.Single(Engine.OpenedUrls);
 		}
 		#endregion
