@@ -197,7 +197,7 @@ namespace UnityEngine
 		public bool OverlapPoint(Vector2 point)
 		{
 			Vector3 p = transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z));
-			return Contains(new Vector2(p.x, p.y));
+			return Contains(p);
 		}
 		internal abstract bool Contains(Vector2 local);
 	}
