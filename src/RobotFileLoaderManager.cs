@@ -151,7 +151,8 @@ public class RobotFileLoaderManager : MonoBehaviour {
 	public void DeleteRobot(string robotName)
 	{
 		string path =  FileIOConstants.GetRobotsFolderPath() + "/" + robotFileName + ".txt";
-		string photoPath = FileIOConstants.GetRobotIconsFolderPath() + "/" + robotName + ".png";
+		string iconsFolderPath = FileIOConstants.GetRobotIconsFolderPath();
+		string photoPath = iconsFolderPath + "/" + robotName + ".png";
 
 		if (savedRobotDictionary.ContainsKey(robotName))
 		{
@@ -173,8 +174,8 @@ public class RobotFileLoaderManager : MonoBehaviour {
 				Debug.LogError("Could not find filepath to delete: " + path);
 			}
 
-			// Delete photo if it exists
-			if (File.Exists(photoPath)) 
+			// Delete photo if it exists inside the icons folder
+			if (File.Exists(photoPath) && Path.GetFullPath(photoPath).StartsWith(Path.GetFullPath(iconsFolderPath + "/"), System.StringComparison.Ordinal)) 
 			{
 				File.Delete(photoPath);
 			}
