@@ -139,7 +139,10 @@ public class RobotFileLoaderManager : MonoBehaviour {
 		}
 		if (savedRobotDictionary.ContainsKey(robotName))
 		{
-			robotName += "0";
+			while (savedRobotDictionary.ContainsKey(robotName))
+			{
+				robotName += "0";
+			}
 			savedRobotDictionary.Add(robotName, robotData);
 		}
 		else

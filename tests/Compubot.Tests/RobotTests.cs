@@ -43,11 +43,13 @@ namespace Compubot.Tests
 			Assert.False(Managers.RobotFileLoader.SaveRobotFile("A04L03"));
 			Managers.RobotFileLoader.SaveRobotFile(Pal);
 			Managers.RobotFileLoader.SaveRobotFile("Pal|A01|L01|B01|H01", false, true);
+			Managers.RobotFileLoader.SaveRobotFile("Pal|A02|L02|B02|H02", false, true);
 			File.AppendAllText(RobotsFile(), "broken line\n" + Zed + "\n");
 
 			Restart();
 			Assert.Equal(Pal, Managers.RobotFileLoader.GetRobotData("Pal"));
 			Assert.Equal("Pal|A01|L01|B01|H01", Managers.RobotFileLoader.GetRobotData("Pal0"));
+			Assert.Equal("Pal|A02|L02|B02|H02", Managers.RobotFileLoader.GetRobotData("Pal00"));
 			Assert.False(Managers.RobotFileLoader.CheckIfRobotExists("Zed"));
 		}
 
