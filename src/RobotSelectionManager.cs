@@ -20,6 +20,8 @@ public class RobotSelectionManager : MonoBehaviour
   BaseActionHolder mMoveActionFinal = null;
 
   bool mCanChangeRobots = true;
+  // Current robot while a change runs; a button pressed meanwhile is ignored and must not replace it
+  string mCurrentRobotName;
 
   void Start()
   {
@@ -48,6 +50,7 @@ public class RobotSelectionManager : MonoBehaviour
     {
       return;
     }
+    mCurrentRobotName = Managers.RobotFileLoader.CurrentRobotName;
     StartCoroutine(ShowRoboMouseCoroutine());
   }
 
@@ -127,9 +130,11 @@ public class RobotSelectionManager : MonoBehaviour
   {
     if (!mCanChangeRobots)
     {
+      Managers.RobotFileLoader.CurrentRobotName = mCurrentRobotName;
       return;
     }
 
+    mCurrentRobotName = robotName;
     StartCoroutine(ChangeRobotCoroutine(robotName));
   }
 

@@ -93,6 +93,7 @@ namespace Compubot.Tests
 			Assert.Equal(3, buttons[1].GetComponentInChildren<Image>().sprite.texture.width);
 
 			buttons[1].SelectRobot();
+			buttons[0].SelectRobot();
 			Engine.RunSeconds(1);
 			Assert.Equal("Head_2 Body_2 Arm_2 Leg_2", Worn(bench.Robot));
 			Assert.Equal(0, PlayerPrefs.GetInt("UsingRoboMouse"));
