@@ -308,6 +308,7 @@ public class RobotQRCodeScanner : MonoBehaviour
             Directory.CreateDirectory(directoryName);
 
         byte[] bytes = screenShotTexture.EncodeToPNG();
+        Object.Destroy(screenShotTexture);
 
         //file could get too big and crash the app so make sure we catch exceptions
         try {

@@ -127,6 +127,8 @@ namespace UnityLib
 	        if(dirPath == null)
 	        {
 	            Debug.LogError("Invalid path provided. Cannot take screenshot.");
+	            Destroy(screenshot);
+	            Cleanup();
 	            return;
 	        }
 	        
@@ -148,6 +150,7 @@ namespace UnityLib
 	        catch(Exception e)
 	        {
 	            Debug.LogError("Failed to take screenshot: " + e.ToString());
+	            Destroy(screenshot);
 	            Cleanup();
 	            return;
             }
@@ -157,6 +160,10 @@ namespace UnityLib
             if (screenshotCallback != null)
             {
                 screenshotCallback(screenshot);
+            }
+            else
+            {
+                Destroy(screenshot);
             }
 	        
 	        Cleanup();
