@@ -565,9 +565,9 @@ public class ObjectTouchManager : MonoBehaviour, IInputHandler, IPriorityHandler
 				Vector3 touchPlaneTouchWorld;
                 Ray touchRay = TouchViewCamera.ScreenPointToRay (screenTouch.CurLocation);
 				RaycastHit hit;
-				touchable.GetComponent<Collider>().Raycast (touchRay, out hit, float.MaxValue);
+				Collider touchableCollider = touchable.GetComponent<Collider>();
 
-				if (hit.collider == touchable.GetComponent<Collider>())
+				if (touchableCollider != null && touchableCollider.Raycast (touchRay, out hit, float.MaxValue))
 				{
 					touchPlaneTouchWorld = hit.point;
 				}

@@ -122,9 +122,10 @@ namespace Compubot.Tests
 		{
 			SimpleButton world = null, hud = null, flat = null;
 			ScreenTouchManager screen = null;
+			InputManagerProvider provider = null;
 			Scene(() =>
 			{
-				var provider = Obj<InputManagerProvider>("Input", Vector3.zero);
+				provider = Obj<InputManagerProvider>("Input", Vector3.zero);
 				TouchManager(provider);
 				var hudCam = Obj<Camera>("HUD Camera", new Vector3(0, 0, -10));
 				hudCam.orthographic = true;
@@ -165,6 +166,12 @@ namespace Compubot.Tests
 			Assert.Equal(ButtonState.ButtonUp, world.CurrentState);
 			Frame(T(0, TouchPhase.Ended, new Vector3(-2, 0, 0)));
 			Assert.Equal((1, 1, 4), (worldTaps, screenDowns, screenUps));
+
+			// A touch handed on to a touchable with only a 2D collider.
+			Frame(T(0, TouchPhase.Began, new Vector3(1.5f, 0, 0)));
+			provider.InputManager.TransferTouch(0, flat);
+			Frame(T(0, TouchPhase.Ended, new Vector3(3, 0, 0)));
+			Assert.Equal(2, flatTaps);
 			Assert.Empty(Engine.Exceptions);
 		}
 
