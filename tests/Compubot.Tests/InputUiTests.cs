@@ -173,6 +173,27 @@ namespace Compubot.Tests
 			Frame(T(0, TouchPhase.Ended, new Vector3(3, 0, 0)));
 			Assert.Equal(2, flatTaps);
 			Assert.Empty(Engine.Exceptions);
+
+			// Listeners of plain handlers: the higher priority hears first, and one removed keeps the others.
+			var stash = new StashInput();
+			var heard = new List<string>();
+			Func<TouchData, bool> highDown = t => { heard.Add("high down"); return true; };
+			stash.RegisterTouchDownListener(new Prio(0), t => { heard.Add("low down"); return true; });
+			var high = new Prio(1);
+			stash.RegisterTouchDownListener(high, highDown);
+			stash.RegisterTouchUpListener(high, t => heard.Add("high up"));
+			stash.UpdateInput();
+			stash.RemoveTouchDownListener(high, highDown);
+			stash.UpdateInput();
+			Assert.Equal(new[] { "high down", "high up", "low down", "high up" }, heard);
+		}
+
+		class Prio : IPriorityHandler { float mP; public Prio(float p) { mP = p; } public float GetPriority() { return mP; } }
+
+		// One touch down and up per update.
+		class StashInput : UnityLib.Stash.BaseInputManager
+		{
+			public override void UpdateInput() { var t = new TouchData(0, Vector3.zero); DispatchTouchDownEvent(t); DispatchTouchUpEvent(t); }
 		}
 
 		[Fact]

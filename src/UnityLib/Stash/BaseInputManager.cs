@@ -217,7 +217,8 @@ namespace UnityLib.Stash
 		{
 			if (!handlers.Contains(handler))
 			{
-				handlers.Add(handler);
+				int insertIndex = handlers.FindIndex(h => h.GetPriority() < handler.GetPriority());
+				handlers.Insert(insertIndex < 0 ? handlers.Count : insertIndex, handler);
 			}
 			
 			if (TouchDownListeners.ContainsKey(handler))
@@ -240,9 +241,9 @@ namespace UnityLib.Stash
 				if (TouchDownListeners[handler] == null)
 				{
 					TouchDownListeners.Remove(handler);
-					// If this isn't an IInputHandler, we should remove it from the handler
-					// list too, since it may only be added as a result of this touch down listener
-					if (handlers.Contains(handler) && !(handler is IInputHandler))
+					// If this isn't an IInputHandler and has no other listeners, we should remove it
+					// from the handler list too, since it may only be added as a result of its listeners
+					if (handlers.Contains(handler) && !(handler is IInputHandler) && !HasListeners(handler))
 					{
 						handlers.Remove(handler);
 					}
@@ -258,7 +259,8 @@ namespace UnityLib.Stash
 		{
 			if (!handlers.Contains(handler))
 			{
-				handlers.Add(handler);
+				int insertIndex = handlers.FindIndex(h => h.GetPriority() < handler.GetPriority());
+				handlers.Insert(insertIndex < 0 ? handlers.Count : insertIndex, handler);
 			}
 			
 			if (TouchUpListeners.ContainsKey(handler))
@@ -281,9 +283,9 @@ namespace UnityLib.Stash
 				if (TouchUpListeners[handler] == null)
 				{
 					TouchUpListeners.Remove(handler);
-					// If this isn't an IInputHandler, we should remove it from the handler
-					// list too, since it may only be added as a result of this touch up listener
-					if (handlers.Contains(handler) && !(handler is IInputHandler))
+					// If this isn't an IInputHandler and has no other listeners, we should remove it
+					// from the handler list too, since it may only be added as a result of its listeners
+					if (handlers.Contains(handler) && !(handler is IInputHandler) && !HasListeners(handler))
 					{
 						handlers.Remove(handler);
 					}
@@ -299,7 +301,8 @@ namespace UnityLib.Stash
 		{
 			if (!handlers.Contains(handler))
 			{
-				handlers.Add(handler);
+				int insertIndex = handlers.FindIndex(h => h.GetPriority() < handler.GetPriority());
+				handlers.Insert(insertIndex < 0 ? handlers.Count : insertIndex, handler);
 			}
 			
 			if (TouchesUpdatedListeners.ContainsKey(handler))
@@ -322,9 +325,9 @@ namespace UnityLib.Stash
 				if (TouchesUpdatedListeners[handler] == null)
 				{
 					TouchesUpdatedListeners.Remove(handler);
-					// If this isn't an IInputHandler, we should remove it from the handler
-					// list too, since it may only be added as a result of this touches updated listener
-					if (handlers.Contains(handler) && !(handler is IInputHandler))
+					// If this isn't an IInputHandler and has no other listeners, we should remove it
+					// from the handler list too, since it may only be added as a result of its listeners
+					if (handlers.Contains(handler) && !(handler is IInputHandler) && !HasListeners(handler))
 					{
 						handlers.Remove(handler);
 					}
@@ -340,7 +343,8 @@ namespace UnityLib.Stash
 		{
 			if (!handlers.Contains(handler))
 			{
-				handlers.Add(handler);
+				int insertIndex = handlers.FindIndex(h => h.GetPriority() < handler.GetPriority());
+				handlers.Insert(insertIndex < 0 ? handlers.Count : insertIndex, handler);
 			}
 			
 			if (TouchTransferListeners.ContainsKey(handler))
@@ -363,9 +367,9 @@ namespace UnityLib.Stash
 				if (TouchTransferListeners[handler] == null)
 				{
 					TouchTransferListeners.Remove(handler);
-					// If this isn't an IInputHandler, we should remove it from the handler
-					// list too, since it may only be added as a result of this touch transfer listener
-					if (handlers.Contains(handler) && !(handler is IInputHandler))
+					// If this isn't an IInputHandler and has no other listeners, we should remove it
+					// from the handler list too, since it may only be added as a result of its listeners
+					if (handlers.Contains(handler) && !(handler is IInputHandler) && !HasListeners(handler))
 					{
 						handlers.Remove(handler);
 					}
@@ -375,6 +379,12 @@ namespace UnityLib.Stash
 			{
 				Debug.LogWarning("Attempting to remove touch transfer listener for an unregistered handler class.");
 			}
+		}
+		
+		private bool HasListeners(IPriorityHandler handler)
+		{
+			return TouchDownListeners.ContainsKey(handler) || TouchUpListeners.ContainsKey(handler) ||
+				TouchesUpdatedListeners.ContainsKey(handler) || TouchTransferListeners.ContainsKey(handler);
 		}
 		
 		#endregion Listener Registration Methods
