@@ -266,6 +266,7 @@ public class ObjectTouchManager : MonoBehaviour, IInputHandler, IPriorityHandler
 		{
 			Vector3 markerLoc = worldTouch.CurLocation;
 			markerLoc.z = TouchViewCamera.transform.position.z + TOUCH_MARKER_OFFSET_Z;
+			Destroy(mTouchMarkers[tData.TouchId]);
 			GameObject m = Instantiate(TouchMarker, markerLoc, TouchMarker.transform.rotation) as GameObject;
 			mTouchMarkers[tData.TouchId] = m;
 		}
@@ -396,6 +397,7 @@ public class ObjectTouchManager : MonoBehaviour, IInputHandler, IPriorityHandler
 		{
 			Vector3 markerLoc = worldTouch.CurLocation;
             markerLoc.z = TouchViewCamera.transform.position.z + TOUCH_MARKER_OFFSET_Z;
+            Destroy(mTouchMarkers[tData.TouchId]);
             GameObject m = Instantiate(TouchMarker, markerLoc, TouchMarker.transform.rotation) as GameObject;
 			mTouchMarkers[tData.TouchId] = m;
 		}
@@ -524,7 +526,7 @@ public class ObjectTouchManager : MonoBehaviour, IInputHandler, IPriorityHandler
 			}
 
 			// Update the touch marker if the touch is currently active
-			if (mTouchMarkers[i] != null)
+			if (mTouchMarkers[i] != null && mWorldTouchData[i] != null)
 			{
 				// Get new position by setting z-value to be equal to touch marker offset
 				// from camera

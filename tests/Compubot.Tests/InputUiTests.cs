@@ -204,7 +204,9 @@ namespace Compubot.Tests
 			Scene(() =>
 			{
 				Input.touchSupported = false;
-				TouchManager(Obj<InputManagerProvider>("Input", Vector3.zero));
+				var touches = TouchManager(Obj<InputManagerProvider>("Input", Vector3.zero));
+				touches.DisplayTouchMarker = true;
+				using (Engine.BuildingPrefabs()) touches.TouchMarker = new GameObject("Marker");
 				button = Touchable<SimpleButton>("Button", Vector3.zero);
 				screen = Obj<ScreenTouchManager>("Screen", Vector3.zero);
 			});
@@ -221,6 +223,8 @@ namespace Compubot.Tests
 			Input.SetMouseButton(0, false);
 			Engine.Step();
 			Assert.Equal((1, 1), (taps, drags));
+			Engine.Step();
+			Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "Marker(Clone)");
 			Assert.Empty(Engine.Exceptions);
 		}
 
