@@ -339,7 +339,7 @@ public class ObjectTouchManager : MonoBehaviour, IInputHandler, IPriorityHandler
 			}
 			else
 			{
-				touchWorld = rayHit.point;		
+				touchWorld = rayHit.collider != null && rayHit.collider.gameObject == closestTouchObjHit.gameObject ? rayHit.point : TouchViewCamera.ScreenToWorldPoint(tData.CurLocation);
 			}
         }
 		return closestTouchObjHit;

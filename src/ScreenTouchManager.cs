@@ -141,6 +141,10 @@ public class ScreenTouchManager : MonoBehaviour, IInputHandler, IPriorityHandler
         {
             TouchDownListeners(touchData);
         }
+        else
+        {
+            isTouchDown = false;
+        }
 
 		return false;
 	}

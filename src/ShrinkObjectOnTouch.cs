@@ -25,6 +25,12 @@ public class ShrinkObjectOnTouch : MonoBehaviour {
 		touchableToListenTo.AddTouchUpListener(TouchUp);
 	}
 
+	void OnDestroy()
+	{
+		touchableToListenTo.RemoveTouchDownListener(TouchDown);
+		touchableToListenTo.RemoveTouchUpListener(TouchUp);
+	}
+
 	void TouchDown(TouchableComponent t)
 	{
 		gameObject.transform.localScale = originalScale * scalePercent;

@@ -41,13 +41,13 @@ public class SimpleMeshButton : SimpleButton
     public override void HandleTouchDown(TouchData tData)
     {
         base.HandleTouchDown(tData);
-        GetComponent<MeshFilter>().mesh = DownStateMesh;
+        GetComponent<MeshFilter>().mesh = CurrentState == ButtonState.ButtonDown ? DownStateMesh : UpStateMesh;
     }
 
     public override void HandleTouchOut(TouchData tData)
     {
         base.HandleTouchOut(tData);
-        GetComponent<MeshFilter>().mesh = DownStateMesh;
+        GetComponent<MeshFilter>().mesh = CurrentState == ButtonState.ButtonDown ? DownStateMesh : UpStateMesh;
     }
 
     public override void HandleTouchUp(TouchData tData)

@@ -45,7 +45,7 @@ namespace UnityLib
 		public bool Consumed
 		{
 			get { return mConsumed; }
-			set { mConsumed = true; }
+			set { mConsumed = value; }
 
 		}
 		
