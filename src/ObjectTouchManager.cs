@@ -266,6 +266,7 @@ public class ObjectTouchManager : MonoBehaviour, IInputHandler, IPriorityHandler
 		{
 			Vector3 markerLoc = worldTouch.CurLocation;
 			markerLoc.z = TouchViewCamera.transform.position.z + TOUCH_MARKER_OFFSET_Z;
+			Destroy(mTouchMarkers[tData.TouchId]);
 			GameObject m = Instantiate(TouchMarker, markerLoc, TouchMarker.transform.rotation) as GameObject;
 			mTouchMarkers[tData.TouchId] = m;
 		}
@@ -338,7 +339,7 @@ public class ObjectTouchManager : MonoBehaviour, IInputHandler, IPriorityHandler
 			}
 			else
 			{
-				touchWorld = rayHit.point;		
+				touchWorld = rayHit.collider != null && rayHit.collider.gameObject == closestTouchObjHit.gameObject ? rayHit.point : TouchViewCamera.ScreenToWorldPoint(tData.CurLocation);
 			}
         }
 		return closestTouchObjHit;
@@ -396,6 +397,7 @@ public class ObjectTouchManager : MonoBehaviour, IInputHandler, IPriorityHandler
 		{
 			Vector3 markerLoc = worldTouch.CurLocation;
             markerLoc.z = TouchViewCamera.transform.position.z + TOUCH_MARKER_OFFSET_Z;
+            Destroy(mTouchMarkers[tData.TouchId]);
             GameObject m = Instantiate(TouchMarker, markerLoc, TouchMarker.transform.rotation) as GameObject;
 			mTouchMarkers[tData.TouchId] = m;
 		}
@@ -524,7 +526,7 @@ public class ObjectTouchManager : MonoBehaviour, IInputHandler, IPriorityHandler
 			}
 
 			// Update the touch marker if the touch is currently active
-			if (mTouchMarkers[i] != null)
+			if (mTouchMarkers[i] != null && mWorldTouchData[i] != null)
 			{
 				// Get new position by setting z-value to be equal to touch marker offset
 				// from camera
@@ -565,9 +567,9 @@ public class ObjectTouchManager : MonoBehaviour, IInputHandler, IPriorityHandler
 				Vector3 touchPlaneTouchWorld;
                 Ray touchRay = TouchViewCamera.ScreenPointToRay (screenTouch.CurLocation);
 				RaycastHit hit;
-				touchable.GetComponent<Collider>().Raycast (touchRay, out hit, float.MaxValue);
+				Collider touchableCollider = touchable.GetComponent<Collider>();
 
-				if (hit.collider == touchable.GetComponent<Collider>())
+				if (touchableCollider != null && touchableCollider.Raycast (touchRay, out hit, float.MaxValue))
 				{
 					touchPlaneTouchWorld = hit.point;
 				}

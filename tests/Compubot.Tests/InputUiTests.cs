@@ -122,9 +122,10 @@ namespace Compubot.Tests
 		{
 			SimpleButton world = null, hud = null, flat = null;
 			ScreenTouchManager screen = null;
+			InputManagerProvider provider = null;
 			Scene(() =>
 			{
-				var provider = Obj<InputManagerProvider>("Input", Vector3.zero);
+				provider = Obj<InputManagerProvider>("Input", Vector3.zero);
 				TouchManager(provider);
 				var hudCam = Obj<Camera>("HUD Camera", new Vector3(0, 0, -10));
 				hudCam.orthographic = true;
@@ -165,7 +166,34 @@ namespace Compubot.Tests
 			Assert.Equal(ButtonState.ButtonUp, world.CurrentState);
 			Frame(T(0, TouchPhase.Ended, new Vector3(-2, 0, 0)));
 			Assert.Equal((1, 1, 4), (worldTaps, screenDowns, screenUps));
+
+			// A touch handed on to a touchable with only a 2D collider.
+			Frame(T(0, TouchPhase.Began, new Vector3(1.5f, 0, 0)));
+			provider.InputManager.TransferTouch(0, flat);
+			Frame(T(0, TouchPhase.Ended, new Vector3(3, 0, 0)));
+			Assert.Equal(2, flatTaps);
 			Assert.Empty(Engine.Exceptions);
+
+			// Listeners of plain handlers: the higher priority hears first, and one removed keeps the others.
+			var stash = new StashInput();
+			var heard = new List<string>();
+			Func<TouchData, bool> highDown = t => { heard.Add("high down"); return true; };
+			stash.RegisterTouchDownListener(new Prio(0), t => { heard.Add("low down"); return true; });
+			var high = new Prio(1);
+			stash.RegisterTouchDownListener(high, highDown);
+			stash.RegisterTouchUpListener(high, t => heard.Add("high up"));
+			stash.UpdateInput();
+			stash.RemoveTouchDownListener(high, highDown);
+			stash.UpdateInput();
+			Assert.Equal(new[] { "high down", "high up", "low down", "high up" }, heard);
+		}
+
+		class Prio : IPriorityHandler { float mP; public Prio(float p) { mP = p; } public float GetPriority() { return mP; } }
+
+		// One touch down and up per update.
+		class StashInput : UnityLib.Stash.BaseInputManager
+		{
+			public override void UpdateInput() { var t = new TouchData(0, Vector3.zero); DispatchTouchDownEvent(t); DispatchTouchUpEvent(t); }
 		}
 
 		[Fact]
@@ -176,7 +204,9 @@ namespace Compubot.Tests
 			Scene(() =>
 			{
 				Input.touchSupported = false;
-				TouchManager(Obj<InputManagerProvider>("Input", Vector3.zero));
+				var touches = TouchManager(Obj<InputManagerProvider>("Input", Vector3.zero));
+				touches.DisplayTouchMarker = true;
+				using (Engine.BuildingPrefabs()) touches.TouchMarker = new GameObject("Marker");
 				button = Touchable<SimpleButton>("Button", Vector3.zero);
 				screen = Obj<ScreenTouchManager>("Screen", Vector3.zero);
 			});
@@ -193,6 +223,8 @@ namespace Compubot.Tests
 			Input.SetMouseButton(0, false);
 			Engine.Step();
 			Assert.Equal((1, 1), (taps, drags));
+			Engine.Step();
+			Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "Marker(Clone)");
 			Assert.Empty(Engine.Exceptions);
 		}
 
