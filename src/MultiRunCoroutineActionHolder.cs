@@ -41,6 +41,8 @@ public class MultiRunCoroutineActionHolder : CoroutineActionHolder
                     action.ExecuteAction();
                 }
             }
+            if (Loop)
+                yield return null;
         }
         while (Loop);
 

@@ -606,6 +606,14 @@ namespace Compubot.Tests
 
 			Run<KeepScreenAwakeAction>();
 			Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
+			// A looping sequence of plain actions runs once a frame; on a thread of its own, so a loop that never yields fails instead of hanging.
+			MultiRunCoroutineActionHolder looping = Wired<MultiRunCoroutineActionHolder>("Looping", multi => { multi.ActionsToRun = new BaseActionHolder[] { Part<KeepScreenAwakeAction>("KeepScreenAwakeAction") }; multi.Loop = true; });
+			System.Threading.Thread run = new System.Threading.Thread(looping.ExecuteAction) { IsBackground = true };
+			run.Start();
+			Assert.True(run.Join(5000));
+			Screen.sleepTimeout = SleepTimeout.SystemSetting;
+			Engine.Step();
+			Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
 			Wired<RunActionOnStartActionHolder>("OnStart", onStart => onStart.actionToRun = Url("started"));
 			Engine.Step();
 			Assert.Contains("started", Engine.OpenedUrls);
