@@ -79,6 +79,7 @@ public class LevelManager : MonoBehaviour {
         if (GetCurrentEnvironmentSettings() == null)
         {
             Debug.LogError("Environment settings is not set, cannot load level");
+            return;
         }
         string currentScene = GetCurrentEnvironmentSettings().BackgroundSceneName;
         //load the current level
@@ -274,7 +275,7 @@ public class LevelManager : MonoBehaviour {
         {
             Debug.LogError("Environment settings is not set, cannot load level");
         }
-        string currentScene = GetCurrentEnvironmentSettings().BackgroundSceneName;
+        string currentScene = environment.BackgroundSceneName;
         //load the current level
         Managers.Scene.LoadScene(currentScene,
             new SS.SceneLoadConfig()

@@ -765,6 +765,18 @@ namespace Compubot.Tests
 			Assert.Equal("Level_3_2\n \n World 3 - 2", Managers.HUD.LevelDisplayText.text);
 			Assert.Equal(1, Part("UI").transform.childCount);
 			NoErrors();
+
+			// A level that is not in the levels asset yet, named by a button that could not load it: the first world's background.
+			TestGame.Boot();
+			BuildLevelScenes();
+			BuildLevelControllers();
+			RunLoadLevel(1, 9);
+			Managers.Scene.LoadScene("Level_1_9");
+			Engine.Step(10);
+			Assert.Equal("LevelBackground1/Level_1_9", Loaded);
+			NoErrors();
+			Run<ReloadLevelAction>();
+			Assert.Contains("Error: Environment settings is not set, cannot load level", Engine.Logs);
 		}
 
 		[Fact]
