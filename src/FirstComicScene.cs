@@ -10,8 +10,9 @@ public class FirstComicScene : SceneViewController
     [SerializeField]
     private bool mSkipComic = true;
     
-    void Awake()
+    protected override void Awake()
     {
+        base.Awake();
         if(mSkipComic)
         {
             DoEndAction();
