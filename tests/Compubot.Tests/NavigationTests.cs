@@ -606,6 +606,14 @@ namespace Compubot.Tests
 
 			Run<KeepScreenAwakeAction>();
 			Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
+			// A looping sequence of plain actions runs once a frame; on a thread of its own, so a loop that never yields fails instead of hanging.
+			MultiRunCoroutineActionHolder looping = Wired<MultiRunCoroutineActionHolder>("Looping", multi => { multi.ActionsToRun = new BaseActionHolder[] { Part<KeepScreenAwakeAction>("KeepScreenAwakeAction") }; multi.Loop = true; });
+			System.Threading.Thread run = new System.Threading.Thread(looping.ExecuteAction) { IsBackground = true };
+			run.Start();
+			Assert.True(run.Join(5000));
+			Screen.sleepTimeout = SleepTimeout.SystemSetting;
+			Engine.Step();
+			Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
 			Wired<RunActionOnStartActionHolder>("OnStart", onStart => onStart.actionToRun = Url("started"));
 			Engine.Step();
 			Assert.Contains("started", Engine.OpenedUrls);
@@ -757,6 +765,18 @@ namespace Compubot.Tests
 			Assert.Equal("Level_3_2\n \n World 3 - 2", Managers.HUD.LevelDisplayText.text);
 			Assert.Equal(1, Part("UI").transform.childCount);
 			NoErrors();
+
+			// A level that is not in the levels asset yet, named by a button that could not load it: the first world's background.
+			TestGame.Boot();
+			BuildLevelScenes();
+			BuildLevelControllers();
+			RunLoadLevel(1, 9);
+			Managers.Scene.LoadScene("Level_1_9");
+			Engine.Step(10);
+			Assert.Equal("LevelBackground1/Level_1_9", Loaded);
+			NoErrors();
+			Run<ReloadLevelAction>();
+			Assert.Contains("Error: Environment settings is not set, cannot load level", Engine.Logs);
 		}
 
 		[Fact]
