@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using SimpleJSON;
 using System;
+using System.Globalization;
 using UnityLib;
 
 public class TutorialManager : MonoBehaviour {
@@ -232,8 +233,8 @@ public class TutorialManager : MonoBehaviour {
                 }
                 yPos = display.Substring(yIndxEnd, yValEnd - yIndxEnd);
 
-                xVal = float.Parse(xPos);
-                yVal = float.Parse(yPos);
+                xVal = float.Parse(xPos, CultureInfo.InvariantCulture);
+                yVal = float.Parse(yPos, CultureInfo.InvariantCulture);
 
                 currentTutorial.CreateArrow(new Vector2(xVal, yVal), arrowDirection, mArrow.gameObject, transform);
 
@@ -273,8 +274,8 @@ public class TutorialManager : MonoBehaviour {
             int yValEnd = positionString.IndexOf("}") - 1;
             String yPos = positionString.Substring(yIndxEnd, yValEnd - yIndxEnd);
 
-            xVal = float.Parse(xPos);
-            yVal = float.Parse(yPos);
+            xVal = float.Parse(xPos, CultureInfo.InvariantCulture);
+            yVal = float.Parse(yPos, CultureInfo.InvariantCulture);
 
             currentTutorial.SetTextPosition(new Vector2(xVal, yVal));
         }
@@ -364,7 +365,7 @@ public class TutorialManager : MonoBehaviour {
         float time = 0.0f;
 
         timeString = timeString.Replace("\"", string.Empty);
-        time = float.Parse(timeString);
+        time = float.Parse(timeString, CultureInfo.InvariantCulture);
         triggerTimer.Initialize(time);
         return triggerTimer;
     }
@@ -420,7 +421,7 @@ public class TutorialManager : MonoBehaviour {
         float time = 0.0f;
 
         timeString = timeString.Replace("\"", string.Empty);
-        time = float.Parse(timeString);
+        time = float.Parse(timeString, CultureInfo.InvariantCulture);
 
         triggerWin.Initialize(time);
 
@@ -433,7 +434,7 @@ public class TutorialManager : MonoBehaviour {
         float time = 0.0f;
 
         timeString = timeString.Replace("\"", string.Empty);
-        time = float.Parse(timeString);
+        time = float.Parse(timeString, CultureInfo.InvariantCulture);
 
         triggerLose.Initialize(time);
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Commands;
 using UnityEngine;
@@ -249,7 +250,12 @@ namespace Compubot.Tests
 		[Fact]
 		public void CommandsInAnotherOrderKeepTheStepAndALoseMessageShowsThenTheStepsRunAgain()
 		{
-			Tut t = LoadTutorialLevel(addObjects: level => Set.Set(level.GameMaster, "mFailureAction", level.GameMaster.gameObject.AddComponent<KeepScreenAwakeAction>()));
+			// The tutorial file's times read the same on a device whose decimal separator is a comma.
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			Tut t;
+			try { t = LoadTutorialLevel(addObjects: level => Set.Set(level.GameMaster, "mFailureAction", level.GameMaster.gameObject.AddComponent<KeepScreenAwakeAction>())); }
+			finally { CultureInfo.CurrentCulture = culture; }
 			TestLevel level = t.Level;
 			Assert.True(Engine.StepUntil(() => t.Text.text == "Drag the forward command."));
 			level.Tap(Names.TURN_LEFT);
