@@ -284,6 +284,7 @@ public class TutorialManager : MonoBehaviour {
         string textValue = jsonNode["text"].ToString();
 
         if (textValue.Contains("[")) {
+            textValue = textValue.Replace("\\n", "\n");
             while (textValue.IndexOf("\"") != -1) {
                 int startIndx = textValue.IndexOf("\"");
 
@@ -294,7 +295,6 @@ public class TutorialManager : MonoBehaviour {
 
                 String txtVal = textValue.Substring(startIndx + 1, endIndex);
                 Debug.Log(txtVal);
-                textValue = textValue.Replace("\\n", "\n");
                 txtVal = txtVal.Replace("\\n", "\n");
                 currentTutorial.SetText(txtVal);
                 mTextField.text = txtVal;

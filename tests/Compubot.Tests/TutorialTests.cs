@@ -332,6 +332,15 @@ namespace Compubot.Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
+		[Fact]
+		public void AStepWhoseTextsAndVoicesAreListsShowsOneWholeTextWithItsLineBreaks()
+		{
+			TextAsset file = new TextAsset(@"{""steps"":[{""trigger"":{""type"":""TUTORIAL_TRIGGER_TIME"",""time"":60},""text"":[""One\ntwo\nthree\nfour"",""Hi"",""Bye""],""audio"":[""intro_1"",""intro_1"",""intro_1""]}]}") { name = "Tutorial1_1" };
+			Tut t = LoadTutorialLevel(addObjects: level => Set.Set(level.Root.GetComponentInChildren<TutorialManager>(true), "tutorialStringList", new List<TextAsset> { file }));
+			Assert.Contains(t.Text.text, new[] { "One\ntwo\nthree\nfour", "Hi", "Bye" });
+			Assert.Empty(Engine.Exceptions);
+		}
+
 		static T Step<T>(TestLevel level, string text, float x = 0, float y = 0) where T : TutorialType
 		{
 			GameObject go = new GameObject(text);
