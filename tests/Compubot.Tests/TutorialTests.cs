@@ -124,6 +124,11 @@ namespace Compubot.Tests
 		{
 			Menu m = StartComic();
 			Engine.RunSeconds(1f);
+			m.Tutorial.PauseTutorial(true);
+			Engine.RunSeconds(3f);
+			Assert.False(Playing("Voice1"));
+			m.Tutorial.PauseTutorial(false);
+			Assert.True(Playing("Voice1"));
 			m.Tutorial.StopTutorial();
 			Engine.Step();
 			Assert.False(m.Box.gameObject.activeSelf);
@@ -272,6 +277,10 @@ namespace Compubot.Tests
 			Assert.Equal("Try again.", t.Text.text);
 			Engine.RunSeconds(0.4f);
 			Assert.Equal("Welcome!\nLet's go.", t.Text.text);
+			t.Manager.PauseTutorial();
+			Assert.False(Playing("intro_1"));
+			t.Manager.PauseTutorial();
+			Assert.True(Playing("intro_1"));
 			Assert.Equal(new Vector2(0, 84), t.Box.rectTransform.anchoredPosition);
 			Assert.True(t.Manager.CurrentTutorial.mTutorialArrows[0].mArrowObj.gameObject.activeSelf);
 			Assert.True(Engine.StepUntil(() => t.Text.text == "Drag the forward command."));
