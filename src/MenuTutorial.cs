@@ -195,7 +195,7 @@ public class MenuTutorial : MonoBehaviour
 
 		mTextBG.gameObject.SetActive(false);
 
-		if(mTutorialList.StartAutomatically)
+		if(mTutorialList != null && mTutorialList.StartAutomatically)
 		{
 			StartTutorial();
 		}

@@ -15,6 +15,7 @@ public class TutorialManagerFinder : MonoBehaviour {
 
         if (mTutorialManager == null) {
             Debug.LogError("Could not find Tutorial Manager");
+            return;
         }
 
         if (mTutorialList.Count == 0) {
