@@ -525,8 +525,8 @@ public class TutorialManager : MonoBehaviour {
 
             //for Mbert and the Flag, we need to flip it on the x axis
             if (tutorialArrow.mArrowPositionFlag == TutorialType.PositionFlags.TOP_RIGHT_UPSIDE_DOWN) {
-                tutorialArrow.mArrowObj.transform.SetLocalScaleY(-tutorialArrow.mArrowObj.transform.localScale.y);
-                tutorialArrow.mArrowObj.transform.SetLocalScaleX(-tutorialArrow.mArrowObj.transform.localScale.x);
+                tutorialArrow.mArrowObj.transform.SetLocalScaleY(-Mathf.Abs(tutorialArrow.mArrowObj.transform.localScale.y));
+                tutorialArrow.mArrowObj.transform.SetLocalScaleX(-Mathf.Abs(tutorialArrow.mArrowObj.transform.localScale.x));
             }
             else {
                 tutorialArrow.mArrowObj.transform.SetLocalScaleY(Mathf.Abs(tutorialArrow.mArrowObj.transform.localScale.y));
