@@ -44,8 +44,10 @@ public class TutorialTriggerCommands : TutorialType
     }
   }
   
-  void OnDestroy()
+  override protected void OnDestroy()
   {
+    base.OnDestroy();
+
     if (mGameMaster != null)
     {
       for (int i = 0; i < mGameMaster.CommandQueueList.Count; ++i)

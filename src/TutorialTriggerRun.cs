@@ -10,8 +10,10 @@ public class TutorialTriggerRun : TutorialType
     mTutorialType = TutorialTypes.TUTORIAL_TRIGGER_RUN_BUTTON;
   }
 
-  void OnDestroy()
+  override protected void OnDestroy()
   {
+    base.OnDestroy();
+
     if (mCompubotGameMaster != null)
     {
       mCompubotGameMaster.UnregisterPushedCommandButtonListener(this.PushedRunCommandsButton);
