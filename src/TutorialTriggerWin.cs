@@ -28,6 +28,7 @@ public class TutorialTriggerWin : TutorialType
   public override void BeginTutorial()
   {
     base.BeginTutorial();
+    StopAllCoroutines();
     StartCoroutine(StartTimer());
   }
 
