@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using SimpleJSON;
 using System;
+using System.Globalization;
 using UnityLib;
 
 public class TutorialManager : MonoBehaviour {
@@ -232,8 +233,8 @@ public class TutorialManager : MonoBehaviour {
                 }
                 yPos = display.Substring(yIndxEnd, yValEnd - yIndxEnd);
 
-                xVal = float.Parse(xPos);
-                yVal = float.Parse(yPos);
+                xVal = float.Parse(xPos, CultureInfo.InvariantCulture);
+                yVal = float.Parse(yPos, CultureInfo.InvariantCulture);
 
                 currentTutorial.CreateArrow(new Vector2(xVal, yVal), arrowDirection, mArrow.gameObject, transform);
 
@@ -273,8 +274,8 @@ public class TutorialManager : MonoBehaviour {
             int yValEnd = positionString.IndexOf("}") - 1;
             String yPos = positionString.Substring(yIndxEnd, yValEnd - yIndxEnd);
 
-            xVal = float.Parse(xPos);
-            yVal = float.Parse(yPos);
+            xVal = float.Parse(xPos, CultureInfo.InvariantCulture);
+            yVal = float.Parse(yPos, CultureInfo.InvariantCulture);
 
             currentTutorial.SetTextPosition(new Vector2(xVal, yVal));
         }
@@ -283,6 +284,7 @@ public class TutorialManager : MonoBehaviour {
         string textValue = jsonNode["text"].ToString();
 
         if (textValue.Contains("[")) {
+            textValue = textValue.Replace("\\n", "\n");
             while (textValue.IndexOf("\"") != -1) {
                 int startIndx = textValue.IndexOf("\"");
 
@@ -293,7 +295,6 @@ public class TutorialManager : MonoBehaviour {
 
                 String txtVal = textValue.Substring(startIndx + 1, endIndex);
                 Debug.Log(txtVal);
-                textValue = textValue.Replace("\\n", "\n");
                 txtVal = txtVal.Replace("\\n", "\n");
                 currentTutorial.SetText(txtVal);
                 mTextField.text = txtVal;
@@ -364,7 +365,7 @@ public class TutorialManager : MonoBehaviour {
         float time = 0.0f;
 
         timeString = timeString.Replace("\"", string.Empty);
-        time = float.Parse(timeString);
+        time = float.Parse(timeString, CultureInfo.InvariantCulture);
         triggerTimer.Initialize(time);
         return triggerTimer;
     }
@@ -420,7 +421,7 @@ public class TutorialManager : MonoBehaviour {
         float time = 0.0f;
 
         timeString = timeString.Replace("\"", string.Empty);
-        time = float.Parse(timeString);
+        time = float.Parse(timeString, CultureInfo.InvariantCulture);
 
         triggerWin.Initialize(time);
 
@@ -433,7 +434,7 @@ public class TutorialManager : MonoBehaviour {
         float time = 0.0f;
 
         timeString = timeString.Replace("\"", string.Empty);
-        time = float.Parse(timeString);
+        time = float.Parse(timeString, CultureInfo.InvariantCulture);
 
         triggerLose.Initialize(time);
 
@@ -524,8 +525,8 @@ public class TutorialManager : MonoBehaviour {
 
             //for Mbert and the Flag, we need to flip it on the x axis
             if (tutorialArrow.mArrowPositionFlag == TutorialType.PositionFlags.TOP_RIGHT_UPSIDE_DOWN) {
-                tutorialArrow.mArrowObj.transform.SetLocalScaleY(-tutorialArrow.mArrowObj.transform.localScale.y);
-                tutorialArrow.mArrowObj.transform.SetLocalScaleX(-tutorialArrow.mArrowObj.transform.localScale.x);
+                tutorialArrow.mArrowObj.transform.SetLocalScaleY(-Mathf.Abs(tutorialArrow.mArrowObj.transform.localScale.y));
+                tutorialArrow.mArrowObj.transform.SetLocalScaleX(-Mathf.Abs(tutorialArrow.mArrowObj.transform.localScale.x));
             }
             else {
                 tutorialArrow.mArrowObj.transform.SetLocalScaleY(Mathf.Abs(tutorialArrow.mArrowObj.transform.localScale.y));

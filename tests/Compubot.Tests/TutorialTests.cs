@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Commands;
 using UnityEngine;
@@ -123,6 +124,11 @@ namespace Compubot.Tests
 		{
 			Menu m = StartComic();
 			Engine.RunSeconds(1f);
+			m.Tutorial.PauseTutorial(true);
+			Engine.RunSeconds(3f);
+			Assert.False(Playing("Voice1"));
+			m.Tutorial.PauseTutorial(false);
+			Assert.True(Playing("Voice1"));
 			m.Tutorial.StopTutorial();
 			Engine.Step();
 			Assert.False(m.Box.gameObject.activeSelf);
@@ -249,7 +255,12 @@ namespace Compubot.Tests
 		[Fact]
 		public void CommandsInAnotherOrderKeepTheStepAndALoseMessageShowsThenTheStepsRunAgain()
 		{
-			Tut t = LoadTutorialLevel(addObjects: level => Set.Set(level.GameMaster, "mFailureAction", level.GameMaster.gameObject.AddComponent<KeepScreenAwakeAction>()));
+			// The tutorial file's times read the same on a device whose decimal separator is a comma.
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			Tut t;
+			try { t = LoadTutorialLevel(addObjects: level => Set.Set(level.GameMaster, "mFailureAction", level.GameMaster.gameObject.AddComponent<KeepScreenAwakeAction>())); }
+			finally { CultureInfo.CurrentCulture = culture; }
 			TestLevel level = t.Level;
 			Assert.True(Engine.StepUntil(() => t.Text.text == "Drag the forward command."));
 			level.Tap(Names.TURN_LEFT);
@@ -266,6 +277,10 @@ namespace Compubot.Tests
 			Assert.Equal("Try again.", t.Text.text);
 			Engine.RunSeconds(0.4f);
 			Assert.Equal("Welcome!\nLet's go.", t.Text.text);
+			t.Manager.PauseTutorial();
+			Assert.False(Playing("intro_1"));
+			t.Manager.PauseTutorial();
+			Assert.True(Playing("intro_1"));
 			Assert.Equal(new Vector2(0, 84), t.Box.rectTransform.anchoredPosition);
 			Assert.True(t.Manager.CurrentTutorial.mTutorialArrows[0].mArrowObj.gameObject.activeSelf);
 			Assert.True(Engine.StepUntil(() => t.Text.text == "Drag the forward command."));
@@ -323,6 +338,15 @@ namespace Compubot.Tests
 			Assert.True(Engine.StepUntil(() => t.Text.text == "Drag the forward command.", 200));
 			Engine.RunSeconds(13f);
 			Assert.False(m.Box.gameObject.activeSelf);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void AStepWhoseTextsAndVoicesAreListsShowsOneWholeTextWithItsLineBreaks()
+		{
+			TextAsset file = new TextAsset(@"{""steps"":[{""trigger"":{""type"":""TUTORIAL_TRIGGER_TIME"",""time"":60},""text"":[""One\ntwo\nthree\nfour"",""Hi"",""Bye""],""audio"":[""intro_1"",""intro_1"",""intro_1""]}]}") { name = "Tutorial1_1" };
+			Tut t = LoadTutorialLevel(addObjects: level => Set.Set(level.Root.GetComponentInChildren<TutorialManager>(true), "tutorialStringList", new List<TextAsset> { file }));
+			Assert.Contains(t.Text.text, new[] { "One\ntwo\nthree\nfour", "Hi", "Bye" });
 			Assert.Empty(Engine.Exceptions);
 		}
 
