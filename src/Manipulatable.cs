@@ -150,7 +150,7 @@ public class Manipulatable : TouchableComponent {
 
 			float clampedNewScaleX = Mathf.Clamp( newScale.x, minimumScale, maximumScale );
 			float clampedNewScaleY = Mathf.Clamp( newScale.y, minimumScale, maximumScale );
-            newScale = new Vector3( clampedNewScaleX, clampedNewScaleY, mOriginalScale.z );
+            newScale = new Vector3( clampedNewScaleX, clampedNewScaleY, mScaleZ ? Mathf.Clamp( newScale.z, minimumScale, maximumScale ) : newScale.z );
 			scaleRatio = newScale.x / mOriginalScale.x;
 			this.transform.localScale = newScale;
 

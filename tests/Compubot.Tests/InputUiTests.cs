@@ -302,6 +302,7 @@ namespace Compubot.Tests
 			Near(new Vector3(0.5f, 1.5f, 0), photo.transform.position);
 			Frame(T(0, TouchPhase.Stationary, new Vector3(0.5f, 1, 0)), T(1, TouchPhase.Moved, new Vector3(0.5f, 3, 0)));
 			Assert.Equal(3f, photo.transform.localScale.x, 4);
+			Assert.Equal(3f, photo.transform.localScale.z, 4);
 			Assert.Empty(Engine.Exceptions);
 		}
 
