@@ -11,7 +11,7 @@ public class OutlinedText : MonoBehaviour
     private List<TextMesh> cloneMeshes;
     private TextMesh myMesh;
 
-    static Material outlineMaterial;
+    Material outlineMaterial;
     bool isDisabled;
 
     public Color outlineColor = Color.black;

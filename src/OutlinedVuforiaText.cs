@@ -10,7 +10,7 @@ public class OutlinedVuforiaText : MonoBehaviour
     private List<TextMesh> cloneMeshes;
     private TextMesh myMesh;
 
-    static Material outlineMaterial;
+    Material outlineMaterial;
     bool isDisabled;
 
     public Color outlineColor = Color.black;

@@ -486,7 +486,7 @@ namespace Compubot.Tests
 		[Fact]
 		public void TextsBarsShadowsAndAnimationsLookAsSet()
 		{
-			GameObject[] labels = new GameObject[2];
+			GameObject[] labels = new GameObject[4];
 			TextMesh dancing = null;
 			ProgressBarRendererController bar = null;
 			ShadowController shadow = null;
@@ -497,12 +497,13 @@ namespace Compubot.Tests
 				using (Engine.BuildingPrefabs())
 				{
 					foreach (Type outline in new[] { typeof(OutlinedText), typeof(OutlinedVuforiaText) })
-					{
-						var label = new GameObject("Score");
-						label.AddComponent<TextMesh>().text = "12";
-						Set(label.AddComponent(outline), "outlineColor", Color.red);
-						labels[Array.IndexOf(labels, null)] = label;
-					}
+						foreach (Color colour in new[] { Color.red, Color.blue })
+						{
+							var label = new GameObject("Score");
+							label.AddComponent<TextMesh>().text = "12";
+							Set(label.AddComponent(outline), "outlineColor", colour);
+							labels[Array.IndexOf(labels, null)] = label;
+						}
 				}
 				labels = labels.Select(l => Object.Instantiate(l)).ToArray();
 				dancing = Obj<TextMesh>("Title", Vector3.zero);
@@ -521,7 +522,8 @@ namespace Compubot.Tests
 			{
 				TextMesh[] outlines = label.transform.Cast<Transform>().Select(t => t.GetComponent<TextMesh>()).ToArray();
 				Assert.Equal(4, outlines.Length);
-				Assert.All(outlines, o => Assert.Equal(("12", Color.red), (o.text, o.color)));
+				Color c = Array.IndexOf(labels, label) % 2 == 0 ? Color.red : Color.blue;
+				Assert.All(outlines, o => Assert.Equal(("12", c, c), (o.text, o.color, o.GetComponent<Renderer>().sharedMaterial.color)));
 				label.GetComponent<TextMesh>().text = "13";
 				Engine.Step();
 				Assert.All(outlines, o => Assert.Equal("13", o.text));
