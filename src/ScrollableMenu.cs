@@ -275,7 +275,7 @@ public class ScrollableMenu : TouchableComponent
 		}
 		else if (ScrollOrientation == Orientation.Horizontal || ScrollOrientation == Orientation.HorizontalSlant)
 		{
-			MenuCamera.orthographicSize = NumHorizontalItems * ItemHeight / (mCameraAspectRatio * 2);
+			MenuCamera.orthographicSize = NumHorizontalItems * ItemWidth / (mCameraAspectRatio * 2);
 		}
 		else // vertical scroll
 		{
@@ -418,15 +418,19 @@ public class ScrollableMenu : TouchableComponent
 	public void ScrollToMenuItem(int index)
 	{
 		Vector3 newcameraposition = MenuCamera.transform.localPosition;
-		if (index < mMenuItems.Count)
+		if (index >= 0 && index < mMenuItems.Count)
 		{
-			if (ScrollOrientation == Orientation.Horizontal)
+			if (ScrollOrientation == Orientation.Horizontal || ScrollOrientation == Orientation.HorizontalSlant)
 			{
 				newcameraposition.x = (mMenuItems[index].transform.localPosition.x) + (MenuCamera.orthographicSize * mCameraAspectRatio) - (ItemWidth/2);
 			}
 			else
 			{
 				newcameraposition.y = (mMenuItems[index].transform.localPosition.y) + (MenuCamera.orthographicSize) - (ItemHeight/2);
+			}
+			if (ScrollOrientation == Orientation.HorizontalSlant)
+			{
+				newcameraposition.y = ItemStepOffsetVert / ItemWidth * newcameraposition.x;
 			}
 		}
 		iTween.MoveTo(MenuCamera.gameObject, iTween.Hash("position", newcameraposition, "isLocal", true, 
@@ -681,7 +685,7 @@ public class ScrollableMenu : TouchableComponent
 		{
 			boundRect.x -= ItemWidth / 2;
 			boundRect.width = Mathf.Ceil((float)mMenuItems.Count / (float)NumVerticalItems) * ItemWidth;
-			boundRect.y += (mMenuItems.Count - 1)  * ItemStepOffsetVert - ItemHeight / 2;
+			boundRect.y += (ItemStepOffsetVert < 0 ? (mMenuItems.Count - 1) * ItemStepOffsetVert : 0) - ItemHeight / 2;
 			boundRect.height = (mMenuItems.Count - 1) * Mathf.Abs(ItemStepOffsetVert) + ItemHeight;
 		}
 	}

@@ -610,7 +610,7 @@ namespace Compubot.Tests
 		[Fact]
 		public void ScrollMenuRulesForColumnsIndicesHidingAndCrossDrags()
 		{
-			ScrollableMenu column = null;
+			ScrollableMenu column = null, slant = null;
 			DragScrollableMenu row = null;
 			Scene(() =>
 			{
@@ -621,6 +621,7 @@ namespace Compubot.Tests
 					m.transform.position = new Vector3(0, 2, 0);
 				});
 				row = Menu<DragScrollableMenu>(6, m => (m.MenuDragTolerance, m.DragItemTolerance) = (0.2f, 0.5f));
+				slant = Menu<ScrollableMenu>(0, m => (m.ScrollOrientation, m.ItemHeight, m.ItemStepOffsetVert, m.transform.position) = (Orientation.HorizontalSlant, 1, 1, new Vector3(0, -4, 0)));
 			});
 			Engine.RunSeconds(0.6f);
 			List<GameObject> items = column.GetMenuItems();
@@ -647,6 +648,17 @@ namespace Compubot.Tests
 			Frame(T(0, TouchPhase.Moved, new Vector3(-1, -1.4f, 0)));
 			Frame(T(0, TouchPhase.Ended, new Vector3(-1, -1.4f, 0)));
 			Assert.Equal(2f, row.MenuCamera.transform.localPosition.x, 4);
+
+			slant.ScrollToEnd();
+			Engine.RunSeconds(1.1f);
+			for (int i = 0; i < 4; i++) slant.AddMenuItem(new GameObject("Step" + i));
+			Engine.RunSeconds(0.6f);
+			Vector2 first = Px(new Vector3(-2, -4.8f, 0)), third = Px(new Vector3(2, -3.2f, 0));
+			Assert.Equal(new[] { "Step0", "Step2" }, new[] { first, third }.Select(p => slant.GetMenuObjectAtScreenPoint(p.x, p.y)?.name));
+			slant.ScrollToMenuItem(2);
+			Engine.RunSeconds(1.1f);
+			Near(new Vector3(6, 3, -50), slant.MenuCamera.transform.localPosition);
+			Near(new Vector3(-4, -2, 0), slant.CurrentScroll);
 			Assert.Empty(Engine.Exceptions);
 		}
 
