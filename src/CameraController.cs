@@ -194,7 +194,7 @@ public class CameraController : MonoBehaviour
         {
             euler -= mPivot.transform.up;
             mPivot.transform.RotateAround(mPivot.transform.position, euler, mRotationDegreesPerSecondHorizontal * relDistX * smoothTime);
-            float minimumPivotAngle = (mPivotOriginalAngle.y + mRightAngleHorizontal) * -1;
+            float minimumPivotAngle = mPivotOriginalAngle.y - mRightAngleHorizontal;
             Vector3 newEuler = mPivot.transform.localEulerAngles;
 
             if (DistanceBetweenAnglesInDegrees(minimumPivotAngle, newEuler.y) >= 0)

@@ -101,7 +101,7 @@ public class GridLayoutScaler : MonoBehaviour
 
 	void SetSpacingInitial()
 	{
-		if( targetScreenSizeX != Screen.width && targetScreenSizeY != Screen.height ) {
+		if( targetScreenSizeX != Screen.width || targetScreenSizeY != Screen.height ) {
 			var targetAspectRatio = (float)targetScreenSizeX / (float)targetScreenSizeY;
 			var screenAspectRatio = (float)Screen.width / (float)Screen.height;
 			var scaleRatio = screenAspectRatio / targetAspectRatio;

@@ -21,11 +21,13 @@ public class ShadowController : MonoBehaviour
 
     public void ShowShadow()
     {
+        StopAllCoroutines();
         StartCoroutine(ShowShadowCoroutine());
     }
 
     public void HideShadow()
     {
+        StopAllCoroutines();
         StartCoroutine(HideShadowCoroutine());
     }
 
@@ -47,6 +49,7 @@ public class ShadowController : MonoBehaviour
     private IEnumerator HideShadowCoroutine()
     {
         float timer = 0f;
+        Color currentColor = mShadowSpriteRenderer.color;
 
         Color targetColor = mShadowSpriteRenderer.color;
         targetColor.a = 0f;
@@ -54,7 +57,7 @@ public class ShadowController : MonoBehaviour
         while (timer < mShadowTransitionTime)
         {
             timer += Managers.TimeManager.GetTimeRatio() * Time.deltaTime;
-            Color lerpColor = Color.Lerp(mOriginalColor, targetColor, timer / mShadowTransitionTime);
+            Color lerpColor = Color.Lerp(currentColor, targetColor, timer / mShadowTransitionTime);
             mShadowSpriteRenderer.color = lerpColor;
 
             yield return new WaitForEndOfFrame();
