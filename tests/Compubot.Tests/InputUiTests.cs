@@ -334,6 +334,7 @@ namespace Compubot.Tests
 			Near(new Vector3(0.5f, 1.5f, 0), photo.transform.position);
 			Frame(T(0, TouchPhase.Stationary, new Vector3(0.5f, 1, 0)), T(1, TouchPhase.Moved, new Vector3(0.5f, 3, 0)));
 			Assert.Equal(3f, photo.transform.localScale.x, 4);
+			Assert.Equal(3f, photo.transform.localScale.z, 4);
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -517,7 +518,7 @@ namespace Compubot.Tests
 		[Fact]
 		public void TextsBarsShadowsAndAnimationsLookAsSet()
 		{
-			GameObject[] labels = new GameObject[2];
+			GameObject[] labels = new GameObject[4];
 			TextMesh dancing = null;
 			ProgressBarRendererController bar = null;
 			ShadowController shadow = null;
@@ -528,12 +529,13 @@ namespace Compubot.Tests
 				using (Engine.BuildingPrefabs())
 				{
 					foreach (Type outline in new[] { typeof(OutlinedText), typeof(OutlinedVuforiaText) })
-					{
-						var label = new GameObject("Score");
-						label.AddComponent<TextMesh>().text = "12";
-						Set(label.AddComponent(outline), "outlineColor", Color.red);
-						labels[Array.IndexOf(labels, null)] = label;
-					}
+						foreach (Color colour in new[] { Color.red, Color.blue })
+						{
+							var label = new GameObject("Score");
+							label.AddComponent<TextMesh>().text = "12";
+							Set(label.AddComponent(outline), "outlineColor", colour);
+							labels[Array.IndexOf(labels, null)] = label;
+						}
 				}
 				labels = labels.Select(l => Object.Instantiate(l)).ToArray();
 				dancing = Obj<TextMesh>("Title", Vector3.zero);
@@ -552,7 +554,8 @@ namespace Compubot.Tests
 			{
 				TextMesh[] outlines = label.transform.Cast<Transform>().Select(t => t.GetComponent<TextMesh>()).ToArray();
 				Assert.Equal(4, outlines.Length);
-				Assert.All(outlines, o => Assert.Equal(("12", Color.red), (o.text, o.color)));
+				Color c = Array.IndexOf(labels, label) % 2 == 0 ? Color.red : Color.blue;
+				Assert.All(outlines, o => Assert.Equal(("12", c, c), (o.text, o.color, o.GetComponent<Renderer>().sharedMaterial.color)));
 				label.GetComponent<TextMesh>().text = "13";
 				Engine.Step();
 				Assert.All(outlines, o => Assert.Equal("13", o.text));
@@ -639,7 +642,7 @@ namespace Compubot.Tests
 		[Fact]
 		public void ScrollMenuRulesForColumnsIndicesHidingAndCrossDrags()
 		{
-			ScrollableMenu column = null;
+			ScrollableMenu column = null, slant = null;
 			DragScrollableMenu row = null;
 			Scene(() =>
 			{
@@ -650,6 +653,7 @@ namespace Compubot.Tests
 					m.transform.position = new Vector3(0, 2, 0);
 				});
 				row = Menu<DragScrollableMenu>(6, m => (m.MenuDragTolerance, m.DragItemTolerance) = (0.2f, 0.5f));
+				slant = Menu<ScrollableMenu>(0, m => (m.ScrollOrientation, m.ItemHeight, m.ItemStepOffsetVert, m.transform.position) = (Orientation.HorizontalSlant, 1, 1, new Vector3(0, -4, 0)));
 			});
 			Engine.RunSeconds(0.6f);
 			List<GameObject> items = column.GetMenuItems();
@@ -676,6 +680,17 @@ namespace Compubot.Tests
 			Frame(T(0, TouchPhase.Moved, new Vector3(-1, -1.4f, 0)));
 			Frame(T(0, TouchPhase.Ended, new Vector3(-1, -1.4f, 0)));
 			Assert.Equal(2f, row.MenuCamera.transform.localPosition.x, 4);
+
+			slant.ScrollToEnd();
+			Engine.RunSeconds(1.1f);
+			for (int i = 0; i < 4; i++) slant.AddMenuItem(new GameObject("Step" + i));
+			Engine.RunSeconds(0.6f);
+			Vector2 first = Px(new Vector3(-2, -4.8f, 0)), third = Px(new Vector3(2, -3.2f, 0));
+			Assert.Equal(new[] { "Step0", "Step2" }, new[] { first, third }.Select(p => slant.GetMenuObjectAtScreenPoint(p.x, p.y)?.name));
+			slant.ScrollToMenuItem(2);
+			Engine.RunSeconds(1.1f);
+			Near(new Vector3(6, 3, -50), slant.MenuCamera.transform.localPosition);
+			Near(new Vector3(-4, -2, 0), slant.CurrentScroll);
 			Assert.Empty(Engine.Exceptions);
 		}
 
