@@ -21,6 +21,7 @@ public class Magnet : Obstacle {
 
   static List<Magnet> mMasterMagnetList = new List<Magnet>();
   static bool mCheckingMasterList = false;
+  static Magnet mMasterListChecker;
 
   protected override void Start() {
     base.Start();
@@ -70,6 +71,10 @@ public class Magnet : Obstacle {
       mMasterMagnetList.Remove(this);
     }
 
+    if (mMasterListChecker == this) {
+      mCheckingMasterList = false;
+    }
+
     if (mAudioAction != null) {
       Managers.AudioSource.Stop(mAudioAction.ClipToPlay.name);
     }
@@ -99,6 +104,7 @@ public class Magnet : Obstacle {
 
   IEnumerator CheckForAllMagnetsCoroutine() {
     mCheckingMasterList = true;
+    mMasterListChecker = this;
 
     List<Magnet> remainingMagnets = new List<Magnet>();
     foreach (Magnet magnet in mMasterMagnetList) {

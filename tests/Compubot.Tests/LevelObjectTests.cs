@@ -193,6 +193,13 @@ namespace Compubot.Tests
 				}
 			});
 			level.Tap(Names.MOVE_FORWARD);
+			// The level reloaded in the middle of a pull: the magnets of the new level still pull.
+			level.Play();
+			Assert.True(Engine.StepUntil(() => level.Robot.transform.position.z > 1.8f, 300));
+			Managers.LevelManager.ReloadLevel();
+			Assert.True(Engine.StepUntil(() => level.GameMaster != null && level.Robot.gameObject.activeSelf, 300));
+			Engine.RunSeconds(2);
+			level.Tap(Names.MOVE_FORWARD);
 			level.PlayToEnd();
 			Assert.True(level.GameMaster.Victory);
 			Near(TestLevel.Cell(1, 2), level.Robot.mCurrentPosition);
