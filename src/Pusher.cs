@@ -233,6 +233,11 @@ public class Pusher : Obstacle {
 			while (timerAfter < duration) {
 				timerAfter += Time.deltaTime * Managers.TimeManager.GetTimeRatio();
 
+				if (mInterrupted) {
+					InterruptPusher();
+					yield break;
+				}
+
 				if (!continueCoroutine) {
 					mPerformingAction = false;
 					yield break;

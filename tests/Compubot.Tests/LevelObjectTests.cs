@@ -149,6 +149,13 @@ namespace Compubot.Tests
 			});
 			Program(level, Names.TURN_LEFT, Names.TURN_LEFT);
 			Near(TestLevel.Cell(0, 3), CellOf(PlayUntilDestroyed(level, 0)));
+			// Stopped while the push carries the robot on: it stays back at its start.
+			level.Play();
+			Assert.True(Engine.StepUntil(() => level.Robot.transform.position.z > 2f, 100));
+			level.Play();
+			Engine.RunSeconds(3);
+			Assert.True(level.Robot.gameObject.activeSelf);
+			Near(new Vector3(0.5f, 0, 0.5f), Flat(level.Robot));
 		}
 
 		[Fact]
