@@ -138,7 +138,7 @@ public class LaserEmitter : Obstacle {
           obstacleVector.z * Mathf.Abs(transform.forward.z));
         if (secondCheckVector == firstCheckVector) {
           if (forwardVectorSign > 0) {
-            if (prevDistanceVector.magnitude < distanceVector.magnitude) {
+            if (Vector3.Dot(prevDistanceVector, Vector3.one) < Vector3.Dot(distanceVector, Vector3.one)) {
 
               if (mLaserReceiver != null) {
                 if ((mLaserReceiver.mCurrentPosition - mCurrentPosition).magnitude > (receiver.mCurrentPosition - mCurrentPosition).magnitude) {
@@ -152,7 +152,7 @@ public class LaserEmitter : Obstacle {
               }
             }
             continue;
-          } else if (prevDistanceVector.magnitude > distanceVector.magnitude) {
+          } else if (Vector3.Dot(prevDistanceVector, Vector3.one) > Vector3.Dot(distanceVector, Vector3.one)) {
 
             if (mLaserReceiver != null) {
               if ((mLaserReceiver.mCurrentPosition - mCurrentPosition).magnitude > (receiver.mCurrentPosition - mCurrentPosition).magnitude) {

@@ -245,14 +245,14 @@ public class Magnet : Obstacle {
       bool hasFoundRobot = false;
       if (secondCheckVector == firstCheckVector) {
         if (forwardVectorSign > 0) {
-          if (prevDistanceVector.magnitude < distanceVector.magnitude) {
+          if (Vector3.Dot(prevDistanceVector, Vector3.one) < Vector3.Dot(distanceVector, Vector3.one)) {
             Vector3 vectorDistVector = robot.mCurrentPosition - mCurrentPosition;
 
             if (vectorDistVector.magnitude <= mRange + 0.05f) {
               hasFoundRobot = true;
             }
           }
-        } else if (prevDistanceVector.magnitude > distanceVector.magnitude) {
+        } else if (Vector3.Dot(prevDistanceVector, Vector3.one) > Vector3.Dot(distanceVector, Vector3.one)) {
           Vector3 vectorDistVector = robot.mCurrentPosition - mCurrentPosition;
 
           if (vectorDistVector.magnitude <= mRange + 0.05f) {

@@ -370,12 +370,12 @@ public class Pusher : Obstacle {
 
 			if (realPlayerPos == realMyPos) {
 				if (total > 0) {
-					if (realMyPos2.magnitude >= realPlayerPos2.magnitude && realMyPos2.magnitude - realPlayerPos2.magnitude < mPusherMoveDistance) {
+					if (Vector3.Dot(realMyPos2, Vector3.one) >= Vector3.Dot(realPlayerPos2, Vector3.one) && Vector3.Dot(realMyPos2, Vector3.one) - Vector3.Dot(realPlayerPos2, Vector3.one) < mPusherMoveDistance) {
 						flag = true;
 						mFoundPlayer = player;
 					}
 				} else {
-					if (realMyPos2.magnitude <= realPlayerPos2.magnitude && realPlayerPos2.magnitude - realMyPos2.magnitude < mPusherMoveDistance) {
+					if (Vector3.Dot(realMyPos2, Vector3.one) <= Vector3.Dot(realPlayerPos2, Vector3.one) && Vector3.Dot(realPlayerPos2, Vector3.one) - Vector3.Dot(realMyPos2, Vector3.one) < mPusherMoveDistance) {
 						flag = true;
 						mFoundPlayer = player;
 					}

@@ -158,32 +158,41 @@ namespace Compubot.Tests
 			Near(new Vector3(0.5f, 0, 0.5f), Flat(level.Robot));
 		}
 
+		// A laser emitter with its beam collider (which destroys a robot) and its bolt; returns the bolt.
+		static DigitalRuby.LightningBolt.LightningBoltScript Laser(TestLevel l, int x, int z, float yaw)
+		{
+			LaserEmitter emitter = Obstacle<LaserEmitter>(l, x, z, yaw);
+			GameObject beam = Child(emitter, "Beam");
+			beam.transform.localPosition = new Vector3(0, 1, 0);
+			BoxCollider collider = beam.AddComponent<BoxCollider>();
+			collider.isTrigger = true;
+			collider.size = new Vector3(0.2f, 0.2f, 1);
+			Boot.Set(beam.AddComponent<PlayerDestroyerCollider>(), "mHitPlayerParticle", Particle(beam.transform, "Hit"));
+			DigitalRuby.LightningBolt.LightningBoltScript bolt = Child(emitter, "Bolt").AddComponent<DigitalRuby.LightningBolt.LightningBoltScript>();
+			bolt.StartObject = Child(bolt, "Start");
+			bolt.EndObject = Child(bolt, "End");
+			Boot.Set(emitter, "mLightningObject", bolt);
+			Boot.Set(emitter, "mCollider", collider);
+			Boot.Set(emitter, "mExtraLaserParticle", Particle(emitter, "Glow"));
+			return bolt;
+		}
+
 		[Fact]
 		public void ALaserBeamToTheNearestReceiverInLineDestroysTheRobotWalkingIntoIt()
 		{
-			DigitalRuby.LightningBolt.LightningBoltScript bolt = null;
+			DigitalRuby.LightningBolt.LightningBoltScript bolt = null, fromLeft = null;
 			TestLevel level = TestLevel.Load(new[] { ".S.", "...", "..." }, l =>
 			{
-				LaserEmitter emitter = Obstacle<LaserEmitter>(l, 2, 1, 270);
+				bolt = Laser(l, 2, 1, 270);
+				fromLeft = Laser(l, -3, 2, 90);
 				Obstacle<LaserReceiver>(l, 0, 1, 90);
 				Obstacle<LaserReceiver>(l, 1, 1, 90);
 				Obstacle<LaserReceiver>(l, 1, 2, 90);
-				GameObject beam = Child(emitter, "Beam");
-				beam.transform.localPosition = new Vector3(0, 1, 0);
-				BoxCollider collider = beam.AddComponent<BoxCollider>();
-				collider.isTrigger = true;
-				collider.size = new Vector3(0.2f, 0.2f, 1);
-				Boot.Set(beam.AddComponent<PlayerDestroyerCollider>(), "mHitPlayerParticle", Particle(beam.transform, "Hit"));
-				bolt = Child(emitter, "Bolt").AddComponent<DigitalRuby.LightningBolt.LightningBoltScript>();
-				bolt.StartObject = Child(bolt, "Start");
-				bolt.EndObject = Child(bolt, "End");
-				Boot.Set(emitter, "mLightningObject", bolt);
-				Boot.Set(emitter, "mCollider", collider);
-				Boot.Set(emitter, "mExtraLaserParticle", Particle(emitter, "Glow"));
 			});
 			Program(level, Names.MOVE_FORWARD, Names.MOVE_FORWARD);
 			Assert.True(bolt.gameObject.activeSelf);
 			Near(new Vector3(1.5f, 0.5f, 1.5f), bolt.EndObject.transform.position);
+			Near(new Vector3(1.5f, 0.5f, 2.5f), fromLeft.EndObject.transform.position);
 			Vector3 vanished = PlayUntilDestroyed(level, 0);
 			Assert.InRange(vanished.z, 0.9f, 1.5f);
 		}
