@@ -169,6 +169,7 @@ public class LaserEmitter : Obstacle {
       }
     }
     if (hasFoundReceiver == true) {
+      mLaserReceiver.SetLaserEmitter(this);
       return true;
     }
     return false;

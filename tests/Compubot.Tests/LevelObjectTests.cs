@@ -181,12 +181,13 @@ namespace Compubot.Tests
 		public void ALaserBeamToTheNearestReceiverInLineDestroysTheRobotWalkingIntoIt()
 		{
 			DigitalRuby.LightningBolt.LightningBoltScript bolt = null, fromLeft = null;
+			LaserReceiver nearest = null;
 			TestLevel level = TestLevel.Load(new[] { ".S.", "...", "..." }, l =>
 			{
 				bolt = Laser(l, 2, 1, 270);
 				fromLeft = Laser(l, -3, 2, 90);
 				Obstacle<LaserReceiver>(l, 0, 1, 90);
-				Obstacle<LaserReceiver>(l, 1, 1, 90);
+				nearest = Obstacle<LaserReceiver>(l, 1, 1, 90);
 				Obstacle<LaserReceiver>(l, 1, 2, 90);
 			});
 			Program(level, Names.MOVE_FORWARD, Names.MOVE_FORWARD);
@@ -195,6 +196,9 @@ namespace Compubot.Tests
 			Near(new Vector3(1.5f, 0.5f, 2.5f), fromLeft.EndObject.transform.position);
 			Vector3 vanished = PlayUntilDestroyed(level, 0);
 			Assert.InRange(vanished.z, 0.9f, 1.5f);
+			// The receiver it found moves up out of line: the beam goes on to the next one.
+			nearest.ChangeLevelBlockPosition(Vector3.up);
+			Near(new Vector3(0.5f, 0.5f, 1.5f), bolt.EndObject.transform.position);
 		}
 	
 		[Fact]
