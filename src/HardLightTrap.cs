@@ -70,6 +70,9 @@ public class HardLightTrap : Obstacle {
     }
 
     gameMaster.FreezePlayer(mTargetPlayer, false);
+    if (mConnectedBlock != null) {
+      mConnectedBlock.SetWalkable(true);
+    }
     mTargetPlayer = null;
   }
 

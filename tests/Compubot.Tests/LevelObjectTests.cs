@@ -246,6 +246,11 @@ namespace Compubot.Tests
 			Assert.False(trapBlock.IsWalkable);
 			Engine.RunSeconds(2);
 			Assert.True(trapBlock.IsWalkable);
+			// Turned off while it holds the robot: the robot goes free and the block opens.
+			level.PlayToEnd();
+			Assert.False(trapBlock.IsWalkable);
+			trap.ToggleObstacle();
+			Assert.True(trapBlock.IsWalkable);
 			Assert.Empty(Engine.Exceptions);
 		}
 
