@@ -87,8 +87,8 @@ public class HardLightTrap : Obstacle {
     if (mTargetPlayer != robotFoundOnTrap) {//robot is now on trap!
       if (mTrappingAudio != null) {
         mTrappingAudio.ExecuteAction();
-        ActivateTrapParticle();
       }
+      ActivateTrapParticle();
     }
 
     mTargetPlayer = FindRobotOnTrap();

@@ -53,7 +53,7 @@ public class Pusher : Obstacle {
 
 	private bool mIsPaused;
 
-	private List<CompubotPlayer> mRobotList;
+	private List<CompubotPlayer> mRobotList = new List<CompubotPlayer>();
 	private CompubotPlayer mFoundPlayer;
 
 	private bool mPerformingAction;

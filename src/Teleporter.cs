@@ -111,10 +111,10 @@ public class Teleporter : Obstacle {
 
 		if (mLinkedTeleporter.mTeleportAnimation != null) {
 			mLinkedTeleporter.mTeleportAnimation.Play ();
+		}
 
-			if (mLinkedTeleporter.mTeleportInAudio != null) {
-				mLinkedTeleporter.mTeleportInAudio.ExecuteAction ();
-			}
+		if (mLinkedTeleporter.mTeleportInAudio != null) {
+			mLinkedTeleporter.mTeleportInAudio.ExecuteAction ();
 		}
 
 		LevelBlock block = mSnapToGrid.myGrid.GetLevelBlockFromPosition (player.mCurrentPosition);
