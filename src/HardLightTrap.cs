@@ -70,6 +70,9 @@ public class HardLightTrap : Obstacle {
     }
 
     gameMaster.FreezePlayer(mTargetPlayer, false);
+    if (mConnectedBlock != null) {
+      mConnectedBlock.SetWalkable(true);
+    }
     mTargetPlayer = null;
   }
 
@@ -84,8 +87,8 @@ public class HardLightTrap : Obstacle {
     if (mTargetPlayer != robotFoundOnTrap) {//robot is now on trap!
       if (mTrappingAudio != null) {
         mTrappingAudio.ExecuteAction();
-        ActivateTrapParticle();
       }
+      ActivateTrapParticle();
     }
 
     mTargetPlayer = FindRobotOnTrap();

@@ -21,6 +21,7 @@ public class Magnet : Obstacle {
 
   static List<Magnet> mMasterMagnetList = new List<Magnet>();
   static bool mCheckingMasterList = false;
+  static Magnet mMasterListChecker;
 
   protected override void Start() {
     base.Start();
@@ -70,6 +71,10 @@ public class Magnet : Obstacle {
       mMasterMagnetList.Remove(this);
     }
 
+    if (mMasterListChecker == this) {
+      mCheckingMasterList = false;
+    }
+
     if (mAudioAction != null) {
       Managers.AudioSource.Stop(mAudioAction.ClipToPlay.name);
     }
@@ -99,6 +104,7 @@ public class Magnet : Obstacle {
 
   IEnumerator CheckForAllMagnetsCoroutine() {
     mCheckingMasterList = true;
+    mMasterListChecker = this;
 
     List<Magnet> remainingMagnets = new List<Magnet>();
     foreach (Magnet magnet in mMasterMagnetList) {
@@ -239,14 +245,14 @@ public class Magnet : Obstacle {
       bool hasFoundRobot = false;
       if (secondCheckVector == firstCheckVector) {
         if (forwardVectorSign > 0) {
-          if (prevDistanceVector.magnitude < distanceVector.magnitude) {
+          if (Vector3.Dot(prevDistanceVector, Vector3.one) < Vector3.Dot(distanceVector, Vector3.one)) {
             Vector3 vectorDistVector = robot.mCurrentPosition - mCurrentPosition;
 
             if (vectorDistVector.magnitude <= mRange + 0.05f) {
               hasFoundRobot = true;
             }
           }
-        } else if (prevDistanceVector.magnitude > distanceVector.magnitude) {
+        } else if (Vector3.Dot(prevDistanceVector, Vector3.one) > Vector3.Dot(distanceVector, Vector3.one)) {
           Vector3 vectorDistVector = robot.mCurrentPosition - mCurrentPosition;
 
           if (vectorDistVector.magnitude <= mRange + 0.05f) {

@@ -53,7 +53,7 @@ public class Pusher : Obstacle {
 
 	private bool mIsPaused;
 
-	private List<CompubotPlayer> mRobotList;
+	private List<CompubotPlayer> mRobotList = new List<CompubotPlayer>();
 	private CompubotPlayer mFoundPlayer;
 
 	private bool mPerformingAction;
@@ -233,6 +233,11 @@ public class Pusher : Obstacle {
 			while (timerAfter < duration) {
 				timerAfter += Time.deltaTime * Managers.TimeManager.GetTimeRatio();
 
+				if (mInterrupted) {
+					InterruptPusher();
+					yield break;
+				}
+
 				if (!continueCoroutine) {
 					mPerformingAction = false;
 					yield break;
@@ -365,12 +370,12 @@ public class Pusher : Obstacle {
 
 			if (realPlayerPos == realMyPos) {
 				if (total > 0) {
-					if (realMyPos2.magnitude >= realPlayerPos2.magnitude && realMyPos2.magnitude - realPlayerPos2.magnitude < mPusherMoveDistance) {
+					if (Vector3.Dot(realMyPos2, Vector3.one) >= Vector3.Dot(realPlayerPos2, Vector3.one) && Vector3.Dot(realMyPos2, Vector3.one) - Vector3.Dot(realPlayerPos2, Vector3.one) < mPusherMoveDistance) {
 						flag = true;
 						mFoundPlayer = player;
 					}
 				} else {
-					if (realMyPos2.magnitude <= realPlayerPos2.magnitude && realPlayerPos2.magnitude - realMyPos2.magnitude < mPusherMoveDistance) {
+					if (Vector3.Dot(realMyPos2, Vector3.one) <= Vector3.Dot(realPlayerPos2, Vector3.one) && Vector3.Dot(realPlayerPos2, Vector3.one) - Vector3.Dot(realMyPos2, Vector3.one) < mPusherMoveDistance) {
 						flag = true;
 						mFoundPlayer = player;
 					}

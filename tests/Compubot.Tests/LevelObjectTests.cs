@@ -149,36 +149,56 @@ namespace Compubot.Tests
 			});
 			Program(level, Names.TURN_LEFT, Names.TURN_LEFT);
 			Near(TestLevel.Cell(0, 3), CellOf(PlayUntilDestroyed(level, 0)));
+			// Stopped while the push carries the robot on: it stays back at its start.
+			level.Play();
+			Assert.True(Engine.StepUntil(() => level.Robot.transform.position.z > 2f, 100));
+			level.Play();
+			Engine.RunSeconds(3);
+			Assert.True(level.Robot.gameObject.activeSelf);
+			Near(new Vector3(0.5f, 0, 0.5f), Flat(level.Robot));
+		}
+
+		// A laser emitter with its beam collider (which destroys a robot) and its bolt; returns the bolt.
+		static DigitalRuby.LightningBolt.LightningBoltScript Laser(TestLevel l, int x, int z, float yaw)
+		{
+			LaserEmitter emitter = Obstacle<LaserEmitter>(l, x, z, yaw);
+			GameObject beam = Child(emitter, "Beam");
+			beam.transform.localPosition = new Vector3(0, 1, 0);
+			BoxCollider collider = beam.AddComponent<BoxCollider>();
+			collider.isTrigger = true;
+			collider.size = new Vector3(0.2f, 0.2f, 1);
+			Boot.Set(beam.AddComponent<PlayerDestroyerCollider>(), "mHitPlayerParticle", Particle(beam.transform, "Hit"));
+			DigitalRuby.LightningBolt.LightningBoltScript bolt = Child(emitter, "Bolt").AddComponent<DigitalRuby.LightningBolt.LightningBoltScript>();
+			bolt.StartObject = Child(bolt, "Start");
+			bolt.EndObject = Child(bolt, "End");
+			Boot.Set(emitter, "mLightningObject", bolt);
+			Boot.Set(emitter, "mCollider", collider);
+			Boot.Set(emitter, "mExtraLaserParticle", Particle(emitter, "Glow"));
+			return bolt;
 		}
 
 		[Fact]
 		public void ALaserBeamToTheNearestReceiverInLineDestroysTheRobotWalkingIntoIt()
 		{
-			DigitalRuby.LightningBolt.LightningBoltScript bolt = null;
+			DigitalRuby.LightningBolt.LightningBoltScript bolt = null, fromLeft = null;
+			LaserReceiver nearest = null;
 			TestLevel level = TestLevel.Load(new[] { ".S.", "...", "..." }, l =>
 			{
-				LaserEmitter emitter = Obstacle<LaserEmitter>(l, 2, 1, 270);
+				bolt = Laser(l, 2, 1, 270);
+				fromLeft = Laser(l, -3, 2, 90);
 				Obstacle<LaserReceiver>(l, 0, 1, 90);
-				Obstacle<LaserReceiver>(l, 1, 1, 90);
+				nearest = Obstacle<LaserReceiver>(l, 1, 1, 90);
 				Obstacle<LaserReceiver>(l, 1, 2, 90);
-				GameObject beam = Child(emitter, "Beam");
-				beam.transform.localPosition = new Vector3(0, 1, 0);
-				BoxCollider collider = beam.AddComponent<BoxCollider>();
-				collider.isTrigger = true;
-				collider.size = new Vector3(0.2f, 0.2f, 1);
-				Boot.Set(beam.AddComponent<PlayerDestroyerCollider>(), "mHitPlayerParticle", Particle(beam.transform, "Hit"));
-				bolt = Child(emitter, "Bolt").AddComponent<DigitalRuby.LightningBolt.LightningBoltScript>();
-				bolt.StartObject = Child(bolt, "Start");
-				bolt.EndObject = Child(bolt, "End");
-				Boot.Set(emitter, "mLightningObject", bolt);
-				Boot.Set(emitter, "mCollider", collider);
-				Boot.Set(emitter, "mExtraLaserParticle", Particle(emitter, "Glow"));
 			});
 			Program(level, Names.MOVE_FORWARD, Names.MOVE_FORWARD);
 			Assert.True(bolt.gameObject.activeSelf);
 			Near(new Vector3(1.5f, 0.5f, 1.5f), bolt.EndObject.transform.position);
+			Near(new Vector3(1.5f, 0.5f, 2.5f), fromLeft.EndObject.transform.position);
 			Vector3 vanished = PlayUntilDestroyed(level, 0);
 			Assert.InRange(vanished.z, 0.9f, 1.5f);
+			// The receiver it found moves up out of line: the beam goes on to the next one.
+			nearest.ChangeLevelBlockPosition(Vector3.up);
+			Near(new Vector3(0.5f, 0.5f, 1.5f), bolt.EndObject.transform.position);
 		}
 	
 		[Fact]
@@ -192,6 +212,13 @@ namespace Compubot.Tests
 					Boot.Set(magnet, "mParticleSystemToSpawnOnPlayerObj", Child(magnet, "PullParticle"));
 				}
 			});
+			level.Tap(Names.MOVE_FORWARD);
+			// The level reloaded in the middle of a pull: the magnets of the new level still pull.
+			level.Play();
+			Assert.True(Engine.StepUntil(() => level.Robot.transform.position.z > 1.8f, 300));
+			Managers.LevelManager.ReloadLevel();
+			Assert.True(Engine.StepUntil(() => level.GameMaster != null && level.Robot.gameObject.activeSelf, 300));
+			Engine.RunSeconds(2);
 			level.Tap(Names.MOVE_FORWARD);
 			level.PlayToEnd();
 			Assert.True(level.GameMaster.Victory);
@@ -218,6 +245,11 @@ namespace Compubot.Tests
 			Assert.True(trap.transform.Find("TrappedParticle").gameObject.activeSelf);
 			Assert.False(trapBlock.IsWalkable);
 			Engine.RunSeconds(2);
+			Assert.True(trapBlock.IsWalkable);
+			// Turned off while it holds the robot: the robot goes free and the block opens.
+			level.PlayToEnd();
+			Assert.False(trapBlock.IsWalkable);
+			trap.ToggleObstacle();
 			Assert.True(trapBlock.IsWalkable);
 			Assert.Empty(Engine.Exceptions);
 		}
