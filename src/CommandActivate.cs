@@ -32,10 +32,10 @@ public class CommandActivate : RobotCommand
                 timer += Time.deltaTime * Managers.TimeManager.GetTimeRatio();
                 yield return new WaitForEndOfFrame();
             }
+
+
+            CompubotGameMaster.instance.Activate(player.mCurrentPosition);
         }
-
-
-        CompubotGameMaster.instance.Activate(player.mCurrentPosition);
         yield return null;
     }
 }

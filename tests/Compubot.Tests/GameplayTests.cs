@@ -78,6 +78,9 @@ namespace Compubot.Tests
 				level.Tap(name);
 			}
 			Vector3 start = Ground(level.Robot);
+			level.Palette[Names.ACTIVATE].PlayCommand(null);
+			Engine.Step(2);
+			Assert.Empty(Engine.Exceptions);
 			Image memoryBlocker = level.Root.transform.Find("Canvas/MemoryPanelBlocker").GetComponent<Image>();
 
 			level.Play();
