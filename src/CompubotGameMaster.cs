@@ -193,7 +193,8 @@ public class CompubotGameMaster : MonoBehaviour
 
     private void OnDestroy()
     {
-        instance = null;
+        if (instance == this)
+            instance = null;
 
         foreach (CommandQueue commandQueue in mCommandQueueList)
         {

@@ -340,6 +340,11 @@ namespace Compubot.Tests
 			level.PlayToEnd();
 			Near(TestLevel.Cell(0, 1), level.Robot.mCurrentPosition);
 			Assert.Empty(Engine.Exceptions);
+
+			UnityEngine.SceneManagement.SceneManager.LoadScene(Startup.Boot.LevelName(1, 1), UnityEngine.SceneManagement.LoadSceneMode.Additive);
+			Engine.Step(2);
+			Assert.True(level.GameMaster != null);
+			Assert.Same(level.GameMaster, CompubotGameMaster.instance);
 		}
 	}
 }
