@@ -52,7 +52,8 @@ public class TimeManager : MonoBehaviour
 	// Used to halt robot
 	public void PauseTime()
 	{
-        mSavedTimeRatio = mCurTimeRatio;
+        if (mCurTimeRatio != 0)
+            mSavedTimeRatio = mCurTimeRatio;
 		SetTimeRatio(0,false,false);
     }
 	

@@ -61,6 +61,7 @@ namespace Compubot.Tests
 			level.GameMaster.PressCommandButton();
 			Engine.Step(10);
 			pause.ExecuteAction();
+			pause.ExecuteAction();
 			Vector3 held = level.Robot.transform.position;
 			Engine.RunSeconds(3);
 			Assert.Equal(held, level.Robot.transform.position);
