@@ -21,7 +21,7 @@ public class SnapToGrid : MonoBehaviour
     }
     public Vector3 LocalRealWorldPosition
     {
-        get { return gridPosition; }
+        get { return localRealWorldPosition; }
     }
     #endregion
 
