@@ -225,14 +225,14 @@ public class LevelGrid : MonoBehaviour {
     private bool CheckIfParticleIsSpawnedAtPosition(GridPosition gridPosition) {
         Vector2 position = new Vector2(gridPosition.curPosition.x, gridPosition.curPosition.z);
         foreach(Vector2 pos in mSpawnParticlePositions) {
-            if (position != pos) {
-                return true;
+            if (position == pos) {
+                return false;
             }
         }
 
         mSpawnParticlePositions.Add(position);
 
-        return false;
+        return true;
     }
 
     public void RegisterToGrid(Vector3 position, Vector3 realWorldPosition, SnapToGrid snap, bool permanent) {
