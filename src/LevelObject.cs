@@ -54,9 +54,11 @@ public class LevelObject : MonoBehaviour {
         }
 
         CompubotPlayer flaggedPlayer = null;
-        foreach (CompubotPlayer player in CompubotGameMaster.instance.PlayerList) {
-            if (player.mCurrentPosition == mCurrentPosition) {
-                flaggedPlayer = player;
+        if (CompubotGameMaster.instance != null) {
+            foreach (CompubotPlayer player in CompubotGameMaster.instance.PlayerList) {
+                if (player.mCurrentPosition == mCurrentPosition) {
+                    flaggedPlayer = player;
+                }
             }
         }
 
