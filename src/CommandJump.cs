@@ -97,7 +97,7 @@ public class CommandJump : RobotCommand
 
                     ////// TIME RATIO SETTING
                     timer += Time.deltaTime * Managers.TimeManager.GetTimeRatio();
-                    Vector3 lerpVector = Vector3.Lerp(targetPosition - new Vector3(0, 0.4f, 0), targetPosition, timer / (0.15f));
+                    Vector3 lerpVector = Vector3.Lerp(targetPosition - modPos, targetPosition, timer / (0.15f));
                     targetPlayer.transform.localPosition = lerpVector;
                     yield return new WaitForEndOfFrame();
                 }
