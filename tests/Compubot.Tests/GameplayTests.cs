@@ -78,6 +78,9 @@ namespace Compubot.Tests
 				level.Tap(name);
 			}
 			Vector3 start = Ground(level.Robot);
+			level.Palette[Names.ACTIVATE].PlayCommand(null);
+			Engine.Step(2);
+			Assert.Empty(Engine.Exceptions);
 			Image memoryBlocker = level.Root.transform.Find("Canvas/MemoryPanelBlocker").GetComponent<Image>();
 
 			level.Play();
@@ -337,6 +340,11 @@ namespace Compubot.Tests
 			level.PlayToEnd();
 			Near(TestLevel.Cell(0, 1), level.Robot.mCurrentPosition);
 			Assert.Empty(Engine.Exceptions);
+
+			UnityEngine.SceneManagement.SceneManager.LoadScene(Startup.Boot.LevelName(1, 1), UnityEngine.SceneManagement.LoadSceneMode.Additive);
+			Engine.Step(2);
+			Assert.True(level.GameMaster != null);
+			Assert.Same(level.GameMaster, CompubotGameMaster.instance);
 		}
 	}
 }
