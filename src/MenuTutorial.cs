@@ -139,7 +139,7 @@ public class MenuTutorial : MonoBehaviour
 
 		if(mCurrentTutorial != null)
 		{
-			Managers.AudioSource.PauseClip(mCurrentTutorial.audioClipActionHolder.ClipToPlay.name, true);
+			Managers.AudioSource.PauseClip(mCurrentTutorial.audioClipActionHolder.ClipToPlay.name, paused);
 		}
 	}
 

@@ -225,7 +225,7 @@ public class TutorialType : MonoBehaviour
     if (mAudioClipActionHolder != null
       && mAudioClipActionHolder.ClipToPlay != null)
     {
-      Managers.AudioSource.PauseClip(mAudioClipActionHolder.ClipToPlay.name, true);
+      Managers.AudioSource.PauseClip(mAudioClipActionHolder.ClipToPlay.name, mIsPaused);
     }
 
     return mIsPaused;

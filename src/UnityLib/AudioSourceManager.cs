@@ -99,7 +99,7 @@ namespace UnityLib
                 _isEnabled = value;
                 foreach (Pool pool in availablePools.Values)
                 {
-                    foreach (AudioSource source in pool.AudioSources)
+                    foreach (AudioSource source in pool.AudioSources.Where(s => s != null))
                     {
                         source.enabled = _isEnabled;
                     }
@@ -126,7 +126,7 @@ namespace UnityLib
         public AudioSource Add(string poolId, AudioClip clip = null, Transform sourceTransform = null)
         {
             // No more sources are available.
-            if (GetAvailableSourceCount() == maxAudioSourceCount)
+            if (availablePools.Values.Sum(p => p.AudioSources.Count(s => s != null)) >= maxAudioSourceCount)
             {
                 return null;
             }
@@ -455,7 +455,12 @@ namespace UnityLib
         /// <param name="isPlaying">Is the audio clip still playing or was it paused?</param>
         public AudioSource GetAudioSource(Transform sourceTransform, string poolId, AudioClip clip, bool isPlaying)
         {
-            return GetAudioSource(poolId, clip, isPlaying);
+            if (!availablePools.ContainsKey(poolId))
+            {
+                return null;
+            }
+
+            return GetAudioSource(sourceTransform, poolId, clip.name, isPlaying);
         }
 
         /// <summary>
@@ -568,7 +573,7 @@ namespace UnityLib
         /// <param name="isPlaying">Set this to true to get sources with playing clips, or false to get paused and stopped ones.</param>
         public List<AudioSource> GetAudioSources(Transform sourceTransform, string poolId, AudioClip clip, bool isPlaying = false)
         {
-            return GetAudioSources(poolId, clip.name, isPlaying);
+            return GetAudioSources(sourceTransform, poolId, clip.name, isPlaying);
         }
 
         /// <summary>
@@ -619,14 +624,14 @@ namespace UnityLib
             foreach (Pool pool in availablePools.Values)
             {
                 pool.AudioSources.RemoveAll(s => s == null);
-                AudioSource source = pool.AudioSources.Find(s => !s.isPlaying && s.transform == sourceTransform);
+                AudioSource source = pool.AudioSources.Find(s => !s.isPlaying && !IsPaused(s) && s.transform == sourceTransform);
                 if (source != null)
                 {
                     source.clip = clip;
                     return source;
                 }
             }
-            return Add(DefaultPool, clip);
+            return Add(DefaultPool, clip, sourceTransform);
         }
 
         /// <summary>
@@ -662,7 +667,7 @@ namespace UnityLib
             {
                 Pool pool = availablePools[poolId];
                 pool.AudioSources.RemoveAll(s => s == null);
-                AudioSource source = pool.AudioSources.Find(s => !s.isPlaying && s.transform == sourceTransform);
+                AudioSource source = pool.AudioSources.Find(s => !s.isPlaying && !IsPaused(s) && s.transform == sourceTransform);
                 if (source != null)
                 {
                     source.clip = clip;
@@ -828,15 +833,15 @@ namespace UnityLib
 
             Action<AudioSource> SetAudioPlayback = delegate (AudioSource audioSource)
             {
-                audioSource.volume = volume;
+                audioSource.volume = volume * availablePools[poolId].Volume;
                 audioSource.loop = isLooping;
                 audioSource.Play(delay);
             };
 
             Transform sourceTransform = (config.Transform == null) ? transform : config.Transform;
             AudioSource audioSourcePlaying = (sourceTransform == null) ?
-                GetAudioSource(clipName, true)
-                : GetAudioSource(sourceTransform, clipName, true);
+                GetAudioSource(poolId, clipName, true)
+                : GetAudioSource(sourceTransform, poolId, clipName, true);
 
             bool canPlayOverlap = (audioSourcePlaying != null);
             if (canPlayOverlap)
@@ -861,7 +866,7 @@ namespace UnityLib
                 }
             }
 
-            AudioSource availableAudioSource = GetAudioSource(sourceTransform, clipName, false);
+            AudioSource availableAudioSource = GetAudioSource(sourceTransform, poolId, clipName, false);
             if (availableAudioSource == null)
             {
                 Debug.LogWarning(string.Format("Cannot play {0} clip, because it is not referenced by any existing audio sources.", clipName));
@@ -992,14 +997,14 @@ namespace UnityLib
             {
                 if (isEnabled)
                 {
-                    foreach (AudioSource source in pool.AudioSources.Where(s => s.isPlaying))
+                    foreach (AudioSource source in pool.AudioSources.Where(s => s != null && s.isPlaying))
                     {
                         source.Pause();
                     }
                 }
                 else
                 {
-                    foreach (AudioSource source in pool.AudioSources.Where(s => IsPaused(s)))
+                    foreach (AudioSource source in pool.AudioSources.Where(s => s != null && IsPaused(s)))
                     {
                         source.Play();
                     }
@@ -1025,14 +1030,14 @@ namespace UnityLib
             }
             if (isEnabled)
             {
-                foreach (AudioSource source in availablePools[poolId].AudioSources.Where(s => s.isPlaying))
+                foreach (AudioSource source in availablePools[poolId].AudioSources.Where(s => s != null && s.isPlaying))
                 {
                     source.Pause();
                 }
             }
             else
             {
-                foreach (AudioSource source in availablePools[poolId].AudioSources.Where(s => IsPaused(s)))
+                foreach (AudioSource source in availablePools[poolId].AudioSources.Where(s => s != null && IsPaused(s)))
                 {
                     source.Play();
                 }
@@ -1046,22 +1051,18 @@ namespace UnityLib
         /// <param name="isEnabled">Enables or disables pausing.</param>
         public void PauseClip(string clipName, bool isEnabled = true)
         {
-            AudioSource source = null;
             foreach (Pool pool in availablePools.Values)
             {
-                source = pool.AudioSources.Find(s => s != null && s.clip != null && s.clip.name == clipName);
-                if (source == null)
+                foreach (AudioSource source in pool.AudioSources.Where(s => s != null && s.clip != null && s.clip.name == clipName))
                 {
-                    continue;
-                }
-
-                if (source.isPlaying)
-                {
-                    source.Pause();
-                }
-                else if (IsPaused(source))
-                {
-                    source.Play();
+                    if (isEnabled && source.isPlaying)
+                    {
+                        source.Pause();
+                    }
+                    else if (!isEnabled && IsPaused(source))
+                    {
+                        source.Play();
+                    }
                 }
             }
 

@@ -130,20 +130,52 @@ namespace Compubot.Tests
 			Managers.AudioSource.Stop("Zap");
 			Assert.Contains("Warning: Could not find clip Zap to stop in any pool.", Engine.Logs);
 
-			// Pausing a clip toggles it, keeping its place; a clip never played warns.
+			// Pausing a clip pauses each of its sources, keeping its place, until it is unpaused; a clip never played warns.
 			voice.ExecuteAction();
+			mix.ExecuteAction();
+			mix.ExecuteAction();
 			Engine.RunSeconds(1f);
 			Engine.Logs.Clear();
 			Managers.AudioSource.PauseClip("Voice", true);
+			Managers.AudioSource.PauseClip("Zap", true);
+			Assert.DoesNotContain(Sources("Zap"), s => s.isPlaying);
 			Engine.RunSeconds(1f);
 			AudioSource voiceSource = Assert.Single(Sources("Voice"));
 			Assert.False(voiceSource.isPlaying);
 			Managers.AudioSource.PauseClip("Voice", true);
+			Assert.False(voiceSource.isPlaying);
+			Managers.AudioSource.PauseClip("Voice", false);
 			Assert.True(voiceSource.isPlaying);
 			Assert.InRange(voiceSource.time, 0.9f, 1.1f);
 			Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("Warning"));
 			Managers.AudioSource.PauseClip("Nothing", true);
 			Assert.Contains("Warning: Could not pause non-existent clip Nothing.", Engine.Logs);
+
+			// A clip plays from the pool and at the object asked for, where a paused source keeps its clip.
+			GameObject speaker = new GameObject("Speaker");
+			AudioSourceManager.Configuration at = new AudioSourceManager.Configuration { Transform = speaker.transform };
+			AudioClip hum = AudioClip.CreatePlaceholder("Hum", 5f), ding = AudioClip.CreatePlaceholder("Ding", 5f);
+			Managers.AudioSource.Play("SFX", hum, at);
+			Engine.RunSeconds(1f);
+			Managers.AudioSource.PauseClip("Hum", true);
+			Managers.AudioSource.Play("SFX", ding, at);
+			Managers.AudioSource.Play("SFX", ding);
+			Assert.Equal(new[] { "Hum", "Ding" }, speaker.GetComponents<AudioSource>().Select(s => s.clip.name));
+			Assert.True(Assert.Single(Sources("Ding")).isPlaying);
+			Assert.Single(Managers.AudioSource.GetAudioSources(speaker.transform, "SFX", ding, true));
+			Assert.Same(speaker, Managers.AudioSource.GetAvailableSource(speaker.transform).gameObject);
+			Managers.AudioSource.SetPoolVolume("SFX", 0.5f);
+			Managers.AudioSource.Play("UI", "Push");
+			Managers.AudioSource.Play("SFX", "Push");
+			Assert.Equal(0.5f, Assert.Single(Sources("Push"), s => s.isPlaying).volume);
+
+			// Pausing all skips a destroyed object's sources; at most twenty sources exist however many clips play.
+			Object.Destroy(speaker);
+			Engine.Step();
+			Managers.AudioSource.PauseAll();
+			Assert.False(Sources("Ding")[0].isPlaying);
+			for (int i = 0; i < 20; i++) Managers.AudioSource.Play("UI", AudioClip.CreatePlaceholder("Tick" + i, 5f));
+			Assert.Equal(20, Managers.AudioSource.GetComponents<AudioSource>().Length);
 
 			// A pool that does not exist cannot be set; a disabled manager plays nothing.
 			Managers.AudioSource.SetPoolVolume("Ambience", 0f);
@@ -191,7 +223,7 @@ namespace Compubot.Tests
 
 			AudioManager.Instance.StopSounds("Hum");
 			Engine.Step();
-			Assert.False(hum.isPlaying);
+			Assert.True(hum == null);
 			Assert.False(AudioManager.Instance.IsPlayingAudio("Hum", speaker.transform));
 			Assert.True(AudioManager.Instance.IsPlayingAudio("Beep", speaker.transform));
 			Engine.RunSeconds(1.1f);

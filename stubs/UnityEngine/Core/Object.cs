@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (Unity 5.4): Object (null semantics, Destroy, Instantiate with serialized-field cloning), ScriptableObject. Not Unity's code.
+// Stand-in for UnityEngine (Unity 5.4): Object (null semantics, MissingReferenceException, Destroy, Instantiate with serialized-field cloning), ScriptableObject. Not Unity's code.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,6 +8,8 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
+	public class MissingReferenceException : Exception { public MissingReferenceException(string message) : base(message) { } }
+
 	public class Object
 	{
 		static int sNextId;

@@ -23,7 +23,7 @@ namespace UnityEngine
 		public float volume { get { return mVolume; } set { mVolume = Mathf.Clamp(value, 0f, 1f); } }
 		public bool loop { get { return mLoop; } set { mLoop = value; } }
 		public bool playOnAwake { get { return mPlayOnAwake; } set { mPlayOnAwake = value; } }
-		public bool isPlaying { get { UpdateState(); return mPlaying && !mPaused; } }
+		public bool isPlaying { get { if (mDestroyed) throw new MissingReferenceException("The object of type 'AudioSource' has been destroyed but you are still trying to access it."); UpdateState(); return mPlaying && !mPaused; } }
 
 		public float time
 		{
