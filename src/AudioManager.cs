@@ -59,9 +59,12 @@ public class AudioManager : MonoBehaviour
 		{
 			instance = this;
 
-			DontDestroyOnLoad(gameObject);
+			if (Application.isPlaying)
+			{
+				DontDestroyOnLoad(gameObject);
+			}
 		}
-		else
+		else if (Application.isPlaying)
 		{
 			Destroy(gameObject);
 		}
@@ -180,7 +183,7 @@ public class AudioManager : MonoBehaviour
 				yield break;
 			}
 
-			audioSource.SetVolume((audioSource.GetComponent<AudioSource>().volume * musicVolume) + (fadeSpeed * Time.deltaTime));
+			audioSource.SetVolume(audioSource.GetComponent<AudioSource>().volume + (fadeSpeed * musicVolume * Time.deltaTime));
 			yield return new WaitForEndOfFrame();
 		}
 
@@ -203,7 +206,7 @@ public class AudioManager : MonoBehaviour
 				yield break;
 			}
 
-			audioSource.SetVolume((audioSource.GetComponent<AudioSource>().volume * soundEffectVolume) + (fadeSpeed * Time.deltaTime));
+			audioSource.SetVolume(audioSource.GetComponent<AudioSource>().volume + (fadeSpeed * soundEffectVolume * Time.deltaTime));
 			yield return new WaitForEndOfFrame();
 		}
 
@@ -259,14 +262,14 @@ public class AudioManager : MonoBehaviour
 		AudioSourceScript audioSource = Instantiate(audioSourcePrefab, parent.transform.position, parent.transform.rotation);
 		audioSource.transform.parent = parent;
 
-		int randomTrackIndex = Random.Range(0, tracks.Length - 1);
+		int randomTrackIndex = Random.Range(0, tracks.Length);
 		bool parentFound = false;
 		ParentSound ps = new ParentSound();
 		foreach (ParentSound parentSound in parentRandomSounds)
 		{
-			ps = parentSound;
 			if (parentSound.Parent == parent)
 			{
+				ps = parentSound;
 				parentFound = true;
 				if (tracks[randomTrackIndex] == parentSound.SoundName)
 				{
@@ -282,11 +285,11 @@ public class AudioManager : MonoBehaviour
 			}
 		}
 
-		parentRandomSounds.Remove(ps);
-		if (!parentFound)
+		if (parentFound)
 		{
-			parentRandomSounds.Add(new ParentSound() { Parent = parent, SoundName = tracks[randomTrackIndex], Source = null });
+			parentRandomSounds.Remove(ps);
 		}
+		parentRandomSounds.Add(new ParentSound() { Parent = parent, SoundName = tracks[randomTrackIndex], Source = null });
 
 		//Set name of audio source
 		audioSource.gameObject.name = tracks[randomTrackIndex];
@@ -299,14 +302,14 @@ public class AudioManager : MonoBehaviour
 		AudioSourceScript audioSource = Instantiate(audioSourcePrefab, parent.transform.position, parent.transform.rotation);
 		audioSource.transform.parent = parent;
 
-		int randomTrackIndex = Random.Range(0, tracks.Length - 1);
+		int randomTrackIndex = Random.Range(0, tracks.Length);
 		bool trackFound = false;
 		ParentSound ps = new ParentSound();
 		foreach (ParentSound parentSound in parentRandomMusicTracks)
 		{
-			ps = parentSound;
 			if (parentSound.Parent == parent && tracks[randomTrackIndex] == parentSound.SoundName)
 			{
+				ps = parentSound;
 				trackFound = true;
 				if (randomTrackIndex < tracks.Length - 1)
 				{
@@ -338,14 +341,14 @@ public class AudioManager : MonoBehaviour
 
     public AudioClip GetSoundAtRandom(Transform parent, params string[] tracks)
     {
-        int randomTrackIndex = Random.Range(0, tracks.Length - 1);
+        int randomTrackIndex = Random.Range(0, tracks.Length);
         var soundName = tracks[randomTrackIndex];
         return soundEffects.Find((a) => { return a.name == soundName; });
     }
 
     public AudioClip GetMusicAtRandom(Transform parent, params string[] tracks)
     {
-        int randomTrackIndex = Random.Range(0, tracks.Length - 1);
+        int randomTrackIndex = Random.Range(0, tracks.Length);
         foreach (ParentSound parentSound in parentRandomMusicTracks)
         {
             if (parentSound.Parent == parent && tracks[randomTrackIndex] == parentSound.SoundName)
@@ -644,7 +647,7 @@ public class AudioManager : MonoBehaviour
 			{
 				if (playingAudio.name == audioName)
 				{
-					StartCoroutine(FadeOutSingleAudio(fadeTime, volumeChange, playingAudio));
+					StartCoroutine(FadeOutSingleAudio(fadeTime, volumeChange, playingAudio, audioType));
 				}
 			}
 		}
@@ -654,22 +657,23 @@ public class AudioManager : MonoBehaviour
 			{
 				if (playingAudio.name == audioName)
 				{
-					StartCoroutine(FadeOutSingleAudio(fadeTime, volumeChange, playingAudio));
+					StartCoroutine(FadeOutSingleAudio(fadeTime, volumeChange, playingAudio, audioType));
 				}
 			}
 		}
 	}
 
-	private System.Collections.IEnumerator FadeOutSingleAudio(float fadeTime, float volumeChange, AudioSourceScript audio)
+	private System.Collections.IEnumerator FadeOutSingleAudio(float fadeTime, float volumeChange, AudioSourceScript audio, AudioType audioType)
 	{
 		audio.fadingOut = true;
 
-		float finalVolume = audio.GetComponent<AudioSource>().volume * volumeChange * soundEffectVolume;
+		float audioTypeVolume = GetVolume(audioType);
+		float finalVolume = audio.GetComponent<AudioSource>().volume * volumeChange * audioTypeVolume;
 		float speed = finalVolume / fadeTime;
 
-		while (audio && audio.GetComponent<AudioSource>().volume > finalVolume * soundEffectVolume)
+		while (audio && audio.GetComponent<AudioSource>().volume > finalVolume * audioTypeVolume)
 		{
-			audio.SetVolume(audio.GetComponent<AudioSource>().volume * soundEffectVolume - speed * Time.deltaTime);
+			audio.SetVolume(audio.GetComponent<AudioSource>().volume * audioTypeVolume - speed * Time.deltaTime);
 			yield return new WaitForEndOfFrame();
 		}
 

@@ -206,6 +206,7 @@ namespace Compubot.Tests
 				AudioManager audio = manager.AddComponent<AudioManager>();
 				Set(audio, "audioSourcePrefab", sourcePrefab);
 				Set(audio, "soundEffects", new List<AudioClip> { AudioClip.CreatePlaceholder("Beep", 1f), AudioClip.CreatePlaceholder("Hum", 10f) });
+				Set(audio, "musicTracks", new List<AudioClip> { AudioClip.CreatePlaceholder("Song", 30f) });
 				manager.SetActive(true);
 				first = first ?? audio;
 				speaker = new GameObject("Speaker");
@@ -228,6 +229,25 @@ namespace Compubot.Tests
 			Assert.True(AudioManager.Instance.IsPlayingAudio("Beep", speaker.transform));
 			Engine.RunSeconds(1.1f);
 			Assert.Equal(0, speaker.transform.childCount);
+
+			// Random tracks: any can play; music on one object replaces only its own.
+			Transform[] parents = Enumerable.Range(0, 20).Select(i => new GameObject("P" + i).transform).ToArray();
+			foreach (Transform p in parents) AudioManager.Instance.PlaySoundAtRandom(p, "Beep", "Hum");
+			Assert.Contains(parents, p => p.Find("Hum") != null);
+			foreach (Transform p in new[] { parents[0], parents[1], parents[0] }) AudioManager.Instance.PlayMusicAtRandom(p, 1f, "Song");
+			Engine.Step();
+			Assert.True(parents[1].Find("Song").GetComponent<AudioSource>().isPlaying);
+			Assert.Single(parents[0].GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.clip.name == "Song");
+
+			// Music fades in to the music volume and fades out apart from the sound volume.
+			AudioManager.Instance.PlayAudioFade("Song", AudioManager.AudioType.MUSIC, speaker.transform, 1f, true);
+			Engine.RunSeconds(1.5f);
+			AudioSource song = speaker.transform.Find("Song").GetComponent<AudioSource>();
+			Assert.Equal(0.8f, song.volume);
+			AudioManager.Instance.SetVolume(AudioManager.AudioType.SOUND, 0f);
+			AudioManager.Instance.FadeOutAudio(0.5f, 0.5f, "Song", AudioManager.AudioType.MUSIC);
+			Engine.RunSeconds(1f);
+			Assert.Equal(0.32f, song.volume, 3);
 			Assert.Empty(Engine.Exceptions);
 		}
 
