@@ -56,7 +56,8 @@ namespace Vuforia
 
         private void ShowChildIfFound()
         {
-            mChildObject.SetActive(mTrackingEnabled && mTrackableBehaviour != null && mTrackableBehaviour.CurrentStatus != TrackableBehaviour.Status.NOT_FOUND);
+            mChildObject.SetActive(mTrackingEnabled && mTrackableBehaviour != null && (mTrackableBehaviour.CurrentStatus == TrackableBehaviour.Status.DETECTED
+                || mTrackableBehaviour.CurrentStatus == TrackableBehaviour.Status.TRACKED || mTrackableBehaviour.CurrentStatus == TrackableBehaviour.Status.EXTENDED_TRACKED));
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Vuforia
 
 	public class TrackableBehaviour : MonoBehaviour
 	{
-		public enum Status { NOT_FOUND, TRACKED = 2 }
+		public enum Status { NOT_FOUND = -1, UNKNOWN, UNDEFINED, DETECTED, TRACKED, EXTENDED_TRACKED }
 
 		private readonly List<ITrackableEventHandler> mHandlers = new List<ITrackableEventHandler>();
 
