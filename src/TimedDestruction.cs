@@ -11,7 +11,7 @@ public class TimedDestruction : MonoBehaviour
 
     public void Update()
     {
-        if (spawnTime != 0 && cooldownLength > 0f && Time.time > spawnTime + cooldownLength)
+        if (cooldownLength > 0f && Time.time > spawnTime + cooldownLength)
             Destroy(gameObject);
     }
 
