@@ -264,12 +264,12 @@ public class AudioManager : MonoBehaviour
 
 		int randomTrackIndex = Random.Range(0, tracks.Length);
 		bool parentFound = false;
-		ParentSound ps = new ParentSound();
+		ParentSound previousSound = new ParentSound();
 		foreach (ParentSound parentSound in parentRandomSounds)
 		{
 			if (parentSound.Parent == parent)
 			{
-				ps = parentSound;
+				previousSound = parentSound;
 				parentFound = true;
 				if (tracks[randomTrackIndex] == parentSound.SoundName)
 				{
@@ -287,7 +287,7 @@ public class AudioManager : MonoBehaviour
 
 		if (parentFound)
 		{
-			parentRandomSounds.Remove(ps);
+			parentRandomSounds.Remove(previousSound);
 		}
 		parentRandomSounds.Add(new ParentSound() { Parent = parent, SoundName = tracks[randomTrackIndex], Source = null });
 
@@ -304,12 +304,12 @@ public class AudioManager : MonoBehaviour
 
 		int randomTrackIndex = Random.Range(0, tracks.Length);
 		bool trackFound = false;
-		ParentSound ps = new ParentSound();
+		ParentSound previousSound = new ParentSound();
 		foreach (ParentSound parentSound in parentRandomMusicTracks)
 		{
 			if (parentSound.Parent == parent && tracks[randomTrackIndex] == parentSound.SoundName)
 			{
-				ps = parentSound;
+				previousSound = parentSound;
 				trackFound = true;
 				if (randomTrackIndex < tracks.Length - 1)
 				{
@@ -324,10 +324,10 @@ public class AudioManager : MonoBehaviour
 
 		if (trackFound)
 		{
-			parentRandomMusicTracks.Remove(ps);
-			if (ps.Source != null)
+			parentRandomMusicTracks.Remove(previousSound);
+			if (previousSound.Source != null)
 			{
-				Destroy(ps.Source);
+				Destroy(previousSound.Source);
 			}
 		}
 		parentRandomMusicTracks.Add(new ParentSound() {Parent = parent, SoundName = tracks[randomTrackIndex], Source = audioSource });
