@@ -901,8 +901,7 @@ public class AudioManager : MonoBehaviour
 	//Retrieves all audio sources attached to a transform
 	public AudioSource[] GetAudioSourcesAttachedToTransform(Transform parent)
 	{
-		AudioSource[] audios = parent.GetComponentsInChildren<AudioSource>();
-		return audios;
+		return parent.GetComponentsInChildren<AudioSource>();
 	}
 
 	//Gets a list of audio sources based on the audio type passed in 
