@@ -773,17 +773,17 @@ namespace UnityLib
                 GetAudioSource(poolId, clip, true)
                 : GetAudioSource(sourceTransform, poolId, clip, true);
 
-            bool canPlayOverlap = (audioSourcePlaying != null);
-            if (canPlayOverlap)
+            bool isClipPlaying = (audioSourcePlaying != null);
+            if (isClipPlaying)
             {
-                if (playbackType == PlaybackType.IgnoreReplay && canPlayOverlap)
+                if (playbackType == PlaybackType.IgnoreReplay && isClipPlaying)
                 {
 #if UNITY_EDITOR          
                     Debug.Log(string.Format("{0} clip is not played from a {1} pool becasue the clip is playing and playbackType parameter is set to {2}", clip.name, poolId, playbackType));
 #endif
                     return;
                 }
-                if (playbackType == PlaybackType.ForceReplay && canPlayOverlap)
+                if (playbackType == PlaybackType.ForceReplay && isClipPlaying)
                 {
                     // Stops the active AudioSource from playing.
                     audioSourcePlaying.Stop();
@@ -843,8 +843,8 @@ namespace UnityLib
                 GetAudioSource(poolId, clipName, true)
                 : GetAudioSource(sourceTransform, poolId, clipName, true);
 
-            bool canPlayOverlap = (audioSourcePlaying != null);
-            if (canPlayOverlap)
+            bool isClipPlaying = (audioSourcePlaying != null);
+            if (isClipPlaying)
             {
                 if (playbackType == PlaybackType.IgnoreReplay)
                 {
@@ -853,7 +853,7 @@ namespace UnityLib
 #endif
                     return;
                 }
-                if (playbackType == PlaybackType.ForceReplay && canPlayOverlap)
+                if (playbackType == PlaybackType.ForceReplay && isClipPlaying)
                 {
                     // Stops the active AudioSource from playing.
                     audioSourcePlaying.Stop();
