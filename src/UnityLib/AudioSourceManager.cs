@@ -615,9 +615,9 @@ namespace UnityLib
             if (sourceTransform == null)
                 sourceTransform = transform;
 
-            int poolSize = GetAvailableSourceCount();
+            int availableSourceCount = GetAvailableSourceCount();
             // No more sources are available.
-            if (poolSize > maxAudioSourceCount)
+            if (availableSourceCount > maxAudioSourceCount)
             {
                 return null;
             }
@@ -657,9 +657,9 @@ namespace UnityLib
             if (sourceTransform == null)
                 sourceTransform = transform;
 
-            int poolSize = GetAvailableSourceCount();
+            int availableSourceCount = GetAvailableSourceCount();
             // No more sources are available.
-            if (poolSize > maxAudioSourceCount)
+            if (availableSourceCount > maxAudioSourceCount)
             {
                 return null;
             }
@@ -682,7 +682,7 @@ namespace UnityLib
         /// </summary>
         public int GetAvailableSourceCount()
         {
-            int poolSize = 0;
+            int availableSourceCount = 0;
             foreach (Pool pool in availablePools.Values)
             {
                 for (int i = 0; i < pool.AudioSources.Count; i++)
@@ -693,11 +693,11 @@ namespace UnityLib
                     }
                     if (!pool.AudioSources[i].isPlaying)
                     {
-                        poolSize++;
+                        availableSourceCount++;
                     }
                 }
             }
-            return poolSize;
+            return availableSourceCount;
         }
 
         /// <summary>
