@@ -713,8 +713,7 @@ namespace UnityLib
         /// </summary>
         public bool IsPlaying(string audioClipName)
         {
-            AudioSource source = GetAudioSource(audioClipName, true);
-            return (source != null);
+            return (GetAudioSource(audioClipName, true) != null);
         }
 
         /// <summary>
