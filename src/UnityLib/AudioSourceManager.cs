@@ -615,9 +615,9 @@ namespace UnityLib
             if (sourceTransform == null)
                 sourceTransform = transform;
 
-            int poolSize = GetAvailableSourceCount();
+            int availableSourceCount = GetAvailableSourceCount();
             // No more sources are available.
-            if (poolSize > maxAudioSourceCount)
+            if (availableSourceCount > maxAudioSourceCount)
             {
                 return null;
             }
@@ -657,9 +657,9 @@ namespace UnityLib
             if (sourceTransform == null)
                 sourceTransform = transform;
 
-            int poolSize = GetAvailableSourceCount();
+            int availableSourceCount = GetAvailableSourceCount();
             // No more sources are available.
-            if (poolSize > maxAudioSourceCount)
+            if (availableSourceCount > maxAudioSourceCount)
             {
                 return null;
             }
@@ -682,7 +682,7 @@ namespace UnityLib
         /// </summary>
         public int GetAvailableSourceCount()
         {
-            int poolSize = 0;
+            int availableSourceCount = 0;
             foreach (Pool pool in availablePools.Values)
             {
                 for (int i = 0; i < pool.AudioSources.Count; i++)
@@ -693,11 +693,11 @@ namespace UnityLib
                     }
                     if (!pool.AudioSources[i].isPlaying)
                     {
-                        poolSize++;
+                        availableSourceCount++;
                     }
                 }
             }
-            return poolSize;
+            return availableSourceCount;
         }
 
         /// <summary>
@@ -713,8 +713,7 @@ namespace UnityLib
         /// </summary>
         public bool IsPlaying(string audioClipName)
         {
-            AudioSource source = GetAudioSource(audioClipName, true);
-            return (source != null);
+            return (GetAudioSource(audioClipName, true) != null);
         }
 
         /// <summary>
@@ -773,17 +772,17 @@ namespace UnityLib
                 GetAudioSource(poolId, clip, true)
                 : GetAudioSource(sourceTransform, poolId, clip, true);
 
-            bool canPlayOverlap = (audioSourcePlaying != null);
-            if (canPlayOverlap)
+            bool isClipPlaying = (audioSourcePlaying != null);
+            if (isClipPlaying)
             {
-                if (playbackType == PlaybackType.IgnoreReplay && canPlayOverlap)
+                if (playbackType == PlaybackType.IgnoreReplay && isClipPlaying)
                 {
 #if UNITY_EDITOR          
                     Debug.Log(string.Format("{0} clip is not played from a {1} pool becasue the clip is playing and playbackType parameter is set to {2}", clip.name, poolId, playbackType));
 #endif
                     return;
                 }
-                if (playbackType == PlaybackType.ForceReplay && canPlayOverlap)
+                if (playbackType == PlaybackType.ForceReplay && isClipPlaying)
                 {
                     // Stops the active AudioSource from playing.
                     audioSourcePlaying.Stop();
@@ -843,8 +842,8 @@ namespace UnityLib
                 GetAudioSource(poolId, clipName, true)
                 : GetAudioSource(sourceTransform, poolId, clipName, true);
 
-            bool canPlayOverlap = (audioSourcePlaying != null);
-            if (canPlayOverlap)
+            bool isClipPlaying = (audioSourcePlaying != null);
+            if (isClipPlaying)
             {
                 if (playbackType == PlaybackType.IgnoreReplay)
                 {
@@ -853,7 +852,7 @@ namespace UnityLib
 #endif
                     return;
                 }
-                if (playbackType == PlaybackType.ForceReplay && canPlayOverlap)
+                if (playbackType == PlaybackType.ForceReplay && isClipPlaying)
                 {
                     // Stops the active AudioSource from playing.
                     audioSourcePlaying.Stop();
