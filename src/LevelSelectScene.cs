@@ -270,7 +270,7 @@ public class LevelSelectScene : SceneViewController
                 mScrollCamera.enabled = false;
             }
 
-            System.Action onFinrt = () =>
+            System.Action onComicFinished = () =>
                 {
                     Debug.Log("WE DONE");
                     mComicPlaying = false;
@@ -281,7 +281,7 @@ public class LevelSelectScene : SceneViewController
 
             if(comicProbe != null)
             {
-                if(comicProbe.StartComic(onFinrt))
+                if(comicProbe.StartComic(onComicFinished))
                 {
                     mComicPlaying = true;
                     mScrollCamera.enabled = false;
