@@ -64,9 +64,9 @@ public class LevelSelectScene : SceneViewController
         Managers.LevelManager.SetCurrentSection(mCurrentSection);
 
 
-        int sectionLevel = Managers.LevelManager.GetLastPlayedLevelSectionNumber();
+        int lastPlayedSection = Managers.LevelManager.GetLastPlayedLevelSectionNumber();
 
-        if(sectionLevel != mCurrentSection)
+        if(lastPlayedSection != mCurrentSection)
         {
             if(Managers.LevelManager.UnlockedLevel(mCurrentSection) > mLevelSelectProbes.Count)
             {
