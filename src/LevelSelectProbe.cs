@@ -73,7 +73,7 @@ public class LevelSelectProbe : MonoBehaviour
 
     public void ClickLevel()
     {
-        DispatchLevelProbe(this);
+        DispatchLevelProbeClicked(this);
     }
 
     public void LoadLevel()
@@ -136,13 +136,13 @@ public class LevelSelectProbe : MonoBehaviour
         levelProbeClicked -= listener;
     }
 
-    protected void DispatchLevelProbe(LevelSelectProbe listener)
+    protected void DispatchLevelProbeClicked(LevelSelectProbe probe)
     {
         if (levelProbeClicked == null)
         {
             return;
         }
 
-        levelProbeClicked(listener);
+        levelProbeClicked(probe);
     }
 }
