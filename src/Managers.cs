@@ -99,7 +99,7 @@ public class Managers : MonoBehaviour {
 		}
 		foreach (FieldInfo field in fieldInfo) {
 			if (field.GetValue(managerPrefabs) == null) {
-				Debug.LogError(string.Format("{0} not set.", field.Name.ToString()));
+				Debug.LogError(string.Format("{0} not set.", field.Name));
 			}
 		}
 	}
