@@ -33,7 +33,7 @@ public class MultiRunCoroutineActionHolder : CoroutineActionHolder
                     if (!coroutineAction.Wait)
                         StartCoroutine(coroutineAction.ExecuteActionCoroutine());
                     else
-                        yield return StartCoroutine((action as CoroutineActionHolder).ExecuteActionCoroutine());
+                        yield return StartCoroutine(coroutineAction.ExecuteActionCoroutine());
                     
                 }
                 else
