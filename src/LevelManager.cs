@@ -358,8 +358,7 @@ public class LevelManager : MonoBehaviour {
 
     public string GetWorldAndLevelNumber()
     {
-        string returnString = "World " + mCurrentSection + " - " + mCurrentLevel;
-        return returnString;
+        return "World " + mCurrentSection + " - " + mCurrentLevel;
     }
 
     public int GetLastPlayedLevelSectionNumber()
@@ -398,8 +397,7 @@ public class LevelManager : MonoBehaviour {
     //private function
     private string GetLevelString(int section, int level)
     {
-        string level_string = mGameLevelsScriptableObject.Sections[section - 1].Levels[level - 1].Name;
-        return level_string;
+        return mGameLevelsScriptableObject.Sections[section - 1].Levels[level - 1].Name;
     }
 
     //private function
