@@ -7,9 +7,9 @@ public class LevelManager : MonoBehaviour {
     void Awake()
     {
        Application.targetFrameRate = -1;
-       if(PlayerPrefs.HasKey(savedSectionPrefix))
+       if(PlayerPrefs.HasKey(savedSectionKey))
         {
-            mCurrentUnlockedSection = PlayerPrefs.GetInt(savedSectionPrefix);
+            mCurrentUnlockedSection = PlayerPrefs.GetInt(savedSectionKey);
 
             if(mCurrentUnlockedSection <= 1)
             {
@@ -233,7 +233,7 @@ public class LevelManager : MonoBehaviour {
         if(mCurrentUnlockedSection < sectionNum)
         {
             mCurrentUnlockedSection = sectionNum;
-            PlayerPrefs.SetInt(savedSectionPrefix, mCurrentUnlockedSection);
+            PlayerPrefs.SetInt(savedSectionKey, mCurrentUnlockedSection);
         }
         if (mGameLevelsScriptableObject.Sections.Count >= sectionNum && mGameLevelsScriptableObject.Sections[sectionNum - 1].unlockedLevel < levelNum)
         {
@@ -384,7 +384,7 @@ public class LevelManager : MonoBehaviour {
 
     public void UnlockEverything()
     {
-        PlayerPrefs.SetInt(savedSectionPrefix, 4);
+        PlayerPrefs.SetInt(savedSectionKey, 4);
         mCurrentUnlockedSection = 4;
         for (int i = 0; i < mGameLevelsScriptableObject.Sections.Count; i++)
         {
@@ -512,7 +512,7 @@ public class LevelManager : MonoBehaviour {
     private bool mLoadedALevel = false;
     private const string levelPrefix = "Level_";
     public string mRealLevelName = string.Empty;
-    private const string savedSectionPrefix = "SavedSection";
+    private const string savedSectionKey = "SavedSection";
     private const string lastLevelPlayed = "LastLevelPlayed";
     private const string lastSectionPlayed = "LastSectionPlayed";
     public int CurrentSection
