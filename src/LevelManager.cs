@@ -451,10 +451,10 @@ public class LevelManager : MonoBehaviour {
             if (newBlockMesh == null)
                 return;
             //relink any extra bits of end block data
-            WinBlock wb_new = lb as WinBlock;
-            if (wb_new != null)
+            WinBlock winBlock = lb as WinBlock;
+            if (winBlock != null)
             {
-                wb_new.RelinkExtraEndObjects(newBlockMesh);
+                winBlock.RelinkExtraEndObjects(newBlockMesh);
             }
         }
         else if (lb.MyBlockType == LevelBlock.BlockType.ACTIVATEBLOCK_LOWER)
