@@ -338,13 +338,13 @@ public class LevelManager : MonoBehaviour {
     {
         string currScene = Managers.Scene.CurrentSceneName;
         int section = 1;
-        foreach (GameLevelsScriptableObject.Section sections in mGameLevelsScriptableObject.Sections)
+        foreach (GameLevelsScriptableObject.Section sectionData in mGameLevelsScriptableObject.Sections)
         {
             int level = 1;
-            foreach (GameLevelsScriptableObject.Level levels in sections.Levels)
+            foreach (GameLevelsScriptableObject.Level levelData in sectionData.Levels)
             {
 
-                if (levels.Name == currScene)
+                if (levelData.Name == currScene)
                 {
                     mCurrentSection = section;
                     mCurrentLevel = level;
