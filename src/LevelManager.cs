@@ -7,9 +7,9 @@ public class LevelManager : MonoBehaviour {
     void Awake()
     {
        Application.targetFrameRate = -1;
-       if(PlayerPrefs.HasKey(savedSectionPrefix))
+       if(PlayerPrefs.HasKey(savedSectionKey))
         {
-            mCurrentUnlockedSection = PlayerPrefs.GetInt(savedSectionPrefix);
+            mCurrentUnlockedSection = PlayerPrefs.GetInt(savedSectionKey);
 
             if(mCurrentUnlockedSection <= 1)
             {
@@ -233,7 +233,7 @@ public class LevelManager : MonoBehaviour {
         if(mCurrentUnlockedSection < sectionNum)
         {
             mCurrentUnlockedSection = sectionNum;
-            PlayerPrefs.SetInt(savedSectionPrefix, mCurrentUnlockedSection);
+            PlayerPrefs.SetInt(savedSectionKey, mCurrentUnlockedSection);
         }
         if (mGameLevelsScriptableObject.Sections.Count >= sectionNum && mGameLevelsScriptableObject.Sections[sectionNum - 1].unlockedLevel < levelNum)
         {
@@ -338,13 +338,13 @@ public class LevelManager : MonoBehaviour {
     {
         string currScene = Managers.Scene.CurrentSceneName;
         int section = 1;
-        foreach (GameLevelsScriptableObject.Section sections in mGameLevelsScriptableObject.Sections)
+        foreach (GameLevelsScriptableObject.Section sectionData in mGameLevelsScriptableObject.Sections)
         {
             int level = 1;
-            foreach (GameLevelsScriptableObject.Level levels in sections.Levels)
+            foreach (GameLevelsScriptableObject.Level levelData in sectionData.Levels)
             {
 
-                if (levels.Name == currScene)
+                if (levelData.Name == currScene)
                 {
                     mCurrentSection = section;
                     mCurrentLevel = level;
@@ -358,8 +358,7 @@ public class LevelManager : MonoBehaviour {
 
     public string GetWorldAndLevelNumber()
     {
-        string returnString = "World " + mCurrentSection + " - " + mCurrentLevel;
-        return returnString;
+        return "World " + mCurrentSection + " - " + mCurrentLevel;
     }
 
     public int GetLastPlayedLevelSectionNumber()
@@ -385,7 +384,7 @@ public class LevelManager : MonoBehaviour {
 
     public void UnlockEverything()
     {
-        PlayerPrefs.SetInt(savedSectionPrefix, 4);
+        PlayerPrefs.SetInt(savedSectionKey, 4);
         mCurrentUnlockedSection = 4;
         for (int i = 0; i < mGameLevelsScriptableObject.Sections.Count; i++)
         {
@@ -398,8 +397,7 @@ public class LevelManager : MonoBehaviour {
     //private function
     private string GetLevelString(int section, int level)
     {
-        string level_string = mGameLevelsScriptableObject.Sections[section - 1].Levels[level - 1].Name;
-        return level_string;
+        return mGameLevelsScriptableObject.Sections[section - 1].Levels[level - 1].Name;
     }
 
     //private function
@@ -453,10 +451,10 @@ public class LevelManager : MonoBehaviour {
             if (newBlockMesh == null)
                 return;
             //relink any extra bits of end block data
-            WinBlock wb_new = lb as WinBlock;
-            if (wb_new != null)
+            WinBlock winBlock = lb as WinBlock;
+            if (winBlock != null)
             {
-                wb_new.RelinkExtraEndObjects(newBlockMesh);
+                winBlock.RelinkExtraEndObjects(newBlockMesh);
             }
         }
         else if (lb.MyBlockType == LevelBlock.BlockType.ACTIVATEBLOCK_LOWER)
@@ -514,7 +512,7 @@ public class LevelManager : MonoBehaviour {
     private bool mLoadedALevel = false;
     private const string levelPrefix = "Level_";
     public string mRealLevelName = string.Empty;
-    private const string savedSectionPrefix = "SavedSection";
+    private const string savedSectionKey = "SavedSection";
     private const string lastLevelPlayed = "LastLevelPlayed";
     private const string lastSectionPlayed = "LastSectionPlayed";
     public int CurrentSection

@@ -64,9 +64,9 @@ public class LevelSelectScene : SceneViewController
         Managers.LevelManager.SetCurrentSection(mCurrentSection);
 
 
-        int sectionLevel = Managers.LevelManager.GetLastPlayedLevelSectionNumber();
+        int lastPlayedSection = Managers.LevelManager.GetLastPlayedLevelSectionNumber();
 
-        if(sectionLevel != mCurrentSection)
+        if(lastPlayedSection != mCurrentSection)
         {
             if(Managers.LevelManager.UnlockedLevel(mCurrentSection) > mLevelSelectProbes.Count)
             {
@@ -270,7 +270,7 @@ public class LevelSelectScene : SceneViewController
                 mScrollCamera.enabled = false;
             }
 
-            System.Action onFinrt = () =>
+            System.Action onComicFinished = () =>
                 {
                     Debug.Log("WE DONE");
                     mComicPlaying = false;
@@ -281,7 +281,7 @@ public class LevelSelectScene : SceneViewController
 
             if(comicProbe != null)
             {
-                if(comicProbe.StartComic(onFinrt))
+                if(comicProbe.StartComic(onComicFinished))
                 {
                     mComicPlaying = true;
                     mScrollCamera.enabled = false;
