@@ -129,7 +129,7 @@ public class TutorialManager : MonoBehaviour {
                     }
                     else if (type == TutorialType.TutorialTypes.TUTORIAL_TRIGGER_COMMANDS.ToString()) {
                         string commandList = json["steps"][i]["trigger"]["commandList"].ToString();
-                        currentTutorial = SetupTutorialTutorialTriggerCommands(tutorialGameObject, commandList);
+                        currentTutorial = SetupTutorialTriggerCommands(tutorialGameObject, commandList);
                     }
                     else if (type == TutorialType.TutorialTypes.TUTORIAL_TRIGGER_RUN_BUTTON.ToString()) {
                         TutorialTriggerRun runTutorial = tutorialGameObject.AddComponent<TutorialTriggerRun>();
@@ -370,7 +370,7 @@ public class TutorialManager : MonoBehaviour {
         return triggerTimer;
     }
 
-    TutorialType SetupTutorialTutorialTriggerCommands(GameObject gameObj, string commandString) {
+    TutorialType SetupTutorialTriggerCommands(GameObject gameObj, string commandString) {
         TutorialTriggerCommands triggerCommand = gameObj.AddComponent<TutorialTriggerCommands>();
 
         List<string> commandList;
