@@ -55,7 +55,7 @@ public class TutorialManager : MonoBehaviour {
         if (mTutorialList.Count == 0) {
 
             if (LoadLevelTutorialString(GetTutorialName())) {
-                ParseJSonFiles(GetTutorialName(), Managers.LevelManager.CurrentSection, Managers.LevelManager.CurrentLevel);
+                ParseJsonFiles(GetTutorialName(), Managers.LevelManager.CurrentSection, Managers.LevelManager.CurrentLevel);
             }
             else {
                 mArrow.gameObject.SetActive(false);
@@ -104,7 +104,7 @@ public class TutorialManager : MonoBehaviour {
         }
     }
 
-    void ParseJSonFiles(string tutorialName, int section, int levelNum) {
+    void ParseJsonFiles(string tutorialName, int section, int levelNum) {
         if (tutorialStringList.Count == 0) {
             Debug.Log("There are no tutorials in the string list. Canceling parsing");
             return;
