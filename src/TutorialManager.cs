@@ -376,39 +376,39 @@ public class TutorialManager : MonoBehaviour {
         List<string> commandList;
 
         int commaCount = 0;
-        int spaceCount = 0;
-        char buffer;
+        int passedCommaCount = 0;
+        char character;
 
         for (int i = 0; i < commandString.Length; ++i) {
-            buffer = commandString[i];
-            if (buffer == ',')
+            character = commandString[i];
+            if (character == ',')
                 commaCount++;
         }
 
         commandList = new List<string>();
 
-        string s;
-        string s1;
+        string command;
+        string rest;
 
-        s = commandString;
+        command = commandString;
         int startIndxCmd = 3;
 
-        int indx = s.IndexOf(",");
+        int indx = command.IndexOf(",");
 
-        s1 = commandString;
-        while (spaceCount < commaCount) {
-            indx = s1.IndexOf(",");
-            s = s1.Substring(startIndxCmd, indx - startIndxCmd - 1);
-            commandList.Add(s);
+        rest = commandString;
+        while (passedCommaCount < commaCount) {
+            indx = rest.IndexOf(",");
+            command = rest.Substring(startIndxCmd, indx - startIndxCmd - 1);
+            commandList.Add(command);
 
-            int restLen = s1.Length - indx;
-            s1 = s1.Substring(indx + 2, restLen - 2);
-            spaceCount++;
+            int restLen = rest.Length - indx;
+            rest = rest.Substring(indx + 2, restLen - 2);
+            passedCommaCount++;
             startIndxCmd = 1;
         }
-        indx = s1.IndexOf("]");
-        s = s1.Substring(startIndxCmd, indx - startIndxCmd - 2);
-        commandList.Add(s);
+        indx = rest.IndexOf("]");
+        command = rest.Substring(startIndxCmd, indx - startIndxCmd - 2);
+        commandList.Add(command);
 
         triggerCommand.Initialize(commandList);
 
