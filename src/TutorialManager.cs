@@ -158,14 +158,14 @@ public class TutorialManager : MonoBehaviour {
 
                     GameObject tutorialGameObject = SceneUtil.InstantiatePrefabAtTransform(mTutorialObjectPrefab, transform, false);
                     if (type == TutorialType.TutorialTypes.TUTORIAL_TRIGGER_WIN.ToString()) {
-                        string winCondition = json["conditions"][i]["trigger"]["time"].ToString();
-                        conditionTutorial = SetupTutorialTriggerWin(tutorialGameObject, winCondition);
+                        string winTime = json["conditions"][i]["trigger"]["time"].ToString();
+                        conditionTutorial = SetupTutorialTriggerWin(tutorialGameObject, winTime);
                         mWinConditionsList.Add(conditionTutorial);
                         conditionTutorial.RegisterFinishTutorialListener(OnWinConditionFinish);
                     }
                     else if (type == TutorialType.TutorialTypes.TUTORIAL_TRIGGER_LOSE.ToString()) {
-                        string loseCondition = json["conditions"][i]["trigger"]["time"].ToString();
-                        conditionTutorial = SetupTutorialTriggerLose(tutorialGameObject, loseCondition);
+                        string loseTime = json["conditions"][i]["trigger"]["time"].ToString();
+                        conditionTutorial = SetupTutorialTriggerLose(tutorialGameObject, loseTime);
                         mLoseConditionsList.Add(conditionTutorial);
                         conditionTutorial.RegisterFinishTutorialListener(OnLoseConditionFinish);
                     }
