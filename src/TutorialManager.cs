@@ -110,9 +110,9 @@ public class TutorialManager : MonoBehaviour {
             return;
         }
 
-        foreach (TextAsset tutorialtext in tutorialStringList) {
-            if (tutorialtext.name == tutorialName) {
-                var json = JSON.Parse(tutorialtext.text);                
+        foreach (TextAsset tutorialText in tutorialStringList) {
+            if (tutorialText.name == tutorialName) {
+                var json = JSON.Parse(tutorialText.text);                
 
                 //STEPS
                 for (int i = 0; i < json["steps"].Count; i++) {
