@@ -37,9 +37,9 @@ public class TutorialType : MonoBehaviour
     {
       Vector2 resultVec = new Vector2();
 
-      const float k_2hMiddle = 384.0f;
+      const float k_HalfHeight = 384.0f;
       float width = 768.0f * ((float)Screen.width / (float)Screen.height);
-      float w2Middle = width / 2.0f;
+      float halfWidth = width / 2.0f;
 
       if (mTargetObjectPosition == null)
       {
@@ -57,13 +57,13 @@ public class TutorialType : MonoBehaviour
 
         resultVec.x = resultVec.x * (width / 1024.0f);
         resultVec.y = 768.0f - resultVec.y;
-        return resultVec - new Vector2(w2Middle, k_2hMiddle);
+        return resultVec - new Vector2(halfWidth, k_HalfHeight);
       }
 
       Vector3 screenPos = Camera.main.WorldToViewportPoint(mTargetObjectPosition.position);
       screenPos.x = screenPos.x * width;
       screenPos.y = screenPos.y * 768.0f;
-      resultVec = new Vector2(screenPos.x, screenPos.y) - new Vector2(w2Middle, k_2hMiddle);
+      resultVec = new Vector2(screenPos.x, screenPos.y) - new Vector2(halfWidth, k_HalfHeight);
       return resultVec;
     }
 
