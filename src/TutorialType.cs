@@ -340,11 +340,11 @@ public class TutorialType : MonoBehaviour
     this.startTutorial -= listener;
   }
 
-  protected void DispatchStartTutorial(TutorialType listener)
+  protected void DispatchStartTutorial(TutorialType tutorial)
   {
     if (this.startTutorial == null)
       return;
 
-    this.startTutorial(listener);
+    this.startTutorial(tutorial);
   }
 }
