@@ -273,8 +273,7 @@ public class TutorialType : MonoBehaviour
 
   public void LoadAudioClip(string audioClipName)
   {
-    string fileNameResorces = audioClipName;
-    AudioClip clip = Resources.Load(fileNameResorces) as AudioClip;
+    AudioClip clip = Resources.Load(audioClipName) as AudioClip;
     if (clip == null)
     {
       Debug.LogError("Could not load audio clip");
