@@ -85,7 +85,7 @@ public class TutorialTriggerCommands : TutorialType
     {
       for (int i = 0; i < mRegisteredCommandList.Count; ++i)
       {
-        RobotCommand command = mRegisteredCommandList[i] as RobotCommand;
+        RobotCommand command = mRegisteredCommandList[i];
         if (command.GetComponent<CommandForward>() != null)
         {
           mCurrentCommandList.Add(command);
@@ -96,7 +96,7 @@ public class TutorialTriggerCommands : TutorialType
     {
       for (int i = 0; i < mRegisteredCommandList.Count; ++i)
       {
-        RobotCommand command = mRegisteredCommandList[i] as RobotCommand;
+        RobotCommand command = mRegisteredCommandList[i];
         CommandTurn turnCommand = command.GetComponent<CommandTurn>();
         if (turnCommand != null && turnCommand.TurnLeft)
         {
@@ -108,7 +108,7 @@ public class TutorialTriggerCommands : TutorialType
     {
       for (int i = 0; i < mRegisteredCommandList.Count; ++i)
       {
-        RobotCommand command = mRegisteredCommandList[i] as RobotCommand;
+        RobotCommand command = mRegisteredCommandList[i];
         CommandTurn turnCommand = command.GetComponent<CommandTurn>();
         if (turnCommand != null && !turnCommand.TurnLeft)
         {
@@ -120,7 +120,7 @@ public class TutorialTriggerCommands : TutorialType
     {
       for (int i = 0; i < mRegisteredCommandList.Count; ++i)
       {
-        RobotCommand command = mRegisteredCommandList[i] as RobotCommand;
+        RobotCommand command = mRegisteredCommandList[i];
         if (command.GetComponent<CommandActivate>() != null)
         {
           mCurrentCommandList.Add(command);
@@ -131,7 +131,7 @@ public class TutorialTriggerCommands : TutorialType
     {
       for (int i = 0; i < mRegisteredCommandList.Count; ++i)
       {
-        RobotCommand command = mRegisteredCommandList[i] as RobotCommand;
+        RobotCommand command = mRegisteredCommandList[i];
         if (command.GetComponent<CommandJump>() != null)
         {
           mCurrentCommandList.Add(command);
