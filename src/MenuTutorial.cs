@@ -72,9 +72,7 @@ public class MenuTutorial : MonoBehaviour
 
 		currentTutorial.audioClipActionHolder.ExecuteAction();
 
-		string work = currentTutorial.textToDisplay;
-		string after = work.Replace("/n", Environment.NewLine);
-		mText.text = after;
+		mText.text = currentTutorial.textToDisplay.Replace("/n", Environment.NewLine);
 
 		foreach( BaseActionHolder actionHolder in currentTutorial.extraActionsList )
 		{
