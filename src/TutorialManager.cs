@@ -55,7 +55,7 @@ public class TutorialManager : MonoBehaviour {
         if (mTutorialList.Count == 0) {
 
             if (LoadLevelTutorialString(GetTutorialName())) {
-                ParseJSonFiles(GetTutorialName(), Managers.LevelManager.CurrentSection, Managers.LevelManager.CurrentLevel);
+                ParseJsonFiles(GetTutorialName(), Managers.LevelManager.CurrentSection, Managers.LevelManager.CurrentLevel);
             }
             else {
                 mArrow.gameObject.SetActive(false);
@@ -104,15 +104,15 @@ public class TutorialManager : MonoBehaviour {
         }
     }
 
-    void ParseJSonFiles(string tutorialName, int section, int levelNum) {
+    void ParseJsonFiles(string tutorialName, int section, int levelNum) {
         if (tutorialStringList.Count == 0) {
             Debug.Log("There are no tutorials in the string list. Canceling parsing");
             return;
         }
 
-        foreach (TextAsset tutorialtext in tutorialStringList) {
-            if (tutorialtext.name == tutorialName) {
-                var json = JSON.Parse(tutorialtext.text);                
+        foreach (TextAsset tutorialText in tutorialStringList) {
+            if (tutorialText.name == tutorialName) {
+                var json = JSON.Parse(tutorialText.text);                
 
                 //STEPS
                 for (int i = 0; i < json["steps"].Count; i++) {
@@ -129,7 +129,7 @@ public class TutorialManager : MonoBehaviour {
                     }
                     else if (type == TutorialType.TutorialTypes.TUTORIAL_TRIGGER_COMMANDS.ToString()) {
                         string commandList = json["steps"][i]["trigger"]["commandList"].ToString();
-                        currentTutorial = SetupTutorialTutorialTriggerCommands(tutorialGameObject, commandList);
+                        currentTutorial = SetupTutorialTriggerCommands(tutorialGameObject, commandList);
                     }
                     else if (type == TutorialType.TutorialTypes.TUTORIAL_TRIGGER_RUN_BUTTON.ToString()) {
                         TutorialTriggerRun runTutorial = tutorialGameObject.AddComponent<TutorialTriggerRun>();
@@ -158,14 +158,14 @@ public class TutorialManager : MonoBehaviour {
 
                     GameObject tutorialGameObject = SceneUtil.InstantiatePrefabAtTransform(mTutorialObjectPrefab, transform, false);
                     if (type == TutorialType.TutorialTypes.TUTORIAL_TRIGGER_WIN.ToString()) {
-                        string winCondition = json["conditions"][i]["trigger"]["time"].ToString();
-                        conditionTutorial = SetupTutorialTriggerWin(tutorialGameObject, winCondition);
+                        string winTime = json["conditions"][i]["trigger"]["time"].ToString();
+                        conditionTutorial = SetupTutorialTriggerWin(tutorialGameObject, winTime);
                         mWinConditionsList.Add(conditionTutorial);
                         conditionTutorial.RegisterFinishTutorialListener(OnWinConditionFinish);
                     }
                     else if (type == TutorialType.TutorialTypes.TUTORIAL_TRIGGER_LOSE.ToString()) {
-                        string loseCondition = json["conditions"][i]["trigger"]["time"].ToString();
-                        conditionTutorial = SetupTutorialTriggerLose(tutorialGameObject, loseCondition);
+                        string loseTime = json["conditions"][i]["trigger"]["time"].ToString();
+                        conditionTutorial = SetupTutorialTriggerLose(tutorialGameObject, loseTime);
                         mLoseConditionsList.Add(conditionTutorial);
                         conditionTutorial.RegisterFinishTutorialListener(OnLoseConditionFinish);
                     }
@@ -370,45 +370,45 @@ public class TutorialManager : MonoBehaviour {
         return triggerTimer;
     }
 
-    TutorialType SetupTutorialTutorialTriggerCommands(GameObject gameObj, string commandString) {
+    TutorialType SetupTutorialTriggerCommands(GameObject gameObj, string commandString) {
         TutorialTriggerCommands triggerCommand = gameObj.AddComponent<TutorialTriggerCommands>();
 
         List<string> commandList;
 
         int commaCount = 0;
-        int spaceCount = 0;
-        char buffer;
+        int passedCommaCount = 0;
+        char character;
 
         for (int i = 0; i < commandString.Length; ++i) {
-            buffer = commandString[i];
-            if (buffer == ',')
+            character = commandString[i];
+            if (character == ',')
                 commaCount++;
         }
 
         commandList = new List<string>();
 
-        string s;
-        string s1;
+        string command;
+        string rest;
 
-        s = commandString;
+        command = commandString;
         int startIndxCmd = 3;
 
-        int indx = s.IndexOf(",");
+        int indx = command.IndexOf(",");
 
-        s1 = commandString;
-        while (spaceCount < commaCount) {
-            indx = s1.IndexOf(",");
-            s = s1.Substring(startIndxCmd, indx - startIndxCmd - 1);
-            commandList.Add(s);
+        rest = commandString;
+        while (passedCommaCount < commaCount) {
+            indx = rest.IndexOf(",");
+            command = rest.Substring(startIndxCmd, indx - startIndxCmd - 1);
+            commandList.Add(command);
 
-            int restLen = s1.Length - indx;
-            s1 = s1.Substring(indx + 2, restLen - 2);
-            spaceCount++;
+            int restLen = rest.Length - indx;
+            rest = rest.Substring(indx + 2, restLen - 2);
+            passedCommaCount++;
             startIndxCmd = 1;
         }
-        indx = s1.IndexOf("]");
-        s = s1.Substring(startIndxCmd, indx - startIndxCmd - 2);
-        commandList.Add(s);
+        indx = rest.IndexOf("]");
+        command = rest.Substring(startIndxCmd, indx - startIndxCmd - 2);
+        commandList.Add(command);
 
         triggerCommand.Initialize(commandList);
 
