@@ -89,12 +89,12 @@ public class CompubotRobotListGenerator : MonoBehaviour
 			robotSelectorButton.TurnOffImage ();
 			return;
 		}
-		int left = loadedTexture.width;
+		int width = loadedTexture.width;
 		int height = loadedTexture.height;
 
 		Sprite loadedSprite = Sprite.Create (
 			loadedTexture, 
-			new Rect (x: 0, y: 0, width: left, height: height), 
+			new Rect (x: 0, y: 0, width: width, height: height), 
 			new Vector2 (0.5f, 0.5f));
 
 		loadedTexture = null;
