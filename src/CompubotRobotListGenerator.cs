@@ -128,12 +128,12 @@ public class CompubotRobotListGenerator : MonoBehaviour
         robotSelected -= listener;
     }
 
-    protected void DispatchRobotSelected(string listener)
+    protected void DispatchRobotSelected(string robotName)
     {
         if (robotSelected == null)
         {
             return;
         }
-        robotSelected(listener);
+        robotSelected(robotName);
     }
 }

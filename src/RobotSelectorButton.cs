@@ -66,11 +66,11 @@ public class RobotSelectorButton : MonoBehaviour
     robotSelected -= listener;
   }
 
-  protected void DispatchRobotSelected(string listener)
+  protected void DispatchRobotSelected(string robotName)
   {
     if (robotSelected == null)
       return;
 
-    robotSelected(listener);
+    robotSelected(robotName);
   }
 }
