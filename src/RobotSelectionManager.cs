@@ -89,14 +89,14 @@ public class RobotSelectionManager : MonoBehaviour
     mCurrentCharacter.gameObject.SetActive(true);
   }
 
-  public void ShowDeleteRobotHUD(bool enabled)
+  public void ShowDeleteRobotHUD(bool show)
   {
     if (Managers.SelectedRobot.IsUsingRoboMouse)
     {
       return;
     }
 
-    mDeleteRobotHUD.gameObject.SetActive(enabled);
+    mDeleteRobotHUD.gameObject.SetActive(show);
   }
 
   public void DeleteRobot()
