@@ -116,11 +116,11 @@ public class RobotQRCodeScanner : MonoBehaviour
         //test
         if (Input.GetKeyDown(KeyCode.B))
         {
-            StartCoroutine(StartingCoroutine());
+            StartCoroutine(TestScanCoroutine());
         }
     }
 
-    private IEnumerator StartingCoroutine()
+    private IEnumerator TestScanCoroutine()
     {
         yield return new WaitForEndOfFrame();
         onScanFinished(("TestRobot|A04|L03|B03|H04"));
