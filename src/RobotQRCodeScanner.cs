@@ -123,7 +123,7 @@ public class RobotQRCodeScanner : MonoBehaviour
     private IEnumerator TestScanCoroutine()
     {
         yield return new WaitForEndOfFrame();
-        onScanFinished(("TestRobot|A04|L03|B03|H04"));
+        onScanFinished("TestRobot|A04|L03|B03|H04");
     }
 
     //Called after scanning is done, main function for createting robots.
@@ -177,7 +177,7 @@ public class RobotQRCodeScanner : MonoBehaviour
             robotSpawnPosition.gameObject.SetActive(true);
             yield return new WaitForEndOfFrame();
             robotPartReplacer.ReplacePartsFromText(str, true);
-            savePopUp.gameObject.gameObject.SetActive(true);
+            savePopUp.gameObject.SetActive(true);
             resetButton.gameObject.SetActive(false);
         }
         //Was not a robot or had more robot parts than we have!
