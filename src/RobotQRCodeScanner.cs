@@ -107,7 +107,7 @@ public class RobotQRCodeScanner : MonoBehaviour
         robotSpawnOriginalPos = robotSpawnPosition.transform.position;
         robotSpawnOriginalRot = robotSpawnPosition.transform.rotation;
 
-        qrController.e_QRScanFinished += onScanFinished;
+        qrController.e_QRScanFinished += OnScanFinished;
         resetButton.gameObject.SetActive(false);
     }
 
@@ -123,11 +123,11 @@ public class RobotQRCodeScanner : MonoBehaviour
     private IEnumerator TestScanCoroutine()
     {
         yield return new WaitForEndOfFrame();
-        onScanFinished("TestRobot|A04|L03|B03|H04");
+        OnScanFinished("TestRobot|A04|L03|B03|H04");
     }
 
     //Called after scanning is done, main function for createting robots.
-    void onScanFinished(string str)
+    void OnScanFinished(string str)
     {
         if (!canScan)
             return;
