@@ -5,7 +5,7 @@ using System.Collections.Generic;
 public class PhotoFileManager : MonoBehaviour {
 	
 	public List<string> photoFilesList;
-	private int currentFileLineNum;
+	private int currentPhotoIndex;
 	
 	
 	public const int MaxNumFiles = 15;
@@ -50,7 +50,7 @@ public class PhotoFileManager : MonoBehaviour {
 			return null;
 		}
 
-		currentFileLineNum = 0;
+		currentPhotoIndex = 0;
 		string fileName = photoFilesList[0];
 		return fileName;
 	}
@@ -61,10 +61,10 @@ public class PhotoFileManager : MonoBehaviour {
 		{
 			return null;
 		}
-		currentFileLineNum ++;
+		currentPhotoIndex ++;
 		ConvertCurrentLineNum();
 
-		return photoFilesList[currentFileLineNum];
+		return photoFilesList[currentPhotoIndex];
 	}
 
 	public string GoToPrevPhotoName()
@@ -73,10 +73,10 @@ public class PhotoFileManager : MonoBehaviour {
 		{
 			return null;
 		}
-		currentFileLineNum --;
+		currentPhotoIndex --;
 		ConvertCurrentLineNum();
 
-		return photoFilesList[currentFileLineNum];
+		return photoFilesList[currentPhotoIndex];
 	}
 
 	public string GetCurrentPhotoName()
@@ -87,7 +87,7 @@ public class PhotoFileManager : MonoBehaviour {
 			return null;
 		}
 		ConvertCurrentLineNum();
-		return photoFilesList[currentFileLineNum];
+		return photoFilesList[currentPhotoIndex];
 	}
 
 	public Texture2D LoadPhoto(string fileName)
@@ -116,7 +116,7 @@ public class PhotoFileManager : MonoBehaviour {
 		{
 			return;
 		}
-		DeletePhoto(photoFilesList[currentFileLineNum]);
+		DeletePhoto(photoFilesList[currentPhotoIndex]);
 	}
 
 	private void DeletePhoto(string fileName)
@@ -162,13 +162,13 @@ public class PhotoFileManager : MonoBehaviour {
 
 	private void ConvertCurrentLineNum()
 	{
-		if (currentFileLineNum < 0)
+		if (currentPhotoIndex < 0)
 		{
-			currentFileLineNum = photoFilesList.Count -1;
+			currentPhotoIndex = photoFilesList.Count -1;
 		}
-		else if (currentFileLineNum > photoFilesList.Count -1)
+		else if (currentPhotoIndex > photoFilesList.Count -1)
 		{
-			currentFileLineNum = 0;
+			currentPhotoIndex = 0;
 		}
 	}
 }
