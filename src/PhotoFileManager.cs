@@ -62,7 +62,7 @@ public class PhotoFileManager : MonoBehaviour {
 			return null;
 		}
 		currentPhotoIndex ++;
-		ConvertCurrentLineNum();
+		WrapCurrentPhotoIndex();
 
 		return photoFilesList[currentPhotoIndex];
 	}
@@ -74,7 +74,7 @@ public class PhotoFileManager : MonoBehaviour {
 			return null;
 		}
 		currentPhotoIndex --;
-		ConvertCurrentLineNum();
+		WrapCurrentPhotoIndex();
 
 		return photoFilesList[currentPhotoIndex];
 	}
@@ -86,7 +86,7 @@ public class PhotoFileManager : MonoBehaviour {
 			Debug.LogWarning("No photos are available");
 			return null;
 		}
-		ConvertCurrentLineNum();
+		WrapCurrentPhotoIndex();
 		return photoFilesList[currentPhotoIndex];
 	}
 
@@ -129,7 +129,7 @@ public class PhotoFileManager : MonoBehaviour {
 			if (photoFilesList.Contains(fileName))
 			{
 				photoFilesList.Remove(fileName);
-				ConvertCurrentLineNum();
+				WrapCurrentPhotoIndex();
 			}
 			else
 			{
@@ -160,7 +160,7 @@ public class PhotoFileManager : MonoBehaviour {
 		return false;
 	}
 
-	private void ConvertCurrentLineNum()
+	private void WrapCurrentPhotoIndex()
 	{
 		if (currentPhotoIndex < 0)
 		{
