@@ -51,8 +51,7 @@ public class PhotoFileManager : MonoBehaviour {
 		}
 
 		currentPhotoIndex = 0;
-		string fileName = photoFilesList[0];
-		return fileName;
+		return photoFilesList[0];
 	}
 
 	public string GoToNextPhotoName()
