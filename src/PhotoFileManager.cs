@@ -14,7 +14,7 @@ public class PhotoFileManager : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 
-		string folderPath = string.Format(FileIOConstants.GetRobotIconsFolderPath());
+		string folderPath = FileIOConstants.GetRobotIconsFolderPath();
 		if (!Directory.Exists(folderPath)) {
 			Directory.CreateDirectory(folderPath);
 		}

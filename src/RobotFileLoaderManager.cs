@@ -27,7 +27,7 @@ public class RobotFileLoaderManager : MonoBehaviour {
 
 		savedRobotDictionary = new Dictionary<string, string>();
 
-		string folderPath = string.Format(FileIOConstants.GetRobotsFolderPath());
+		string folderPath = FileIOConstants.GetRobotsFolderPath();
 		if (!Directory.Exists(folderPath)) {
 			Directory.CreateDirectory(folderPath);
 		}
