@@ -11,7 +11,7 @@ public class CompubotRobotListGenerator : MonoBehaviour
     [SerializeField]
     private Transform parentObject;
 
-    private Dictionary<string, RobotSelectorButton> robotSpawnerList;
+    private Dictionary<string, RobotSelectorButton> robotButtons;
 
     protected event System.Action<string> robotSelected;
 
@@ -32,7 +32,7 @@ public class CompubotRobotListGenerator : MonoBehaviour
 	void Start () 
     {
 		Dictionary<string, string> robotDictionary = Managers.RobotFileLoader.SavedRobotDictionary;
-		robotSpawnerList = new Dictionary<string, RobotSelectorButton> ();
+		robotButtons = new Dictionary<string, RobotSelectorButton> ();
 		foreach (KeyValuePair<string, string> pair in robotDictionary)
 		{
 			GenerateButton (pair.Key);
@@ -45,15 +45,15 @@ public class CompubotRobotListGenerator : MonoBehaviour
 		foreach (KeyValuePair<string, string> pair in robotDictionary)
 		{
             string key = pair.Key;
-            if (robotSpawnerList.ContainsKey(pair.Key))
+            if (robotButtons.ContainsKey(pair.Key))
             {
-                robotSpawnerList[key].UnregisterRobotSelectedListener(SelectRobot);
-                Destroy(robotSpawnerList[key].gameObject);
-                robotSpawnerList.Remove(key);
+                robotButtons[key].UnregisterRobotSelectedListener(SelectRobot);
+                Destroy(robotButtons[key].gameObject);
+                robotButtons.Remove(key);
             }
 		}
 
-        robotSpawnerList.Clear();
+        robotButtons.Clear();
         foreach (KeyValuePair<string, string> pair in robotDictionary)
         {
             GenerateButton(pair.Key);
@@ -66,7 +66,7 @@ public class CompubotRobotListGenerator : MonoBehaviour
 		RobotSelectorButton buttonState = robotButton.GetComponent<RobotSelectorButton> ();
 		if(buttonState != null)
 		{
-			robotSpawnerList [robotName] = buttonState;
+			robotButtons [robotName] = buttonState;
 			LoadRobotSprite (buttonState, robotName);
 
 			buttonState.mRobotName = robotName;
@@ -104,11 +104,11 @@ public class CompubotRobotListGenerator : MonoBehaviour
 	public void RemoveRobotFromList()
 	{
 		string robotName = Managers.RobotFileLoader.CurrentRobotName;
-		if(robotSpawnerList.ContainsKey(robotName))
+		if(robotButtons.ContainsKey(robotName))
 		{
-			robotSpawnerList [robotName].UnregisterRobotSelectedListener (SelectRobot);
-			Destroy (robotSpawnerList [robotName].gameObject);
-			robotSpawnerList.Remove (robotName);
+			robotButtons [robotName].UnregisterRobotSelectedListener (SelectRobot);
+			Destroy (robotButtons [robotName].gameObject);
+			robotButtons.Remove (robotName);
 		}
 		Managers.HUD.ShowGenericMessage ("Robot: " + robotName + " has been deleted", 3);
 	}
