@@ -63,15 +63,15 @@ public class CompubotRobotListGenerator : MonoBehaviour
 	public void GenerateButton (string robotName)
 	{
 		GameObject robotButton = UnityLib.SceneUtil.InstantiatePrefabAtTransform (robotButtonPrefab, parentObject.transform, true);
-		RobotSelectorButton buttonState = robotButton.GetComponent<RobotSelectorButton> ();
-		if(buttonState != null)
+		RobotSelectorButton selectorButton = robotButton.GetComponent<RobotSelectorButton> ();
+		if(selectorButton != null)
 		{
-			robotButtons [robotName] = buttonState;
-			LoadRobotSprite (buttonState, robotName);
+			robotButtons [robotName] = selectorButton;
+			LoadRobotSprite (selectorButton, robotName);
 
-			buttonState.mRobotName = robotName;
+			selectorButton.mRobotName = robotName;
 
-            buttonState.RegisterRobotSelectedListener(SelectRobot);
+            selectorButton.RegisterRobotSelectedListener(SelectRobot);
 
         }
         else
