@@ -82,17 +82,17 @@ public class RobotFileLoaderManager : MonoBehaviour {
 		return true;
 	}
 
-	public bool SaveRobotFile(string str, bool setCurrentRobot = false, bool appendText = false)
+	public bool SaveRobotFile(string robotData, bool setCurrentRobot = false, bool appendText = false)
 	{
 		// Cut off robot name
 		// Send back a bool to say splitting was ok, maybe an error message
-		if (str.IndexOf('|') == -1)
+		if (robotData.IndexOf('|') == -1)
 		{
 			Debug.Log ("Could not find '|' in Robot text, ending string parsing");
 			return false;
 		}
 
-		string robotName = str.Substring(0, str.IndexOf('|'));
+		string robotName = robotData.Substring(0, robotData.IndexOf('|'));
 
 		string path =  string.Format("{0}/{1}", FileIOConstants.GetRobotsFolderPath(), robotFileName + ".txt");
 
@@ -113,17 +113,17 @@ public class RobotFileLoaderManager : MonoBehaviour {
 		if (appendText) // Only when not first time robot has been added
 		{
 			StreamWriter writer = File.AppendText(path);
-			writer.WriteLine(str);
+			writer.WriteLine(robotData);
 			writer.Close();
 		}
 		else // less memory hog, writes to file the first time
 		{
 			StreamWriter writer = File.CreateText(path);
-			writer.WriteLine(str);
+			writer.WriteLine(robotData);
 			writer.Close();
 		}
 
-		Managers.RobotFileLoader.SaveRobotToDictionary(robotName,str);
+		Managers.RobotFileLoader.SaveRobotToDictionary(robotName,robotData);
 		if (setCurrentRobot)
 		{
 			mCurrentRobotName = robotName;
