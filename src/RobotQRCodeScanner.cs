@@ -127,23 +127,23 @@ public class RobotQRCodeScanner : MonoBehaviour
     }
 
     //Called after scanning is done, main function for createting robots.
-    void OnScanFinished(string str)
+    void OnScanFinished(string scannedText)
     {
         if (!canScan)
             return;
 
-        if (str.IndexOf('|') == -1)
+        if (scannedText.IndexOf('|') == -1)
         {
             Debug.Log("Could not find '|' in Robot text, ending string parsing");
             return;
         }
 
-        StartCoroutine(OnScanCoroutine(str));
+        StartCoroutine(OnScanCoroutine(scannedText));
     }
 
-    private IEnumerator OnScanCoroutine(string str)
+    private IEnumerator OnScanCoroutine(string scannedText)
     {
-        testText.text = str;
+        testText.text = scannedText;
 
         //spawn the robot in front of the scanner
         robotSpawnPosition.transform.rotation = robotSpawnOriginalRot;
@@ -160,9 +160,9 @@ public class RobotQRCodeScanner : MonoBehaviour
 
 
         //Get the text until the first '|' symbol, this is the robots name.
-        string robotName = str.Substring(0, str.IndexOf('|'));
+        string robotName = scannedText.Substring(0, scannedText.IndexOf('|'));
         //The remaining portion of the string is the robot data.
-        string robotData = str.Substring(str.IndexOf("|"), str.Length - str.IndexOf("|"));
+        string robotData = scannedText.Substring(scannedText.IndexOf("|"), scannedText.Length - scannedText.IndexOf("|"));
 
         //If there's already a robot named that, change it to something unique until its unique...
         while (Managers.RobotFileLoader.CheckIfRobotExists(robotName))
@@ -172,11 +172,11 @@ public class RobotQRCodeScanner : MonoBehaviour
 
         curSaveFileData = robotName + robotData;
 
-        if (robotPartReplacer.IsValidTextFormat(str))
+        if (robotPartReplacer.IsValidTextFormat(scannedText))
         {
             robotSpawnPosition.gameObject.SetActive(true);
             yield return new WaitForEndOfFrame();
-            robotPartReplacer.ReplacePartsFromText(str, true);
+            robotPartReplacer.ReplacePartsFromText(scannedText, true);
             savePopUp.gameObject.SetActive(true);
             resetButton.gameObject.SetActive(false);
         }
@@ -184,7 +184,7 @@ public class RobotQRCodeScanner : MonoBehaviour
         else
         {
             Debug.Log("WE IN THERE");
-            testText.text = "QR Code was not in a valid format: " + str;
+            testText.text = "QR Code was not in a valid format: " + scannedText;
             SaveRobot(false);
         }
         //Scanning is done.
