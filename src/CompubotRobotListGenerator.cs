@@ -11,7 +11,7 @@ public class CompubotRobotListGenerator : MonoBehaviour
     [SerializeField]
     private Transform parentObject;
 
-    private Dictionary<string, RobotSelectorButton> robotSpawnerList;
+    private Dictionary<string, RobotSelectorButton> robotButtons;
 
     protected event System.Action<string> robotSelected;
 
@@ -32,7 +32,7 @@ public class CompubotRobotListGenerator : MonoBehaviour
 	void Start () 
     {
 		Dictionary<string, string> robotDictionary = Managers.RobotFileLoader.SavedRobotDictionary;
-		robotSpawnerList = new Dictionary<string, RobotSelectorButton> ();
+		robotButtons = new Dictionary<string, RobotSelectorButton> ();
 		foreach (KeyValuePair<string, string> pair in robotDictionary)
 		{
 			GenerateButton (pair.Key);
@@ -45,15 +45,15 @@ public class CompubotRobotListGenerator : MonoBehaviour
 		foreach (KeyValuePair<string, string> pair in robotDictionary)
 		{
             string key = pair.Key;
-            if (robotSpawnerList.ContainsKey(pair.Key))
+            if (robotButtons.ContainsKey(pair.Key))
             {
-                robotSpawnerList[key].UnregisterRobotSelectedListener(SelectRobot);
-                Destroy(robotSpawnerList[key].gameObject);
-                robotSpawnerList.Remove(key);
+                robotButtons[key].UnregisterRobotSelectedListener(SelectRobot);
+                Destroy(robotButtons[key].gameObject);
+                robotButtons.Remove(key);
             }
 		}
 
-        robotSpawnerList.Clear();
+        robotButtons.Clear();
         foreach (KeyValuePair<string, string> pair in robotDictionary)
         {
             GenerateButton(pair.Key);
@@ -63,15 +63,15 @@ public class CompubotRobotListGenerator : MonoBehaviour
 	public void GenerateButton (string robotName)
 	{
 		GameObject robotButton = UnityLib.SceneUtil.InstantiatePrefabAtTransform (robotButtonPrefab, parentObject.transform, true);
-		RobotSelectorButton buttonState = robotButton.GetComponent<RobotSelectorButton> ();
-		if(buttonState != null)
+		RobotSelectorButton selectorButton = robotButton.GetComponent<RobotSelectorButton> ();
+		if(selectorButton != null)
 		{
-			robotSpawnerList [robotName] = buttonState;
-			LoadRobotSprite (buttonState, robotName);
+			robotButtons [robotName] = selectorButton;
+			LoadRobotSprite (selectorButton, robotName);
 
-			buttonState.mRobotName = robotName;
+			selectorButton.mRobotName = robotName;
 
-            buttonState.RegisterRobotSelectedListener(SelectRobot);
+            selectorButton.RegisterRobotSelectedListener(SelectRobot);
 
         }
         else
@@ -89,12 +89,12 @@ public class CompubotRobotListGenerator : MonoBehaviour
 			robotSelectorButton.TurnOffImage ();
 			return;
 		}
-		int left = loadedTexture.width;
+		int width = loadedTexture.width;
 		int height = loadedTexture.height;
 
 		Sprite loadedSprite = Sprite.Create (
 			loadedTexture, 
-			new Rect (x: 0, y: 0, width: left, height: height), 
+			new Rect (x: 0, y: 0, width: width, height: height), 
 			new Vector2 (0.5f, 0.5f));
 
 		loadedTexture = null;
@@ -104,11 +104,11 @@ public class CompubotRobotListGenerator : MonoBehaviour
 	public void RemoveRobotFromList()
 	{
 		string robotName = Managers.RobotFileLoader.CurrentRobotName;
-		if(robotSpawnerList.ContainsKey(robotName))
+		if(robotButtons.ContainsKey(robotName))
 		{
-			robotSpawnerList [robotName].UnregisterRobotSelectedListener (SelectRobot);
-			Destroy (robotSpawnerList [robotName].gameObject);
-			robotSpawnerList.Remove (robotName);
+			robotButtons [robotName].UnregisterRobotSelectedListener (SelectRobot);
+			Destroy (robotButtons [robotName].gameObject);
+			robotButtons.Remove (robotName);
 		}
 		Managers.HUD.ShowGenericMessage ("Robot: " + robotName + " has been deleted", 3);
 	}
@@ -128,12 +128,12 @@ public class CompubotRobotListGenerator : MonoBehaviour
         robotSelected -= listener;
     }
 
-    protected void DispatchRobotSelected(string listener)
+    protected void DispatchRobotSelected(string robotName)
     {
         if (robotSelected == null)
         {
             return;
         }
-        robotSelected(listener);
+        robotSelected(robotName);
     }
 }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 public class PhotoFileManager : MonoBehaviour {
 	
 	public List<string> photoFilesList;
-	private int currentFileLineNum;
+	private int currentPhotoIndex;
 	
 	
 	public const int MaxNumFiles = 15;
@@ -14,7 +14,7 @@ public class PhotoFileManager : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 
-		string folderPath = string.Format(FileIOConstants.GetRobotIconsFolderPath());
+		string folderPath = FileIOConstants.GetRobotIconsFolderPath();
 		if (!Directory.Exists(folderPath)) {
 			Directory.CreateDirectory(folderPath);
 		}
@@ -50,9 +50,8 @@ public class PhotoFileManager : MonoBehaviour {
 			return null;
 		}
 
-		currentFileLineNum = 0;
-		string fileName = photoFilesList[0];
-		return fileName;
+		currentPhotoIndex = 0;
+		return photoFilesList[0];
 	}
 
 	public string GoToNextPhotoName()
@@ -61,10 +60,10 @@ public class PhotoFileManager : MonoBehaviour {
 		{
 			return null;
 		}
-		currentFileLineNum ++;
-		ConvertCurrentLineNum();
+		currentPhotoIndex ++;
+		WrapCurrentPhotoIndex();
 
-		return photoFilesList[currentFileLineNum];
+		return photoFilesList[currentPhotoIndex];
 	}
 
 	public string GoToPrevPhotoName()
@@ -73,10 +72,10 @@ public class PhotoFileManager : MonoBehaviour {
 		{
 			return null;
 		}
-		currentFileLineNum --;
-		ConvertCurrentLineNum();
+		currentPhotoIndex --;
+		WrapCurrentPhotoIndex();
 
-		return photoFilesList[currentFileLineNum];
+		return photoFilesList[currentPhotoIndex];
 	}
 
 	public string GetCurrentPhotoName()
@@ -86,8 +85,8 @@ public class PhotoFileManager : MonoBehaviour {
 			Debug.LogWarning("No photos are available");
 			return null;
 		}
-		ConvertCurrentLineNum();
-		return photoFilesList[currentFileLineNum];
+		WrapCurrentPhotoIndex();
+		return photoFilesList[currentPhotoIndex];
 	}
 
 	public Texture2D LoadPhoto(string fileName)
@@ -116,7 +115,7 @@ public class PhotoFileManager : MonoBehaviour {
 		{
 			return;
 		}
-		DeletePhoto(photoFilesList[currentFileLineNum]);
+		DeletePhoto(photoFilesList[currentPhotoIndex]);
 	}
 
 	private void DeletePhoto(string fileName)
@@ -129,7 +128,7 @@ public class PhotoFileManager : MonoBehaviour {
 			if (photoFilesList.Contains(fileName))
 			{
 				photoFilesList.Remove(fileName);
-				ConvertCurrentLineNum();
+				WrapCurrentPhotoIndex();
 			}
 			else
 			{
@@ -160,15 +159,15 @@ public class PhotoFileManager : MonoBehaviour {
 		return false;
 	}
 
-	private void ConvertCurrentLineNum()
+	private void WrapCurrentPhotoIndex()
 	{
-		if (currentFileLineNum < 0)
+		if (currentPhotoIndex < 0)
 		{
-			currentFileLineNum = photoFilesList.Count -1;
+			currentPhotoIndex = photoFilesList.Count -1;
 		}
-		else if (currentFileLineNum > photoFilesList.Count -1)
+		else if (currentPhotoIndex > photoFilesList.Count -1)
 		{
-			currentFileLineNum = 0;
+			currentPhotoIndex = 0;
 		}
 	}
 }

@@ -107,7 +107,7 @@ public class RobotQRCodeScanner : MonoBehaviour
         robotSpawnOriginalPos = robotSpawnPosition.transform.position;
         robotSpawnOriginalRot = robotSpawnPosition.transform.rotation;
 
-        qrController.e_QRScanFinished += onScanFinished;
+        qrController.e_QRScanFinished += OnScanFinished;
         resetButton.gameObject.SetActive(false);
     }
 
@@ -116,34 +116,34 @@ public class RobotQRCodeScanner : MonoBehaviour
         //test
         if (Input.GetKeyDown(KeyCode.B))
         {
-            StartCoroutine(StartingCoroutine());
+            StartCoroutine(TestScanCoroutine());
         }
     }
 
-    private IEnumerator StartingCoroutine()
+    private IEnumerator TestScanCoroutine()
     {
         yield return new WaitForEndOfFrame();
-        onScanFinished(("TestRobot|A04|L03|B03|H04"));
+        OnScanFinished("TestRobot|A04|L03|B03|H04");
     }
 
     //Called after scanning is done, main function for createting robots.
-    void onScanFinished(string str)
+    void OnScanFinished(string scannedText)
     {
         if (!canScan)
             return;
 
-        if (str.IndexOf('|') == -1)
+        if (scannedText.IndexOf('|') == -1)
         {
             Debug.Log("Could not find '|' in Robot text, ending string parsing");
             return;
         }
 
-        StartCoroutine(OnScanCoroutine(str));
+        StartCoroutine(OnScanCoroutine(scannedText));
     }
 
-    private IEnumerator OnScanCoroutine(string str)
+    private IEnumerator OnScanCoroutine(string scannedText)
     {
-        testText.text = str;
+        testText.text = scannedText;
 
         //spawn the robot in front of the scanner
         robotSpawnPosition.transform.rotation = robotSpawnOriginalRot;
@@ -160,9 +160,9 @@ public class RobotQRCodeScanner : MonoBehaviour
 
 
         //Get the text until the first '|' symbol, this is the robots name.
-        string robotName = str.Substring(0, str.IndexOf('|'));
+        string robotName = scannedText.Substring(0, scannedText.IndexOf('|'));
         //The remaining portion of the string is the robot data.
-        string robotData = str.Substring(str.IndexOf("|"), str.Length - str.IndexOf("|"));
+        string robotData = scannedText.Substring(scannedText.IndexOf("|"), scannedText.Length - scannedText.IndexOf("|"));
 
         //If there's already a robot named that, change it to something unique until its unique...
         while (Managers.RobotFileLoader.CheckIfRobotExists(robotName))
@@ -172,19 +172,19 @@ public class RobotQRCodeScanner : MonoBehaviour
 
         curSaveFileData = robotName + robotData;
 
-        if (robotPartReplacer.IsValidTextFormat(str))
+        if (robotPartReplacer.IsValidTextFormat(scannedText))
         {
             robotSpawnPosition.gameObject.SetActive(true);
             yield return new WaitForEndOfFrame();
-            robotPartReplacer.ReplacePartsFromText(str, true);
-            savePopUp.gameObject.gameObject.SetActive(true);
+            robotPartReplacer.ReplacePartsFromText(scannedText, true);
+            savePopUp.gameObject.SetActive(true);
             resetButton.gameObject.SetActive(false);
         }
         //Was not a robot or had more robot parts than we have!
         else
         {
             Debug.Log("WE IN THERE");
-            testText.text = "QR Code was not in a valid format: " + str;
+            testText.text = "QR Code was not in a valid format: " + scannedText;
             SaveRobot(false);
         }
         //Scanning is done.
