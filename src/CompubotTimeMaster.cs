@@ -16,11 +16,11 @@ public class CompubotTimeMaster : MonoBehaviour
 		
 		Managers.TimeManager.ResumeTime ();
 
-		if(Managers.TimeManager.GetTimeRatio() == 1.0f)
+		if(Managers.TimeManager.GetTimeRatio() == TimeManager.NormalSpeed)
 		{
 			m1XSpeedOnImage.gameObject.SetActive (true);
 		}
-		else if(Managers.TimeManager.GetTimeRatio() == 3.0f)
+		else if(Managers.TimeManager.GetTimeRatio() == TimeManager.FastSpeed)
 		{
 			m2XSpeedOnImage.gameObject.SetActive (true);
 		}
@@ -32,7 +32,7 @@ public class CompubotTimeMaster : MonoBehaviour
 
 	public void TurnOn1XSpeed ()
 	{
-		Managers.TimeManager.SetTimeRatio (1, true, true);
+		Managers.TimeManager.SetTimeRatio (TimeManager.NormalSpeed, true, true);
 		
 		m1XSpeedOnImage.gameObject.SetActive (true);
 		m2XSpeedOnImage.gameObject.SetActive (false);
@@ -41,7 +41,7 @@ public class CompubotTimeMaster : MonoBehaviour
 
 	public void TurnOn2XSpeed ()
 	{
-		Managers.TimeManager.SetTimeRatio (3, true, true);
+		Managers.TimeManager.SetTimeRatio (TimeManager.FastSpeed, true, true);
 		m1XSpeedOnImage.gameObject.SetActive (false);
 		m2XSpeedOnImage.gameObject.SetActive (true);
 		m3XSpeedOnImage.gameObject.SetActive (false);
@@ -49,7 +49,7 @@ public class CompubotTimeMaster : MonoBehaviour
 
 	public void TurnOn3XSpeed ()
 	{
-		Managers.TimeManager.SetTimeRatio (9, true, true);
+		Managers.TimeManager.SetTimeRatio (TimeManager.FastestSpeed, true, true);
 		m1XSpeedOnImage.gameObject.SetActive (false);
 		m2XSpeedOnImage.gameObject.SetActive (false);
 		m3XSpeedOnImage.gameObject.SetActive (true);
