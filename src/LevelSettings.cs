@@ -52,19 +52,19 @@ public class LevelSettings : MonoBehaviour
 			return false;
 		}
 
-		bool flag = true;
+		bool allBlocksActivated = true;
 
 		if (mBlocksRequired.Count > 0) {
 			foreach (ActivateBlock block in mBlocksRequired) {
 				if (!block.IsActivated) {
-					flag = false;
+					allBlocksActivated = false;
 					Debug.Log ("Found a block that was not activated yet. Go back and activate it to win");
 				}
 			}
 		} else {
-			flag = true;
+			allBlocksActivated = true;
 		}
 
-		return flag;
+		return allBlocksActivated;
 	}
 }

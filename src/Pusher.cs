@@ -364,25 +364,25 @@ public class Pusher : Obstacle {
 			Vector3 realPlayerPos = new Vector3 (playerPos.x * vectorToUse.x, playerPos.y * vectorToUse.y, playerPos.z * vectorToUse.z);
 			Vector3 realPlayerPos2 = new Vector3 (playerPos.x * Mathf.Abs(transform.forward.x), playerPos.y * Mathf.Abs(transform.forward.y), playerPos.z * Mathf.Abs(transform.forward.z));
 
-			bool flag = false;
+			bool hasFoundPlayer = false;
 
 			Debugger.Log ("DISTANCE: " + (player.mCurrentPosition - mCurrentPosition));
 
 			if (realPlayerPos == realMyPos) {
 				if (total > 0) {
 					if (Vector3.Dot(realMyPos2, Vector3.one) >= Vector3.Dot(realPlayerPos2, Vector3.one) && Vector3.Dot(realMyPos2, Vector3.one) - Vector3.Dot(realPlayerPos2, Vector3.one) < mPusherMoveDistance) {
-						flag = true;
+						hasFoundPlayer = true;
 						mFoundPlayer = player;
 					}
 				} else {
 					if (Vector3.Dot(realMyPos2, Vector3.one) <= Vector3.Dot(realPlayerPos2, Vector3.one) && Vector3.Dot(realPlayerPos2, Vector3.one) - Vector3.Dot(realMyPos2, Vector3.one) < mPusherMoveDistance) {
-						flag = true;
+						hasFoundPlayer = true;
 						mFoundPlayer = player;
 					}
 				}
 			}
             
-			if (flag) {
+			if (hasFoundPlayer) {
 				return true;
 			}
 		}

@@ -63,16 +63,16 @@ public class Teleporter : Obstacle {
 			return;
 		}
 
-		bool flag = false;
+		bool playerOnEitherTeleporter = false;
 
 		foreach (CompubotPlayer player in gameMaster.PlayerList) {
 			if (mLinkedTeleporter.mCurrentPosition == player.mCurrentPosition || mCurrentPosition == player.mCurrentPosition) {
-				flag = true;
+				playerOnEitherTeleporter = true;
 			}
 		}
 
 		if (mTriggeredTeleporter) {
-			mTriggeredTeleporter = flag;
+			mTriggeredTeleporter = playerOnEitherTeleporter;
 		}
 
 		foreach (CompubotPlayer player in gameMaster.PlayerList) {
