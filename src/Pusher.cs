@@ -357,12 +357,12 @@ public class Pusher : Obstacle {
 		Debugger.Log ("VariablesToCheckVector: " + vectorToUse);
 
 		Vector3 realMyPos = new Vector3 (myPos.x * vectorToUse.x, myPos.y * vectorToUse.y, myPos.z * vectorToUse.z);
-		Vector3 realMyPos2 = new Vector3 (myPos.x * Mathf.Abs(transform.forward.x), myPos.y * Mathf.Abs(transform.forward.y), myPos.z * Mathf.Abs(transform.forward.z));
+		Vector3 myPosAlongForward = new Vector3 (myPos.x * Mathf.Abs(transform.forward.x), myPos.y * Mathf.Abs(transform.forward.y), myPos.z * Mathf.Abs(transform.forward.z));
 
 		foreach (CompubotPlayer player in mRobotList) {
 			Vector3 playerPos = player.mCurrentPosition;
 			Vector3 realPlayerPos = new Vector3 (playerPos.x * vectorToUse.x, playerPos.y * vectorToUse.y, playerPos.z * vectorToUse.z);
-			Vector3 realPlayerPos2 = new Vector3 (playerPos.x * Mathf.Abs(transform.forward.x), playerPos.y * Mathf.Abs(transform.forward.y), playerPos.z * Mathf.Abs(transform.forward.z));
+			Vector3 playerPosAlongForward = new Vector3 (playerPos.x * Mathf.Abs(transform.forward.x), playerPos.y * Mathf.Abs(transform.forward.y), playerPos.z * Mathf.Abs(transform.forward.z));
 
 			bool hasFoundPlayer = false;
 
@@ -370,12 +370,12 @@ public class Pusher : Obstacle {
 
 			if (realPlayerPos == realMyPos) {
 				if (total > 0) {
-					if (Vector3.Dot(realMyPos2, Vector3.one) >= Vector3.Dot(realPlayerPos2, Vector3.one) && Vector3.Dot(realMyPos2, Vector3.one) - Vector3.Dot(realPlayerPos2, Vector3.one) < mPusherMoveDistance) {
+					if (Vector3.Dot(myPosAlongForward, Vector3.one) >= Vector3.Dot(playerPosAlongForward, Vector3.one) && Vector3.Dot(myPosAlongForward, Vector3.one) - Vector3.Dot(playerPosAlongForward, Vector3.one) < mPusherMoveDistance) {
 						hasFoundPlayer = true;
 						mFoundPlayer = player;
 					}
 				} else {
-					if (Vector3.Dot(realMyPos2, Vector3.one) <= Vector3.Dot(realPlayerPos2, Vector3.one) && Vector3.Dot(realPlayerPos2, Vector3.one) - Vector3.Dot(realMyPos2, Vector3.one) < mPusherMoveDistance) {
+					if (Vector3.Dot(myPosAlongForward, Vector3.one) <= Vector3.Dot(playerPosAlongForward, Vector3.one) && Vector3.Dot(playerPosAlongForward, Vector3.one) - Vector3.Dot(myPosAlongForward, Vector3.one) < mPusherMoveDistance) {
 						hasFoundPlayer = true;
 						mFoundPlayer = player;
 					}
