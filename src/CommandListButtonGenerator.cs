@@ -293,9 +293,9 @@ public class CommandListButtonGenerator : MonoBehaviour {
 
     void ReorganiseMemorySlots() {
         int currentCommandIndex = 0; // index for the commands list
-        int numRobottCommands = mRobotCommandList.Count;
+        int numRobotCommands = mRobotCommandList.Count;
         foreach (MemorySlot memorySlot in mMemorySlotList) {
-            if (currentCommandIndex >= numRobottCommands) {
+            if (currentCommandIndex >= numRobotCommands) {
                 memorySlot.mRobotCommand = null;
             }
             else {

@@ -540,7 +540,7 @@ public class CompubotGameMaster : MonoBehaviour
         mNumFinishedCommandQueues = 0;
         mLevelGrid.ResetPosition();
         SetPlayersToStartPosition();
-        bool comandExecuted = false;
+        bool commandExecuted = false;
         foreach (CommandQueue commandQueue in mCommandQueueList)
         {
             commandQueue.RunAllCommands();
@@ -548,10 +548,10 @@ public class CompubotGameMaster : MonoBehaviour
             FreezePlayer(commandQueue.TargetPlayer, false);
             if (commandQueue.CommandsToRunList.Count > 0)
             {
-                comandExecuted = true;
+                commandExecuted = true;
             }
         }
-        if (comandExecuted)
+        if (commandExecuted)
         {
             Debug.Log("Sending Event: PlayButton_On_World" + Managers.LevelManager.CurrentSection + "_Level_" + Managers.LevelManager.CurrentLevel);
             SA.Analytics.Google.Manager.Client.SendEventHit("CompubotPlus", "PlayButton_On_World" + Managers.LevelManager.CurrentSection + "_Level_" + Managers.LevelManager.CurrentLevel, string.Empty, -1, false);

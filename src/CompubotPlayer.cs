@@ -109,10 +109,10 @@ public class CompubotPlayer : MonoBehaviour
 		StartCoroutine (DestroyPlayerCoroutine (timeToWait));
 	}
 
-	IEnumerator DestroyPlayerCoroutine(float timeTowait)
+	IEnumerator DestroyPlayerCoroutine(float timeToWait)
 	{
-		CompubotGameMaster.instance.DestroyPlayer (timeTowait);
-		yield return Managers.TimeManager.WaitForTime (timeTowait);
+		CompubotGameMaster.instance.DestroyPlayer (timeToWait);
+		yield return Managers.TimeManager.WaitForTime (timeToWait);
 		if(mDestroyedParticlePrefab != null)
 		{
 			GameObject destroyedParticlePrefab = UnityLib.SceneUtil.InstantiatePrefabAtTransform (mDestroyedParticlePrefab, this.transform.parent.transform, false);
