@@ -74,15 +74,15 @@ public class CommandForward : RobotCommand
                 Vector3 modPos = new Vector3(0f,0.4f, 0f);
                 float delay = 0.4f;
                 float delayTimer = 0f;
-                float mExtraTime = 0.2f;
+                float extraTime = 0.2f;
 
                 if (Managers.SelectedRobot.IsUsingRoboMouse)
                 {
                     modPos = new Vector3(0f, 0f, 0f);
-                    mExtraTime = 0f;
+                    extraTime = 0f;
                 }
 
-                float newDuration = mDuration - delay - mExtraTime;
+                float newDuration = mDuration - delay - extraTime;
 
                 StartCoroutine(DelayedBlockHighlight(targetPlayer, 0.6f));
 

@@ -33,8 +33,8 @@ public class CommandInputHandlerMaster : MonoBehaviour {
 			Debugger.LogError("Command Priority Transform was not set");
 		}
 
-		MemorySlot[] mMemorySlotList = FindObjectsOfType<MemorySlot>();
-		foreach (MemorySlot slot in mMemorySlotList)
+		MemorySlot[] memorySlots = FindObjectsOfType<MemorySlot>();
+		foreach (MemorySlot slot in memorySlots)
 		{
 			if (slot.IsInBetweenSlot)
 			{

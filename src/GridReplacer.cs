@@ -21,13 +21,13 @@ public class GridReplacer : MonoBehaviour
             return;
         }
 
-        Transform mGridParent = mGridPlane.transform.parent;
+        Transform gridParent = mGridPlane.transform.parent;
 
         Destroy(mGridPlane);
 
         GameObject replacementGridPlane = Managers.LevelManager.GetCurrentEnvironmentSettings().GridPrefab;
 
-        mGridPlane = SceneUtil.InstantiatePrefabAtTransform(replacementGridPlane, mGridParent, false);
+        mGridPlane = SceneUtil.InstantiatePrefabAtTransform(replacementGridPlane, gridParent, false);
 
         // Set default scale and position
         mGridPlane.transform.localPosition = Vector3.zero;
