@@ -34,7 +34,7 @@ public class FunctionCommandLinker : MonoBehaviour {
 
 		if (mMyCommand != null)
 		{
-			mMyCommand.UnregisterCommandPlayedListener(LinkToNewCommand2);
+			mMyCommand.UnregisterCommandPlayedListener(LinkToNewCommand);
 			mMyCommand.UnregisterCommandFinishedListener(ResetLink);
 		}
 	}
@@ -47,7 +47,7 @@ public class FunctionCommandLinker : MonoBehaviour {
 	public void SetMyCommand(RobotCommand command)
 	{
 		mMyCommand = command;
-		mMyCommand.RegisterCommandPlayedListener(LinkToNewCommand2);
+		mMyCommand.RegisterCommandPlayedListener(LinkToNewCommand);
 		mMyCommand.RegisterCommandFinishedListener(ResetLink);
 	}
 
@@ -56,7 +56,7 @@ public class FunctionCommandLinker : MonoBehaviour {
 		mCursorObject = gameObject;
 	}
 
-	private void LinkToNewCommand2(RobotCommand command)
+	private void LinkToNewCommand(RobotCommand command)
 	{
 		if (mSourceCommand != null)
 		{
