@@ -25,7 +25,6 @@ public class CommandForward : RobotCommand
     {
         float timer = 0f;
 
-        CompubotPlayer player = targetPlayer;
         CompubotGameMaster gameMaster = CompubotGameMaster.instance;
 
         if (targetPlayer != null)

@@ -27,7 +27,6 @@ public class CommandJump : RobotCommand
     protected override IEnumerator PlayCommandCoroutine(CompubotPlayer targetPlayer)
     {
         float timer = 0;
-        CompubotPlayer player = targetPlayer;
         CompubotGameMaster gameMaster = CompubotGameMaster.instance;
 
         if (targetPlayer != null)

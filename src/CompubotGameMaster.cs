@@ -692,8 +692,7 @@ public class CompubotGameMaster : MonoBehaviour
 
     public Vector3 FindWalkableDirection(Vector3 startPosition, bool canFall)
     {
-        Vector3 gridPosition = startPosition;
-        return LevelGrid.FindWalkableDirection(gridPosition, canFall);
+        return LevelGrid.FindWalkableDirection(startPosition, canFall);
     }
 
     public bool Activate(Vector3 startPosition)

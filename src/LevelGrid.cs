@@ -109,7 +109,7 @@ public class LevelGrid : MonoBehaviour {
         for (int i = 0; i < gridWidth; i++) {
             for (int j = 0; j < gridHeight; j++) {
                 for (int k = 0; k < gridDepth; k++) {
-                    Gizmos.DrawWireCube(new Vector3((float)i * tileWidth + tileWidth / 2f, (float)j * tileHeight + tileHeight / 2f, (float)k * tileDepth + tileDepth / 2f) + transform.position, new Vector3(tileWidth, tileHeight, tileDepth));
+                    Gizmos.DrawWireCube(new Vector3(i * tileWidth + tileWidth / 2f, j * tileHeight + tileHeight / 2f, k * tileDepth + tileDepth / 2f) + transform.position, new Vector3(tileWidth, tileHeight, tileDepth));
                 }
             }
         }
@@ -143,7 +143,7 @@ public class LevelGrid : MonoBehaviour {
                 startBlock.PlayerObject.SetToStartPosition(tileHeight);
                 startBlock.ShowPlayer(true);
 
-                GameObject startBeam = UnityLib.SceneUtil.InstantiatePrefabAtTransform(Managers.LevelManager.GetStartBeamInCurrentLevel(), gp.gridSnapper.transform, true);
+                UnityLib.SceneUtil.InstantiatePrefabAtTransform(Managers.LevelManager.GetStartBeamInCurrentLevel(), gp.gridSnapper.transform, true);
             }
         }
 
@@ -388,8 +388,7 @@ public class LevelGrid : MonoBehaviour {
             gridVector = RoundVectorToInt(gridVector);
 
             if (DoVectorsMatch(gridVector, newTargetVector, canFall)) {
-                Vector3 walkableVector = gridVector - newTargetVector;
-                return walkableVector;
+                return gridVector - newTargetVector;
             }
         }
 
