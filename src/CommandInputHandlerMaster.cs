@@ -19,7 +19,7 @@ public class CommandInputHandlerMaster : MonoBehaviour {
 
 	public Canvas MainCanvas
 	{
-		get { return mMainCanvas;; }
+		get { return mMainCanvas; }
 	}
 
 	public Transform CommandPriorityTransform {

@@ -68,7 +68,6 @@ public class CommandTurn : RobotCommand
             }
 
             player.transform.eulerAngles = targetEuler;
-            player.transform.eulerAngles = targetEuler;
         }
 
         yield return null;
