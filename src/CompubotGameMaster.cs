@@ -772,7 +772,7 @@ public class CompubotGameMaster : MonoBehaviour
             mFinishedCommandQueues.Add(commandQueue);
         }
 
-        List<CommandQueue> copyList = mFinishedCommandQueues;
+        List<CommandQueue> finishedQueues = mFinishedCommandQueues;
 
         int numMatchingCommands = 0;
         bool runCommand = false;
@@ -810,30 +810,30 @@ public class CompubotGameMaster : MonoBehaviour
             }
 
             // If the next command is conflicting, then don't perform any commands for that robot
-            foreach (CommandQueue commandQueue2 in copyList)
+            foreach (CommandQueue finishedQueue in finishedQueues)
             {
-                if (commandQueue2.IsComplete() == false)
+                if (finishedQueue.IsComplete() == false)
                 {
-                    commandQueue2.CheckNextCommandForConflicts();
+                    finishedQueue.CheckNextCommandForConflicts();
                 }
             }
 
             // If the command queue does not have a function, then immediately run the commands once they're spotted to save space
-            foreach (CommandQueue commandQueue2 in copyList)
+            foreach (CommandQueue finishedQueue in finishedQueues)
             {
-                if (commandQueue2.IsComplete() == false && commandQueue2.GetComponent<CommandFunction>() == null)
+                if (finishedQueue.IsComplete() == false && finishedQueue.GetComponent<CommandFunction>() == null)
                 {
-                    commandQueue2.CheckAndRunNextCommand();
+                    finishedQueue.CheckAndRunNextCommand();
                 }
             }
 
             // If another command queue won't run until it finds a conflict or until a function is found, then run the next command!
-            foreach (CommandQueue commandQueue2 in copyList)
+            foreach (CommandQueue finishedQueue in finishedQueues)
             {
-                CommandFunction commandFunction = commandQueue2.GetComponent<CommandFunction>();
-                if (commandQueue2.IsComplete() == false && commandFunction != null)
+                CommandFunction commandFunction = finishedQueue.GetComponent<CommandFunction>();
+                if (finishedQueue.IsComplete() == false && commandFunction != null)
                 {
-                    commandQueue2.CheckAndRunNextCommand();
+                    finishedQueue.CheckAndRunNextCommand();
                 }
             }
             mFinishedCommandQueues.Clear();
