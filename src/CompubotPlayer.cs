@@ -115,8 +115,8 @@ public class CompubotPlayer : MonoBehaviour
 		yield return Managers.TimeManager.WaitForTime (timeToWait);
 		if(mDestroyedParticlePrefab != null)
 		{
-			GameObject destroyedParticlePrefab = UnityLib.SceneUtil.InstantiatePrefabAtTransform (mDestroyedParticlePrefab, this.transform.parent.transform, false);
-			destroyedParticlePrefab.transform.position = this.transform.position;
+			GameObject destroyedParticleObject = UnityLib.SceneUtil.InstantiatePrefabAtTransform (mDestroyedParticlePrefab, this.transform.parent.transform, false);
+			destroyedParticleObject.transform.position = this.transform.position;
 		}
 		this.gameObject.SetActive (false);
 	}

@@ -133,8 +133,8 @@ public class Crusher : Obstacle {
               mCurrentRealPosition + startPosition, mCurrentRealPosition, time / crushLength);
       mMeshObject.transform.position = lerpVector;
 
-      float particleLerpVector = Mathf.Lerp(1.0f, 0.0f, time / crushLength);
-      mCrusherParticleMesh.transform.localScale = new Vector3(1, particleLerpVector, 1);
+      float particleLerpScale = Mathf.Lerp(1.0f, 0.0f, time / crushLength);
+      mCrusherParticleMesh.transform.localScale = new Vector3(1, particleLerpScale, 1);
 
       yield return new WaitForEndOfFrame();
     }

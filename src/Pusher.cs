@@ -145,7 +145,7 @@ public class Pusher : Obstacle {
 		mFireParticle.Play();
 
 		float time = 0f;
-		float crushLength = 0.4f;
+		float pushLength = 0.4f;
 
 		bool continueCoroutine = true;
 
@@ -173,11 +173,11 @@ public class Pusher : Obstacle {
 		float timer = 0f;
 
 
-		while (time < crushLength) {
+		while (time < pushLength) {
 			time += Time.deltaTime * Managers.TimeManager.GetTimeRatio();
 
-			if (time < crushLength/2) {
-				Vector3 lerpScale = Vector3.Lerp(Vector3.zero, mObjectToLaunchOriginalScale, (time * 2)/crushLength);
+			if (time < pushLength/2) {
+				Vector3 lerpScale = Vector3.Lerp(Vector3.zero, mObjectToLaunchOriginalScale, (time * 2)/pushLength);
 				mObjectToLaunch.transform.localScale = lerpScale;
 			}
 
@@ -191,11 +191,11 @@ public class Pusher : Obstacle {
 				yield break;
 			}
 
-			Vector3 lerpVector = Vector3.Lerp(mObjectToLaunchRealWorldPosition + startPosition, mObjectToLaunchRealWorldPosition, time / crushLength);
+			Vector3 lerpVector = Vector3.Lerp(mObjectToLaunchRealWorldPosition + startPosition, mObjectToLaunchRealWorldPosition, time / pushLength);
 			mObjectToLaunch.transform.localPosition = lerpVector;
 
 			if (currentPlayer != null) {
-				Vector3 lerpVectorPlayer = Vector3.Lerp(originalPosition, targetPosition, time / crushLength);
+				Vector3 lerpVectorPlayer = Vector3.Lerp(originalPosition, targetPosition, time / pushLength);
 				currentPlayer.transform.localPosition = lerpVectorPlayer;
 			}
 
