@@ -130,7 +130,7 @@ public class CommandFunction : RobotCommand
         mExtraMemoryBar = null;
     }
 
-    public void SetMasterQueue(CommandFunction masterFunction)
+    public void SetMasterFunction(CommandFunction masterFunction)
     {
         mMasterFunction = masterFunction;
     }

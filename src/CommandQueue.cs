@@ -303,7 +303,7 @@ public class CommandQueue : MonoBehaviour {
             copyCommand.mIsMasterQueue = false;
 
             if (copyCommand.MasterFunction == null) {
-                copyCommand.SetMasterQueue(functionCommand);
+                copyCommand.SetMasterFunction(functionCommand);
             }
             copyCommand.MyCommandQueue.commandFinished = commandFinished;
         }
