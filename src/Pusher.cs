@@ -344,11 +344,11 @@ public class Pusher : Obstacle {
 
 
 	bool FindPlayersInRange() {
-		Vector3 variablesToCheck = transform.forward;
-		float total = 0f;
-		total += variablesToCheck.x;
-		total += variablesToCheck.y;
-		total += variablesToCheck.z;
+		Vector3 forwardVector = transform.forward;
+		float forwardVectorSign = 0f;
+		forwardVectorSign += forwardVector.x;
+		forwardVectorSign += forwardVector.y;
+		forwardVectorSign += forwardVector.z;
 
 		Vector3 myPos = mCurrentPosition;
 		Vector3 vectorToUse = transform.forward;
@@ -369,7 +369,7 @@ public class Pusher : Obstacle {
 			Debugger.Log ("DISTANCE: " + (player.mCurrentPosition - mCurrentPosition));
 
 			if (realPlayerPos == realMyPos) {
-				if (total > 0) {
+				if (forwardVectorSign > 0) {
 					if (Vector3.Dot(myPosAlongForward, Vector3.one) >= Vector3.Dot(playerPosAlongForward, Vector3.one) && Vector3.Dot(myPosAlongForward, Vector3.one) - Vector3.Dot(playerPosAlongForward, Vector3.one) < mPusherMoveDistance) {
 						hasFoundPlayer = true;
 						mFoundPlayer = player;
