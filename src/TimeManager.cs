@@ -31,12 +31,12 @@ public class TimeManager : MonoBehaviour
 
 	// Set Speed for game (Normal and Fast)
     
-	public void SetTimeRatio(float time, bool analytics = true, bool saveTimeRatio = true)
+	public void SetTimeRatio(float timeRatio, bool analytics = true, bool saveTimeRatio = true)
 	{
         if (analytics)
-            SA.Analytics.Google.Manager.Client.SendEventHit("CompubotPlus", "Time_Ratio_Set_To_" + time.ToString("0.00"), "", -1, false);
+            SA.Analytics.Google.Manager.Client.SendEventHit("CompubotPlus", "Time_Ratio_Set_To_" + timeRatio.ToString("0.00"), "", -1, false);
 
-		mCurTimeRatio = time;
+		mCurTimeRatio = timeRatio;
         if (saveTimeRatio) {
 		    mSavedTimeRatio = mCurTimeRatio;
         }
