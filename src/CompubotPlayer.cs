@@ -109,14 +109,14 @@ public class CompubotPlayer : MonoBehaviour
 		StartCoroutine (DestroyPlayerCoroutine (timeToWait));
 	}
 
-	IEnumerator DestroyPlayerCoroutine(float timeTowait)
+	IEnumerator DestroyPlayerCoroutine(float timeToWait)
 	{
-		CompubotGameMaster.instance.DestroyPlayer (timeTowait);
-		yield return Managers.TimeManager.WaitForTime (timeTowait);
+		CompubotGameMaster.instance.DestroyPlayer (timeToWait);
+		yield return Managers.TimeManager.WaitForTime (timeToWait);
 		if(mDestroyedParticlePrefab != null)
 		{
-			GameObject destroyedParticlePrefab = UnityLib.SceneUtil.InstantiatePrefabAtTransform (mDestroyedParticlePrefab, this.transform.parent.transform, false);
-			destroyedParticlePrefab.transform.position = this.transform.position;
+			GameObject destroyedParticleObject = UnityLib.SceneUtil.InstantiatePrefabAtTransform (mDestroyedParticlePrefab, this.transform.parent.transform, false);
+			destroyedParticleObject.transform.position = this.transform.position;
 		}
 		this.gameObject.SetActive (false);
 	}

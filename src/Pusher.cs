@@ -145,7 +145,7 @@ public class Pusher : Obstacle {
 		mFireParticle.Play();
 
 		float time = 0f;
-		float crushLength = 0.4f;
+		float pushLength = 0.4f;
 
 		bool continueCoroutine = true;
 
@@ -173,11 +173,11 @@ public class Pusher : Obstacle {
 		float timer = 0f;
 
 
-		while (time < crushLength) {
+		while (time < pushLength) {
 			time += Time.deltaTime * Managers.TimeManager.GetTimeRatio();
 
-			if (time < crushLength/2) {
-				Vector3 lerpScale = Vector3.Lerp(Vector3.zero, mObjectToLaunchOriginalScale, (time * 2)/crushLength);
+			if (time < pushLength/2) {
+				Vector3 lerpScale = Vector3.Lerp(Vector3.zero, mObjectToLaunchOriginalScale, (time * 2)/pushLength);
 				mObjectToLaunch.transform.localScale = lerpScale;
 			}
 
@@ -191,11 +191,11 @@ public class Pusher : Obstacle {
 				yield break;
 			}
 
-			Vector3 lerpVector = Vector3.Lerp(mObjectToLaunchRealWorldPosition + startPosition, mObjectToLaunchRealWorldPosition, time / crushLength);
+			Vector3 lerpVector = Vector3.Lerp(mObjectToLaunchRealWorldPosition + startPosition, mObjectToLaunchRealWorldPosition, time / pushLength);
 			mObjectToLaunch.transform.localPosition = lerpVector;
 
 			if (currentPlayer != null) {
-				Vector3 lerpVectorPlayer = Vector3.Lerp(originalPosition, targetPosition, time / crushLength);
+				Vector3 lerpVectorPlayer = Vector3.Lerp(originalPosition, targetPosition, time / pushLength);
 				currentPlayer.transform.localPosition = lerpVectorPlayer;
 			}
 
@@ -344,11 +344,11 @@ public class Pusher : Obstacle {
 
 
 	bool FindPlayersInRange() {
-		Vector3 variablesToCheck = transform.forward;
-		float total = 0f;
-		total += variablesToCheck.x;
-		total += variablesToCheck.y;
-		total += variablesToCheck.z;
+		Vector3 forwardVector = transform.forward;
+		float forwardVectorSign = 0f;
+		forwardVectorSign += forwardVector.x;
+		forwardVectorSign += forwardVector.y;
+		forwardVectorSign += forwardVector.z;
 
 		Vector3 myPos = mCurrentPosition;
 		Vector3 vectorToUse = transform.forward;
@@ -357,32 +357,32 @@ public class Pusher : Obstacle {
 		Debugger.Log ("VariablesToCheckVector: " + vectorToUse);
 
 		Vector3 realMyPos = new Vector3 (myPos.x * vectorToUse.x, myPos.y * vectorToUse.y, myPos.z * vectorToUse.z);
-		Vector3 realMyPos2 = new Vector3 (myPos.x * Mathf.Abs(transform.forward.x), myPos.y * Mathf.Abs(transform.forward.y), myPos.z * Mathf.Abs(transform.forward.z));
+		Vector3 myPosAlongForward = new Vector3 (myPos.x * Mathf.Abs(transform.forward.x), myPos.y * Mathf.Abs(transform.forward.y), myPos.z * Mathf.Abs(transform.forward.z));
 
 		foreach (CompubotPlayer player in mRobotList) {
 			Vector3 playerPos = player.mCurrentPosition;
 			Vector3 realPlayerPos = new Vector3 (playerPos.x * vectorToUse.x, playerPos.y * vectorToUse.y, playerPos.z * vectorToUse.z);
-			Vector3 realPlayerPos2 = new Vector3 (playerPos.x * Mathf.Abs(transform.forward.x), playerPos.y * Mathf.Abs(transform.forward.y), playerPos.z * Mathf.Abs(transform.forward.z));
+			Vector3 playerPosAlongForward = new Vector3 (playerPos.x * Mathf.Abs(transform.forward.x), playerPos.y * Mathf.Abs(transform.forward.y), playerPos.z * Mathf.Abs(transform.forward.z));
 
-			bool flag = false;
+			bool hasFoundPlayer = false;
 
 			Debugger.Log ("DISTANCE: " + (player.mCurrentPosition - mCurrentPosition));
 
 			if (realPlayerPos == realMyPos) {
-				if (total > 0) {
-					if (Vector3.Dot(realMyPos2, Vector3.one) >= Vector3.Dot(realPlayerPos2, Vector3.one) && Vector3.Dot(realMyPos2, Vector3.one) - Vector3.Dot(realPlayerPos2, Vector3.one) < mPusherMoveDistance) {
-						flag = true;
+				if (forwardVectorSign > 0) {
+					if (Vector3.Dot(myPosAlongForward, Vector3.one) >= Vector3.Dot(playerPosAlongForward, Vector3.one) && Vector3.Dot(myPosAlongForward, Vector3.one) - Vector3.Dot(playerPosAlongForward, Vector3.one) < mPusherMoveDistance) {
+						hasFoundPlayer = true;
 						mFoundPlayer = player;
 					}
 				} else {
-					if (Vector3.Dot(realMyPos2, Vector3.one) <= Vector3.Dot(realPlayerPos2, Vector3.one) && Vector3.Dot(realPlayerPos2, Vector3.one) - Vector3.Dot(realMyPos2, Vector3.one) < mPusherMoveDistance) {
-						flag = true;
+					if (Vector3.Dot(myPosAlongForward, Vector3.one) <= Vector3.Dot(playerPosAlongForward, Vector3.one) && Vector3.Dot(playerPosAlongForward, Vector3.one) - Vector3.Dot(myPosAlongForward, Vector3.one) < mPusherMoveDistance) {
+						hasFoundPlayer = true;
 						mFoundPlayer = player;
 					}
 				}
 			}
             
-			if (flag) {
+			if (hasFoundPlayer) {
 				return true;
 			}
 		}
