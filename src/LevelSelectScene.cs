@@ -59,7 +59,7 @@ public class LevelSelectScene : SceneViewController
             mMusicAudioAction.ExecuteAction();
         }
 
-        Managers.TimeManager.SetTimeRatio(1f);
+        Managers.TimeManager.SetTimeRatio(TimeManager.NormalSpeed);
 
         Managers.LevelManager.SetCurrentSection(mCurrentSection);
 

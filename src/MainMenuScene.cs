@@ -149,7 +149,7 @@ public class MainMenuScene : UnityLib.SceneViewController {
 
 	IEnumerator SharedStart()
 	{
-		Managers.TimeManager.SetTimeRatio(1.0f, false, false);
+		Managers.TimeManager.SetTimeRatio(TimeManager.NormalSpeed, false, false);
 
 		if( mStartAction != null )
 		{
