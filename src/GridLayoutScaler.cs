@@ -8,7 +8,7 @@ public class GridLayoutScaler : MonoBehaviour
 	[SerializeField] bool doInitialSpacing = false;
 	[SerializeField] int targetScreenSizeX = 1024;
 	[SerializeField] int targetScreenSizeY = 768;
-	private int gridELementCount;
+	private int gridElementCount;
 	private float previousGridSize;
 	private GridLayoutGroup gridLayoutGroup;
 	
@@ -33,14 +33,14 @@ public class GridLayoutScaler : MonoBehaviour
 	void Update ()
 	{
 		if( Application.isEditor ||
-		   transform.childCount != gridELementCount ||
+		   transform.childCount != gridElementCount ||
 		   ( GetComponent<GridLayoutGroup>().startAxis == GridLayoutGroup.Axis.Vertical && GetComponent<RectTransform>().rect.height != previousGridSize ) ||
 		   ( GetComponent<GridLayoutGroup>().startAxis == GridLayoutGroup.Axis.Horizontal && GetComponent<RectTransform>().rect.width != previousGridSize ) ) {
 			
 			UpdateGridLayout();
 		}
 		
-		gridELementCount = transform.childCount;
+		gridElementCount = transform.childCount;
 	}
 
 	void UpdateGridLayout()
