@@ -94,7 +94,6 @@ public class GridLayoutScaler : MonoBehaviour
 	{
 		if( previousGridSize > 0 && gridSize != previousGridSize ) {
 			var ratio = gridSize / previousGridSize;
-			var temp = GetComponent<GridLayoutGroup>();
 			GetComponent<GridLayoutGroup>().spacing = new Vector2( GetComponent<GridLayoutGroup>().spacing.x * ratio, GetComponent<GridLayoutGroup>().spacing.y * ratio );
 		}
 	}
