@@ -65,7 +65,7 @@ public class GridLayoutScaler : MonoBehaviour
 			if( GetComponent<GridLayoutGroup>().startAxis == GridLayoutGroup.Axis.Vertical ) {
 				// Set Cell Size
 				SetSpacing( GetComponent<RectTransform>().rect.height );
-				var cellHeight = (float)( GetComponent<RectTransform>().rect.height ) / (float)( constraintAmount );
+				var cellHeight = GetComponent<RectTransform>().rect.height / (float)( constraintAmount );
 				cellHeight -= ( constraintAmount - 1 ) * ( GetComponent<GridLayoutGroup>().spacing.y / (float)constraintAmount );
 				var cellWidth = cellHeight * tileAspectRatio;
 				Vector2 cellSize = new Vector2( cellWidth, cellHeight );
@@ -77,7 +77,7 @@ public class GridLayoutScaler : MonoBehaviour
 			} else {
 				// Set Cell Size
 				SetSpacing( GetComponent<RectTransform>().rect.width );
-				float cellWidth = (float)( GetComponent<RectTransform>().rect.width ) / (float)( constraintAmount );
+				float cellWidth = GetComponent<RectTransform>().rect.width / (float)( constraintAmount );
 				cellWidth -= ( constraintAmount - 1 ) * ( GetComponent<GridLayoutGroup>().spacing.x / (float)constraintAmount );
 				float cellHeight = cellWidth / tileAspectRatio;
 				Vector2 cellSize = new Vector2( cellWidth, cellHeight );
