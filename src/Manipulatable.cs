@@ -26,7 +26,7 @@ public class Manipulatable : TouchableComponent {
 	protected float mTapToleranceSqr;
 
     public float minimumScale;
-	public float maximumScale = 3.4028234663852886e+38f;
+	public float maximumScale = float.MaxValue;
 
 	private bool mScaleZ = true;
 
