@@ -37,7 +37,7 @@ public class Scale9Grid : MonoBehaviour {
         
         if (lastFrameRect != boundingRect)
         {
-            Quaternion temp = transform.rotation;
+            Quaternion savedRotation = transform.rotation;
             transform.rotation = Quaternion.identity;
             
             blWidth = BL.GetComponent<MeshFilter>().sharedMesh.bounds.size.x;
@@ -46,7 +46,7 @@ public class Scale9Grid : MonoBehaviour {
             trWidth = TR.GetComponent<MeshFilter>().sharedMesh.bounds.size.x;
             trHeight = TR.GetComponent<MeshFilter>().sharedMesh.bounds.size.y;
             
-            transform.rotation = temp;
+            transform.rotation = savedRotation;
             
             minWidth = blWidth + trWidth;
             minHeight = blHeight + trHeight;
