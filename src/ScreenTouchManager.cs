@@ -130,9 +130,9 @@ public class ScreenTouchManager : MonoBehaviour, IInputHandler, IPriorityHandler
 			return false;
 		}
 
-        Vector2 screenResource = new Vector2(Screen.width, Screen.height);
+        Vector2 screenSize = new Vector2(Screen.width, Screen.height);
         Vector2 touchOrigin = (Vector2)touchData.TouchOrigin;
-        Vector2 touchRatioPosition = new Vector2(touchOrigin.x / screenResource.x, touchOrigin.y / screenResource.y);
+        Vector2 touchRatioPosition = new Vector2(touchOrigin.x / screenSize.x, touchOrigin.y / screenSize.y);
 
         if (touchRatioPosition.x > TouchableArea.xMin &&
             touchRatioPosition.x < TouchableArea.xMax &&
