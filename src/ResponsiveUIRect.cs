@@ -188,10 +188,10 @@ public class ResponsiveUIRect : MonoBehaviour
 	
 	public Rect getWorldRect()
 	{
-		Vector3 originWorld = MyCamera.WorldToScreenPoint(getOriginInWorldCoordinates());
+		Vector3 originOnScreen = MyCamera.WorldToScreenPoint(getOriginInWorldCoordinates());
 		
 		Vector3 botLeftRelativeToOrigin = new Vector3(convertFieldToPixels(x, false), convertFieldToPixels(y, true), worldDepth);
-		Vector3 botLeftRelativeToScreen = originWorld + botLeftRelativeToOrigin;
+		Vector3 botLeftRelativeToScreen = originOnScreen + botLeftRelativeToOrigin;
 		
 		float widthInPixels = convertFieldToPixels(width, false);
 		float heightInPixels = convertFieldToPixels(height, true);
