@@ -266,8 +266,7 @@ public class ScrollableMenu : TouchableComponent
 
 	public void UpdateCameraAndViewport()
 	{
-		GameObject menuItemContainer = gameObject;
-		Bounds menuBounds = menuItemContainer.GetComponent<Renderer>().bounds;
+		Bounds menuBounds = gameObject.GetComponent<Renderer>().bounds;
 		mCameraAspectRatio = (menuBounds.extents.x / menuBounds.extents.y);
 		if (MenuCamera == null)
 		{
