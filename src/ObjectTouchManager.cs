@@ -541,7 +541,7 @@ public class ObjectTouchManager : MonoBehaviour, IInputHandler, IPriorityHandler
 		{
 			if (mTouchObjectMapping[i] != null)
 			{
-				mTouchObjectMapping[i].HandleTouchesUpdated (this as ITouchDataProvider);
+				mTouchObjectMapping[i].HandleTouchesUpdated (this);
 			}	
 		}
 	}
