@@ -445,21 +445,21 @@ public class ObjectTouchManager : MonoBehaviour, IInputHandler, IPriorityHandler
 		}
 			
 		int touchId = tData.TouchId;
-		TouchableComponent interacObj = mTouchObjectMapping [touchId];
+		TouchableComponent touchObj = mTouchObjectMapping [touchId];
 
-		if (interacObj != null)
+		if (touchObj != null)
 		{
 			// Project the touch into the object's two-dimensional plane
 			TouchData touchData = mInputManager.GetTouchData (touchId);
-			var objScreenPos = TouchViewCamera.WorldToScreenPoint (interacObj.transform.position);
+			var objScreenPos = TouchViewCamera.WorldToScreenPoint (touchObj.transform.position);
             var worldPos = TouchViewCamera.ScreenToWorldPoint(new Vector3(touchData.CurLocation.x, touchData.CurLocation.y, objScreenPos.z));
 			mWorldTouchData[touchId].UpdateCurrentLocation (worldPos);
 
-			interacObj.HandleTouchUp (mWorldTouchData[touchId]);
+			touchObj.HandleTouchUp (mWorldTouchData[touchId]);
 
-			if (interacObj.NumTouches == 0)
+			if (touchObj.NumTouches == 0)
 			{
-				interacObj.RemoveTouchForfeitHandler (HandleTouchForfeit);
+				touchObj.RemoveTouchForfeitHandler (HandleTouchForfeit);
 			}
 		}
 
