@@ -267,8 +267,7 @@ public class ObjectTouchManager : MonoBehaviour, IInputHandler, IPriorityHandler
 			Vector3 markerLoc = worldTouch.CurLocation;
 			markerLoc.z = TouchViewCamera.transform.position.z + TOUCH_MARKER_OFFSET_Z;
 			Destroy(mTouchMarkers[tData.TouchId]);
-			GameObject m = Instantiate(TouchMarker, markerLoc, TouchMarker.transform.rotation) as GameObject;
-			mTouchMarkers[tData.TouchId] = m;
+			mTouchMarkers[tData.TouchId] = Instantiate(TouchMarker, markerLoc, TouchMarker.transform.rotation) as GameObject;
 		}
 
 		if (closestTouchObjHit != null && ConsumeTouches)
@@ -398,8 +397,7 @@ public class ObjectTouchManager : MonoBehaviour, IInputHandler, IPriorityHandler
 			Vector3 markerLoc = worldTouch.CurLocation;
             markerLoc.z = TouchViewCamera.transform.position.z + TOUCH_MARKER_OFFSET_Z;
             Destroy(mTouchMarkers[tData.TouchId]);
-            GameObject m = Instantiate(TouchMarker, markerLoc, TouchMarker.transform.rotation) as GameObject;
-			mTouchMarkers[tData.TouchId] = m;
+			mTouchMarkers[tData.TouchId] = Instantiate(TouchMarker, markerLoc, TouchMarker.transform.rotation) as GameObject;
 		}
 
 		if (closestTouchComponent != null && ConsumeTouches)
