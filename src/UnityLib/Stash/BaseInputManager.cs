@@ -43,12 +43,12 @@ namespace UnityLib.Stash
 				}
 			}
 			
-			handlers.Insert(insertIndex, (IPriorityHandler)inputHandler);
+			handlers.Insert(insertIndex, inputHandler);
 		}
 		
 		public void RemoveInputHandler(IInputHandler inputHandler)
 		{
-			int index = handlers.IndexOf((IPriorityHandler)inputHandler);
+			int index = handlers.IndexOf(inputHandler);
 			if (index < 0)
 				throw new ArgumentException("Attempted to remove an input handler which is not registered with this input manager");
 			
