@@ -8,11 +8,11 @@ public class SimpleMeshButton : SimpleButton
 {
     public Mesh UpStateMesh;
     public Mesh DownStateMesh;
-    private ButtonState NewButtonState;
+    private ButtonState mShownButtonState;
 
     public virtual void Update()
     {
-        if (NewButtonState != CurrentState)
+        if (mShownButtonState != CurrentState)
         {
 
             switch (CurrentState)
@@ -21,7 +21,7 @@ public class SimpleMeshButton : SimpleButton
                     if (DownStateMesh != null)
                     {
                         GetComponent<MeshFilter>().mesh = DownStateMesh;
-                        NewButtonState = CurrentState;
+                        mShownButtonState = CurrentState;
                     }
                     break;
 
@@ -31,7 +31,7 @@ public class SimpleMeshButton : SimpleButton
                     if (UpStateMesh != null)
                     {
                         GetComponent<MeshFilter>().mesh = UpStateMesh;
-                        NewButtonState = CurrentState;
+                        mShownButtonState = CurrentState;
                     }
                     break;
             }
