@@ -179,7 +179,7 @@ public class CameraController : MonoBehaviour
         }
 
         Vector2 currentMousePos = Input.mousePosition;
-        Vector3 euler = Vector3.zero;
+        Vector3 rotationAxis = Vector3.zero;
 
         float distX = Mathf.Abs(mLastTouchedPosition.x - currentMousePos.x);
         float distY = Mathf.Abs(mLastTouchedPosition.y - currentMousePos.y);
@@ -192,8 +192,8 @@ public class CameraController : MonoBehaviour
 
         if (mLastTouchedPosition.x - currentMousePos.x > mMoveThreshold)
         {
-            euler -= mPivot.transform.up;
-            mPivot.transform.RotateAround(mPivot.transform.position, euler, mRotationDegreesPerSecondHorizontal * relDistX * smoothTime);
+            rotationAxis -= mPivot.transform.up;
+            mPivot.transform.RotateAround(mPivot.transform.position, rotationAxis, mRotationDegreesPerSecondHorizontal * relDistX * smoothTime);
             float minimumPivotAngle = mPivotOriginalAngle.y - mRightAngleHorizontal;
             Vector3 newEuler = mPivot.transform.localEulerAngles;
 
@@ -206,8 +206,8 @@ public class CameraController : MonoBehaviour
         }
         else if (mLastTouchedPosition.x - currentMousePos.x < -mMoveThreshold)
         {
-            euler += mPivot.transform.up;
-            mPivot.transform.RotateAround(mPivot.transform.position, euler, mRotationDegreesPerSecondHorizontal * relDistX * smoothTime);
+            rotationAxis += mPivot.transform.up;
+            mPivot.transform.RotateAround(mPivot.transform.position, rotationAxis, mRotationDegreesPerSecondHorizontal * relDistX * smoothTime);
             float minimumPivotAngle = mPivotOriginalAngle.y + mLeftAngleHorizontal;
             Vector3 newEuler = mPivot.transform.localEulerAngles;
 
@@ -218,7 +218,7 @@ public class CameraController : MonoBehaviour
             }
         }
 
-        euler = Vector3.zero;
+        rotationAxis = Vector3.zero;
         mLastTouchedPosition = currentMousePos;
     }
 
