@@ -208,12 +208,12 @@ public class CameraController : MonoBehaviour
         {
             rotationAxis += mPivot.transform.up;
             mPivot.transform.RotateAround(mPivot.transform.position, rotationAxis, mRotationDegreesPerSecondHorizontal * relDistX * smoothTime);
-            float minimumPivotAngle = mPivotOriginalAngle.y + mLeftAngleHorizontal;
+            float maximumPivotAngle = mPivotOriginalAngle.y + mLeftAngleHorizontal;
             Vector3 newEuler = mPivot.transform.localEulerAngles;
 
-            if (DistanceBetweenAnglesInDegrees(minimumPivotAngle, newEuler.y) <= 0)
+            if (DistanceBetweenAnglesInDegrees(maximumPivotAngle, newEuler.y) <= 0)
             {
-                newEuler.y = minimumPivotAngle;
+                newEuler.y = maximumPivotAngle;
                 mPivot.transform.localEulerAngles = newEuler;
             }
         }
