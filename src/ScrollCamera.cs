@@ -129,7 +129,7 @@ public class ScrollCamera : MonoBehaviour
 
         Vector2 currentTouchedPosition = Input.mousePosition;
 
-        Vector3 pos= Vector3.zero;
+        Vector3 direction= Vector3.zero;
 
         float xDiffNormalized = Mathf.Abs(mLastTouchedPosition.x - currentTouchedPosition.x);
         float yDiffNormalized = Mathf.Abs(mLastTouchedPosition.y - currentTouchedPosition.y);
@@ -140,19 +140,19 @@ public class ScrollCamera : MonoBehaviour
 
         if (mLastTouchedPosition.x - currentTouchedPosition.x < -mMoveThreshold)
         {
-            pos -= mCamera.transform.right;
-            mCurrentTotalSpeed = pos * mSpeed * Time.deltaTime * xDiffNormalized;
+            direction -= mCamera.transform.right;
+            mCurrentTotalSpeed = direction * mSpeed * Time.deltaTime * xDiffNormalized;
             mTriggeredCameraChange = true;
         }
         else if (mLastTouchedPosition.x - currentTouchedPosition.x > mMoveThreshold)
         {
-            pos += mCamera.transform.right;
-            mCurrentTotalSpeed = pos * mSpeed * Time.deltaTime * xDiffNormalized;
+            direction += mCamera.transform.right;
+            mCurrentTotalSpeed = direction * mSpeed * Time.deltaTime * xDiffNormalized;
             mTriggeredCameraChange = true;
         }
         
         SnapPosition();
-        pos = Vector3.zero;
+        direction = Vector3.zero;
 
         mLastTouchedPosition = currentTouchedPosition;
     }
