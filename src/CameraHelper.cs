@@ -2,9 +2,9 @@ using UnityEngine;
 
 public class CameraHelper 
 {
-	public static bool DoesCameraDrawLayer(Camera mCamera, int layer)
+	public static bool DoesCameraDrawLayer(Camera cam, int layer)
 	{
-	    return (mCamera.cullingMask & (1 << layer)) != 0;    
+	    return (cam.cullingMask & (1 << layer)) != 0;    
 	}
 
     public static Vector3 ShiftPointBetweenCameras(Vector3 point, Camera oldCam, Camera newCam)
