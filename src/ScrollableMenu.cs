@@ -416,26 +416,26 @@ public class ScrollableMenu : TouchableComponent
 
 	public void ScrollToMenuItem(int index)
 	{
-		Vector3 newcameraposition = MenuCamera.transform.localPosition;
+		Vector3 newCameraPosition = MenuCamera.transform.localPosition;
 		if (index >= 0 && index < mMenuItems.Count)
 		{
 			if (ScrollOrientation == Orientation.Horizontal || ScrollOrientation == Orientation.HorizontalSlant)
 			{
-				newcameraposition.x = (mMenuItems[index].transform.localPosition.x) + (MenuCamera.orthographicSize * mCameraAspectRatio) - (ItemWidth/2);
+				newCameraPosition.x = (mMenuItems[index].transform.localPosition.x) + (MenuCamera.orthographicSize * mCameraAspectRatio) - (ItemWidth/2);
 			}
 			else
 			{
-				newcameraposition.y = (mMenuItems[index].transform.localPosition.y) + (MenuCamera.orthographicSize) - (ItemHeight/2);
+				newCameraPosition.y = (mMenuItems[index].transform.localPosition.y) + (MenuCamera.orthographicSize) - (ItemHeight/2);
 			}
 			if (ScrollOrientation == Orientation.HorizontalSlant)
 			{
-				newcameraposition.y = ItemStepOffsetVert / ItemWidth * newcameraposition.x;
+				newCameraPosition.y = ItemStepOffsetVert / ItemWidth * newCameraPosition.x;
 			}
 		}
-		iTween.MoveTo(MenuCamera.gameObject, iTween.Hash("position", newcameraposition, "isLocal", true, 
+		iTween.MoveTo(MenuCamera.gameObject, iTween.Hash("position", newCameraPosition, "isLocal", true, 
 		                                                 "oncompletetarget", gameObject, "oncomplete", "Test"));
-		mCurrentScroll.x = (mCameraLocalOrigin.x - newcameraposition.x);
-		mCurrentScroll.y = (mCameraLocalOrigin.y - newcameraposition.y);
+		mCurrentScroll.x = (mCameraLocalOrigin.x - newCameraPosition.x);
+		mCurrentScroll.y = (mCameraLocalOrigin.y - newCameraPosition.y);
 	}
 	
 	public void ScrollToEnd()
