@@ -356,62 +356,62 @@ public class ScrollableMenu : TouchableComponent
 
 	public virtual void SetMenuScroll(float scrollX, float scrollY)
 	{
-		Vector3 tempVector = mCameraLocalOrigin;
-		tempVector.x -= (scrollX);
-		tempVector.y -= (scrollY);
-		if (tempVector.x > mCameraBounds.xMax)
+		Vector3 newCameraPosition = mCameraLocalOrigin;
+		newCameraPosition.x -= (scrollX);
+		newCameraPosition.y -= (scrollY);
+		if (newCameraPosition.x > mCameraBounds.xMax)
 		{
-			tempVector.x = mCameraBounds.xMax;
+			newCameraPosition.x = mCameraBounds.xMax;
 		}
-		if (tempVector.x < mCameraBounds.xMin)
+		if (newCameraPosition.x < mCameraBounds.xMin)
 		{
-			tempVector.x = mCameraBounds.xMin;
+			newCameraPosition.x = mCameraBounds.xMin;
 		}
-		if (tempVector.y > mCameraBounds.yMax)
+		if (newCameraPosition.y > mCameraBounds.yMax)
 		{
-			tempVector.y = mCameraBounds.yMax;
+			newCameraPosition.y = mCameraBounds.yMax;
 		}
-		if (tempVector.y < mCameraBounds.yMin)
+		if (newCameraPosition.y < mCameraBounds.yMin)
 		{
-			tempVector.y = mCameraBounds.yMin;
+			newCameraPosition.y = mCameraBounds.yMin;
 		}
 		if (ScrollOrientation == Orientation.HorizontalSlant)
 		{
-			tempVector.y = ItemStepOffsetVert / ItemWidth * tempVector.x;
+			newCameraPosition.y = ItemStepOffsetVert / ItemWidth * newCameraPosition.x;
 		}
-		MenuCamera.transform.localPosition = tempVector;
-		mCurrentScroll.x = (mCameraLocalOrigin.x - tempVector.x);
-		mCurrentScroll.y = (mCameraLocalOrigin.y - tempVector.y);
+		MenuCamera.transform.localPosition = newCameraPosition;
+		mCurrentScroll.x = (mCameraLocalOrigin.x - newCameraPosition.x);
+		mCurrentScroll.y = (mCameraLocalOrigin.y - newCameraPosition.y);
 	}
 	
 	public virtual void SetMenuSlide(float scrollX, float scrollY, float slideForce, float slideMultiplier = 1f)
 	{
-		Vector3 tempVector = mCameraLocalOrigin;
-		tempVector.x -= (scrollX - slideForce * slideMultiplier);
-		tempVector.y -= (scrollY - slideForce * slideMultiplier);
-		if (tempVector.x > mCameraBounds.xMax)
+		Vector3 newCameraPosition = mCameraLocalOrigin;
+		newCameraPosition.x -= (scrollX - slideForce * slideMultiplier);
+		newCameraPosition.y -= (scrollY - slideForce * slideMultiplier);
+		if (newCameraPosition.x > mCameraBounds.xMax)
 		{
-			tempVector.x = mCameraBounds.xMax;
+			newCameraPosition.x = mCameraBounds.xMax;
 		}
-		if (tempVector.x < mCameraBounds.xMin)
+		if (newCameraPosition.x < mCameraBounds.xMin)
 		{
-			tempVector.x = mCameraBounds.xMin;
+			newCameraPosition.x = mCameraBounds.xMin;
 		}
-		if (tempVector.y > mCameraBounds.yMax)
+		if (newCameraPosition.y > mCameraBounds.yMax)
 		{
-			tempVector.y = mCameraBounds.yMax;
+			newCameraPosition.y = mCameraBounds.yMax;
 		}
-		if (tempVector.y < mCameraBounds.yMin)
+		if (newCameraPosition.y < mCameraBounds.yMin)
 		{
-			tempVector.y = mCameraBounds.yMin;
+			newCameraPosition.y = mCameraBounds.yMin;
 		}
 		if (ScrollOrientation == Orientation.HorizontalSlant)
 		{
-			tempVector.y = ItemStepOffsetVert / ItemWidth * tempVector.x;
+			newCameraPosition.y = ItemStepOffsetVert / ItemWidth * newCameraPosition.x;
 		}
-		MenuCamera.transform.localPosition = tempVector;
-		mCurrentScroll.x = (mCameraLocalOrigin.x - tempVector.x);
-		mCurrentScroll.y = (mCameraLocalOrigin.y - tempVector.y);
+		MenuCamera.transform.localPosition = newCameraPosition;
+		mCurrentScroll.x = (mCameraLocalOrigin.x - newCameraPosition.x);
+		mCurrentScroll.y = (mCameraLocalOrigin.y - newCameraPosition.y);
 	}
 
 	public void ScrollToMenuItem(int index)
