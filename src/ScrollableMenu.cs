@@ -295,8 +295,8 @@ public class ScrollableMenu : TouchableComponent
 			newLocalPosition.y = -(MenuCamera.orthographicSize - (ItemHeight / 2));
 		}
 		mCameraLocalOrigin = newLocalPosition;
-		float tempX = mCameraLocalOrigin.x;
-		float tempY = mCameraLocalOrigin.y;
+		float scrollEndX = mCameraLocalOrigin.x;
+		float scrollEndY = mCameraLocalOrigin.y;
 		Vector3 newMin = MenuTouchCamera.WorldToScreenPoint(menuBounds.min);
 		Vector3 newMax = MenuTouchCamera.WorldToScreenPoint(menuBounds.max);
 		newMax -= newMin;
@@ -316,21 +316,21 @@ public class ScrollableMenu : TouchableComponent
 			{
 				comparisonInterval = newMaxPercent.x / newMaxPercent.y * MenuCamera.orthographicSize;
 			}
-			tempX = (Mathf.Ceil((float)mMenuItems.Count / (float)NumVerticalItems) - 1) * ItemWidth - comparisonInterval + (ItemWidth / 2);
-			if (tempX < mCameraLocalOrigin.x)
+			scrollEndX = (Mathf.Ceil((float)mMenuItems.Count / (float)NumVerticalItems) - 1) * ItemWidth - comparisonInterval + (ItemWidth / 2);
+			if (scrollEndX < mCameraLocalOrigin.x)
 			{
-				tempX = mCameraLocalOrigin.x;
+				scrollEndX = mCameraLocalOrigin.x;
 			}
-			mCameraBounds = new Rect(mCameraLocalOrigin.x, tempY, tempX - mCameraLocalOrigin.x, 0);
+			mCameraBounds = new Rect(mCameraLocalOrigin.x, scrollEndY, scrollEndX - mCameraLocalOrigin.x, 0);
 		}
 		else if (ScrollOrientation == Orientation.Vertical)
 		{
-			tempY = -((Mathf.Ceil((float)mMenuItems.Count / (float)NumHorizontalItems) - 1) * ItemHeight - MenuCamera.orthographicSize + (ItemHeight / 2));
-			if (tempY > mCameraLocalOrigin.y)
+			scrollEndY = -((Mathf.Ceil((float)mMenuItems.Count / (float)NumHorizontalItems) - 1) * ItemHeight - MenuCamera.orthographicSize + (ItemHeight / 2));
+			if (scrollEndY > mCameraLocalOrigin.y)
 			{
-				tempY = mCameraLocalOrigin.y;
+				scrollEndY = mCameraLocalOrigin.y;
 			}
-			mCameraBounds = new Rect(tempX, tempY, 0, mCameraLocalOrigin.y - tempY);
+			mCameraBounds = new Rect(scrollEndX, scrollEndY, 0, mCameraLocalOrigin.y - scrollEndY);
 		}
 		else if (ScrollOrientation == Orientation.HorizontalSlant)
 		{	
@@ -343,12 +343,12 @@ public class ScrollableMenu : TouchableComponent
 			{
 				comparisonInterval = newMaxPercent.x / newMaxPercent.y * MenuCamera.orthographicSize;
 			}
-			tempX = (Mathf.Ceil((float)mMenuItems.Count / (float)NumVerticalItems) - 1) * ItemWidth - comparisonInterval + (ItemWidth / 2);
-			if (tempX < mCameraLocalOrigin.x)
+			scrollEndX = (Mathf.Ceil((float)mMenuItems.Count / (float)NumVerticalItems) - 1) * ItemWidth - comparisonInterval + (ItemWidth / 2);
+			if (scrollEndX < mCameraLocalOrigin.x)
 			{
-				tempX = mCameraLocalOrigin.x;
+				scrollEndX = mCameraLocalOrigin.x;
 			}
-			mCameraBounds = new Rect(mCameraLocalOrigin.x, tempY, tempX - mCameraLocalOrigin.x, 0);
+			mCameraBounds = new Rect(mCameraLocalOrigin.x, scrollEndY, scrollEndX - mCameraLocalOrigin.x, 0);
 		}
 		MenuCamera.transform.localPosition = newLocalPosition;
 		SetMenuScroll(mCurrentScroll.x, mCurrentScroll.y);
