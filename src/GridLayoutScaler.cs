@@ -8,7 +8,7 @@ public class GridLayoutScaler : MonoBehaviour
 	[SerializeField] bool doInitialSpacing = false;
 	[SerializeField] int targetScreenSizeX = 1024;
 	[SerializeField] int targetScreenSizeY = 768;
-	private int gridELementCount;
+	private int gridElementCount;
 	private float previousGridSize;
 	private GridLayoutGroup gridLayoutGroup;
 	
@@ -33,14 +33,14 @@ public class GridLayoutScaler : MonoBehaviour
 	void Update ()
 	{
 		if( Application.isEditor ||
-		   transform.childCount != gridELementCount ||
+		   transform.childCount != gridElementCount ||
 		   ( GetComponent<GridLayoutGroup>().startAxis == GridLayoutGroup.Axis.Vertical && GetComponent<RectTransform>().rect.height != previousGridSize ) ||
 		   ( GetComponent<GridLayoutGroup>().startAxis == GridLayoutGroup.Axis.Horizontal && GetComponent<RectTransform>().rect.width != previousGridSize ) ) {
 			
 			UpdateGridLayout();
 		}
 		
-		gridELementCount = transform.childCount;
+		gridElementCount = transform.childCount;
 	}
 
 	void UpdateGridLayout()
@@ -65,7 +65,7 @@ public class GridLayoutScaler : MonoBehaviour
 			if( GetComponent<GridLayoutGroup>().startAxis == GridLayoutGroup.Axis.Vertical ) {
 				// Set Cell Size
 				SetSpacing( GetComponent<RectTransform>().rect.height );
-				var cellHeight = (float)( GetComponent<RectTransform>().rect.height ) / (float)( constraintAmount );
+				var cellHeight = GetComponent<RectTransform>().rect.height / (float)( constraintAmount );
 				cellHeight -= ( constraintAmount - 1 ) * ( GetComponent<GridLayoutGroup>().spacing.y / (float)constraintAmount );
 				var cellWidth = cellHeight * tileAspectRatio;
 				Vector2 cellSize = new Vector2( cellWidth, cellHeight );
@@ -77,7 +77,7 @@ public class GridLayoutScaler : MonoBehaviour
 			} else {
 				// Set Cell Size
 				SetSpacing( GetComponent<RectTransform>().rect.width );
-				float cellWidth = (float)( GetComponent<RectTransform>().rect.width ) / (float)( constraintAmount );
+				float cellWidth = GetComponent<RectTransform>().rect.width / (float)( constraintAmount );
 				cellWidth -= ( constraintAmount - 1 ) * ( GetComponent<GridLayoutGroup>().spacing.x / (float)constraintAmount );
 				float cellHeight = cellWidth / tileAspectRatio;
 				Vector2 cellSize = new Vector2( cellWidth, cellHeight );
@@ -94,7 +94,6 @@ public class GridLayoutScaler : MonoBehaviour
 	{
 		if( previousGridSize > 0 && gridSize != previousGridSize ) {
 			var ratio = gridSize / previousGridSize;
-			var temp = GetComponent<GridLayoutGroup>();
 			GetComponent<GridLayoutGroup>().spacing = new Vector2( GetComponent<GridLayoutGroup>().spacing.x * ratio, GetComponent<GridLayoutGroup>().spacing.y * ratio );
 		}
 	}

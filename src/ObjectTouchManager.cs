@@ -267,8 +267,7 @@ public class ObjectTouchManager : MonoBehaviour, IInputHandler, IPriorityHandler
 			Vector3 markerLoc = worldTouch.CurLocation;
 			markerLoc.z = TouchViewCamera.transform.position.z + TOUCH_MARKER_OFFSET_Z;
 			Destroy(mTouchMarkers[tData.TouchId]);
-			GameObject m = Instantiate(TouchMarker, markerLoc, TouchMarker.transform.rotation) as GameObject;
-			mTouchMarkers[tData.TouchId] = m;
+			mTouchMarkers[tData.TouchId] = Instantiate(TouchMarker, markerLoc, TouchMarker.transform.rotation) as GameObject;
 		}
 
 		if (closestTouchObjHit != null && ConsumeTouches)
@@ -398,8 +397,7 @@ public class ObjectTouchManager : MonoBehaviour, IInputHandler, IPriorityHandler
 			Vector3 markerLoc = worldTouch.CurLocation;
             markerLoc.z = TouchViewCamera.transform.position.z + TOUCH_MARKER_OFFSET_Z;
             Destroy(mTouchMarkers[tData.TouchId]);
-            GameObject m = Instantiate(TouchMarker, markerLoc, TouchMarker.transform.rotation) as GameObject;
-			mTouchMarkers[tData.TouchId] = m;
+			mTouchMarkers[tData.TouchId] = Instantiate(TouchMarker, markerLoc, TouchMarker.transform.rotation) as GameObject;
 		}
 
 		if (closestTouchComponent != null && ConsumeTouches)
@@ -445,21 +443,21 @@ public class ObjectTouchManager : MonoBehaviour, IInputHandler, IPriorityHandler
 		}
 			
 		int touchId = tData.TouchId;
-		TouchableComponent interacObj = mTouchObjectMapping [touchId];
+		TouchableComponent touchObj = mTouchObjectMapping [touchId];
 
-		if (interacObj != null)
+		if (touchObj != null)
 		{
 			// Project the touch into the object's two-dimensional plane
 			TouchData touchData = mInputManager.GetTouchData (touchId);
-			var objScreenPos = TouchViewCamera.WorldToScreenPoint (interacObj.transform.position);
+			var objScreenPos = TouchViewCamera.WorldToScreenPoint (touchObj.transform.position);
             var worldPos = TouchViewCamera.ScreenToWorldPoint(new Vector3(touchData.CurLocation.x, touchData.CurLocation.y, objScreenPos.z));
 			mWorldTouchData[touchId].UpdateCurrentLocation (worldPos);
 
-			interacObj.HandleTouchUp (mWorldTouchData[touchId]);
+			touchObj.HandleTouchUp (mWorldTouchData[touchId]);
 
-			if (interacObj.NumTouches == 0)
+			if (touchObj.NumTouches == 0)
 			{
-				interacObj.RemoveTouchForfeitHandler (HandleTouchForfeit);
+				touchObj.RemoveTouchForfeitHandler (HandleTouchForfeit);
 			}
 		}
 
@@ -541,7 +539,7 @@ public class ObjectTouchManager : MonoBehaviour, IInputHandler, IPriorityHandler
 		{
 			if (mTouchObjectMapping[i] != null)
 			{
-				mTouchObjectMapping[i].HandleTouchesUpdated (this as ITouchDataProvider);
+				mTouchObjectMapping[i].HandleTouchesUpdated (this);
 			}	
 		}
 	}

@@ -266,8 +266,7 @@ public class ScrollableMenu : TouchableComponent
 
 	public void UpdateCameraAndViewport()
 	{
-		GameObject menuItemContainer = gameObject;
-		Bounds menuBounds = menuItemContainer.GetComponent<Renderer>().bounds;
+		Bounds menuBounds = gameObject.GetComponent<Renderer>().bounds;
 		mCameraAspectRatio = (menuBounds.extents.x / menuBounds.extents.y);
 		if (MenuCamera == null)
 		{
@@ -296,8 +295,8 @@ public class ScrollableMenu : TouchableComponent
 			newLocalPosition.y = -(MenuCamera.orthographicSize - (ItemHeight / 2));
 		}
 		mCameraLocalOrigin = newLocalPosition;
-		float tempX = mCameraLocalOrigin.x;
-		float tempY = mCameraLocalOrigin.y;
+		float scrollEndX = mCameraLocalOrigin.x;
+		float scrollEndY = mCameraLocalOrigin.y;
 		Vector3 newMin = MenuTouchCamera.WorldToScreenPoint(menuBounds.min);
 		Vector3 newMax = MenuTouchCamera.WorldToScreenPoint(menuBounds.max);
 		newMax -= newMin;
@@ -317,21 +316,21 @@ public class ScrollableMenu : TouchableComponent
 			{
 				comparisonInterval = newMaxPercent.x / newMaxPercent.y * MenuCamera.orthographicSize;
 			}
-			tempX = (Mathf.Ceil((float)mMenuItems.Count / (float)NumVerticalItems) - 1) * ItemWidth - comparisonInterval + (ItemWidth / 2);
-			if (tempX < mCameraLocalOrigin.x)
+			scrollEndX = (Mathf.Ceil((float)mMenuItems.Count / (float)NumVerticalItems) - 1) * ItemWidth - comparisonInterval + (ItemWidth / 2);
+			if (scrollEndX < mCameraLocalOrigin.x)
 			{
-				tempX = mCameraLocalOrigin.x;
+				scrollEndX = mCameraLocalOrigin.x;
 			}
-			mCameraBounds = new Rect(mCameraLocalOrigin.x, tempY, tempX - mCameraLocalOrigin.x, 0);
+			mCameraBounds = new Rect(mCameraLocalOrigin.x, scrollEndY, scrollEndX - mCameraLocalOrigin.x, 0);
 		}
 		else if (ScrollOrientation == Orientation.Vertical)
 		{
-			tempY = -((Mathf.Ceil((float)mMenuItems.Count / (float)NumHorizontalItems) - 1) * ItemHeight - MenuCamera.orthographicSize + (ItemHeight / 2));
-			if (tempY > mCameraLocalOrigin.y)
+			scrollEndY = -((Mathf.Ceil((float)mMenuItems.Count / (float)NumHorizontalItems) - 1) * ItemHeight - MenuCamera.orthographicSize + (ItemHeight / 2));
+			if (scrollEndY > mCameraLocalOrigin.y)
 			{
-				tempY = mCameraLocalOrigin.y;
+				scrollEndY = mCameraLocalOrigin.y;
 			}
-			mCameraBounds = new Rect(tempX, tempY, 0, mCameraLocalOrigin.y - tempY);
+			mCameraBounds = new Rect(scrollEndX, scrollEndY, 0, mCameraLocalOrigin.y - scrollEndY);
 		}
 		else if (ScrollOrientation == Orientation.HorizontalSlant)
 		{	
@@ -344,12 +343,12 @@ public class ScrollableMenu : TouchableComponent
 			{
 				comparisonInterval = newMaxPercent.x / newMaxPercent.y * MenuCamera.orthographicSize;
 			}
-			tempX = (Mathf.Ceil((float)mMenuItems.Count / (float)NumVerticalItems) - 1) * ItemWidth - comparisonInterval + (ItemWidth / 2);
-			if (tempX < mCameraLocalOrigin.x)
+			scrollEndX = (Mathf.Ceil((float)mMenuItems.Count / (float)NumVerticalItems) - 1) * ItemWidth - comparisonInterval + (ItemWidth / 2);
+			if (scrollEndX < mCameraLocalOrigin.x)
 			{
-				tempX = mCameraLocalOrigin.x;
+				scrollEndX = mCameraLocalOrigin.x;
 			}
-			mCameraBounds = new Rect(mCameraLocalOrigin.x, tempY, tempX - mCameraLocalOrigin.x, 0);
+			mCameraBounds = new Rect(mCameraLocalOrigin.x, scrollEndY, scrollEndX - mCameraLocalOrigin.x, 0);
 		}
 		MenuCamera.transform.localPosition = newLocalPosition;
 		SetMenuScroll(mCurrentScroll.x, mCurrentScroll.y);
@@ -357,86 +356,86 @@ public class ScrollableMenu : TouchableComponent
 
 	public virtual void SetMenuScroll(float scrollX, float scrollY)
 	{
-		Vector3 tempVector = mCameraLocalOrigin;
-		tempVector.x -= (scrollX);
-		tempVector.y -= (scrollY);
-		if (tempVector.x > mCameraBounds.xMax)
+		Vector3 newCameraPosition = mCameraLocalOrigin;
+		newCameraPosition.x -= (scrollX);
+		newCameraPosition.y -= (scrollY);
+		if (newCameraPosition.x > mCameraBounds.xMax)
 		{
-			tempVector.x = mCameraBounds.xMax;
+			newCameraPosition.x = mCameraBounds.xMax;
 		}
-		if (tempVector.x < mCameraBounds.xMin)
+		if (newCameraPosition.x < mCameraBounds.xMin)
 		{
-			tempVector.x = mCameraBounds.xMin;
+			newCameraPosition.x = mCameraBounds.xMin;
 		}
-		if (tempVector.y > mCameraBounds.yMax)
+		if (newCameraPosition.y > mCameraBounds.yMax)
 		{
-			tempVector.y = mCameraBounds.yMax;
+			newCameraPosition.y = mCameraBounds.yMax;
 		}
-		if (tempVector.y < mCameraBounds.yMin)
+		if (newCameraPosition.y < mCameraBounds.yMin)
 		{
-			tempVector.y = mCameraBounds.yMin;
+			newCameraPosition.y = mCameraBounds.yMin;
 		}
 		if (ScrollOrientation == Orientation.HorizontalSlant)
 		{
-			tempVector.y = ItemStepOffsetVert / ItemWidth * tempVector.x;
+			newCameraPosition.y = ItemStepOffsetVert / ItemWidth * newCameraPosition.x;
 		}
-		MenuCamera.transform.localPosition = tempVector;
-		mCurrentScroll.x = (mCameraLocalOrigin.x - tempVector.x);
-		mCurrentScroll.y = (mCameraLocalOrigin.y - tempVector.y);
+		MenuCamera.transform.localPosition = newCameraPosition;
+		mCurrentScroll.x = (mCameraLocalOrigin.x - newCameraPosition.x);
+		mCurrentScroll.y = (mCameraLocalOrigin.y - newCameraPosition.y);
 	}
 	
 	public virtual void SetMenuSlide(float scrollX, float scrollY, float slideForce, float slideMultiplier = 1f)
 	{
-		Vector3 tempVector = mCameraLocalOrigin;
-		tempVector.x -= (scrollX - slideForce * slideMultiplier);
-		tempVector.y -= (scrollY - slideForce * slideMultiplier);
-		if (tempVector.x > mCameraBounds.xMax)
+		Vector3 newCameraPosition = mCameraLocalOrigin;
+		newCameraPosition.x -= (scrollX - slideForce * slideMultiplier);
+		newCameraPosition.y -= (scrollY - slideForce * slideMultiplier);
+		if (newCameraPosition.x > mCameraBounds.xMax)
 		{
-			tempVector.x = mCameraBounds.xMax;
+			newCameraPosition.x = mCameraBounds.xMax;
 		}
-		if (tempVector.x < mCameraBounds.xMin)
+		if (newCameraPosition.x < mCameraBounds.xMin)
 		{
-			tempVector.x = mCameraBounds.xMin;
+			newCameraPosition.x = mCameraBounds.xMin;
 		}
-		if (tempVector.y > mCameraBounds.yMax)
+		if (newCameraPosition.y > mCameraBounds.yMax)
 		{
-			tempVector.y = mCameraBounds.yMax;
+			newCameraPosition.y = mCameraBounds.yMax;
 		}
-		if (tempVector.y < mCameraBounds.yMin)
+		if (newCameraPosition.y < mCameraBounds.yMin)
 		{
-			tempVector.y = mCameraBounds.yMin;
+			newCameraPosition.y = mCameraBounds.yMin;
 		}
 		if (ScrollOrientation == Orientation.HorizontalSlant)
 		{
-			tempVector.y = ItemStepOffsetVert / ItemWidth * tempVector.x;
+			newCameraPosition.y = ItemStepOffsetVert / ItemWidth * newCameraPosition.x;
 		}
-		MenuCamera.transform.localPosition = tempVector;
-		mCurrentScroll.x = (mCameraLocalOrigin.x - tempVector.x);
-		mCurrentScroll.y = (mCameraLocalOrigin.y - tempVector.y);
+		MenuCamera.transform.localPosition = newCameraPosition;
+		mCurrentScroll.x = (mCameraLocalOrigin.x - newCameraPosition.x);
+		mCurrentScroll.y = (mCameraLocalOrigin.y - newCameraPosition.y);
 	}
 
 	public void ScrollToMenuItem(int index)
 	{
-		Vector3 newcameraposition = MenuCamera.transform.localPosition;
+		Vector3 newCameraPosition = MenuCamera.transform.localPosition;
 		if (index >= 0 && index < mMenuItems.Count)
 		{
 			if (ScrollOrientation == Orientation.Horizontal || ScrollOrientation == Orientation.HorizontalSlant)
 			{
-				newcameraposition.x = (mMenuItems[index].transform.localPosition.x) + (MenuCamera.orthographicSize * mCameraAspectRatio) - (ItemWidth/2);
+				newCameraPosition.x = (mMenuItems[index].transform.localPosition.x) + (MenuCamera.orthographicSize * mCameraAspectRatio) - (ItemWidth/2);
 			}
 			else
 			{
-				newcameraposition.y = (mMenuItems[index].transform.localPosition.y) + (MenuCamera.orthographicSize) - (ItemHeight/2);
+				newCameraPosition.y = (mMenuItems[index].transform.localPosition.y) + (MenuCamera.orthographicSize) - (ItemHeight/2);
 			}
 			if (ScrollOrientation == Orientation.HorizontalSlant)
 			{
-				newcameraposition.y = ItemStepOffsetVert / ItemWidth * newcameraposition.x;
+				newCameraPosition.y = ItemStepOffsetVert / ItemWidth * newCameraPosition.x;
 			}
 		}
-		iTween.MoveTo(MenuCamera.gameObject, iTween.Hash("position", newcameraposition, "isLocal", true, 
+		iTween.MoveTo(MenuCamera.gameObject, iTween.Hash("position", newCameraPosition, "isLocal", true, 
 		                                                 "oncompletetarget", gameObject, "oncomplete", "Test"));
-		mCurrentScroll.x = (mCameraLocalOrigin.x - newcameraposition.x);
-		mCurrentScroll.y = (mCameraLocalOrigin.y - newcameraposition.y);
+		mCurrentScroll.x = (mCameraLocalOrigin.x - newCameraPosition.x);
+		mCurrentScroll.y = (mCameraLocalOrigin.y - newCameraPosition.y);
 	}
 	
 	public void ScrollToEnd()
