@@ -241,14 +241,14 @@ public class CommandInputHandler : MonoBehaviour,
     {
         dragBegin -= listener;
     }
-    protected void DispatchDragBeginFinished(RobotCommand listener)
+    protected void DispatchDragBeginFinished(RobotCommand command)
     {
         if (dragBegin == null)
         {
             return;
         }
 
-        dragBegin(listener);
+        dragBegin(command);
     }
 
     public void RegisterDragEndOffButtonFinishedListener(System.Action<RobotCommand> listener)
@@ -259,14 +259,14 @@ public class CommandInputHandler : MonoBehaviour,
     {
         dragEndOffButtonFinished -= listener;
     }
-    protected void DispatchDragEndOffButtonFinished(RobotCommand listener)
+    protected void DispatchDragEndOffButtonFinished(RobotCommand command)
     {
         if (dragEndOffButtonFinished == null)
         {
             return;
         }
 
-        dragEndOffButtonFinished(listener);
+        dragEndOffButtonFinished(command);
     }
 
     public void RegisterDragEndOnButtonFinishedListener(System.Action<RobotCommand> listener)
@@ -277,13 +277,13 @@ public class CommandInputHandler : MonoBehaviour,
     {
         dragEndOnButtonFinished -= listener;
     }
-    protected void DispatchDragEndOnButtonFinished(RobotCommand listener)
+    protected void DispatchDragEndOnButtonFinished(RobotCommand command)
     {
         if (dragEndOnButtonFinished == null)
         {
             return;
         }
 
-        dragEndOnButtonFinished(listener);
+        dragEndOnButtonFinished(command);
     }
 }

@@ -467,9 +467,9 @@ public class CommandQueue : MonoBehaviour {
     public void UnregisterCommandAddedListener(System.Action<RobotCommand> listener) {
         commandAdded -= listener;
     }
-    protected void DispatchCommandAdded(RobotCommand listener) {
+    protected void DispatchCommandAdded(RobotCommand command) {
         if (commandAdded != null)
-            commandAdded(listener);
+            commandAdded(command);
     }
 
     // Last Command Finished
@@ -491,9 +491,9 @@ public class CommandQueue : MonoBehaviour {
     public void UnregisterCommandFinishedListener(System.Action<CommandQueue> listener) {
         commandFinished -= listener;
     }
-    protected void DispatchCommandFinished(CommandQueue listener) {
+    protected void DispatchCommandFinished(CommandQueue queue) {
         if (commandFinished != null)
-            commandFinished(listener);
+            commandFinished(queue);
     }
 
     public void CopyCommandFinished(CommandQueue commandQueue) {

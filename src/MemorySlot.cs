@@ -62,8 +62,8 @@ public class MemorySlot : MonoBehaviour {
     public void UnregisterSlotSelectedListener(System.Action<KeyValuePair<MemorySlot, RobotCommand>> listener) {
         slotSelected -= listener;
     }
-    protected void DispatchSlotSelected(KeyValuePair<MemorySlot, RobotCommand> listener) {
+    protected void DispatchSlotSelected(KeyValuePair<MemorySlot, RobotCommand> slotAndCommand) {
         if (slotSelected != null)
-            slotSelected(listener);
+            slotSelected(slotAndCommand);
     }
 }
